@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows;
+using PdfSharp.Drawing;
+using PdfSharp.Pdf;
+
+namespace ZalsaNix;
+/// <summary>
+/// Holds the PDF document and the defaults inherited by every page created for it.
+/// </summary>
+public class File
+{
+    public Thickness Margin { get; set; }
+    internal PdfDocument Document { get; private set; }
+    public List<Page> Pages { get; private set; }
+    public string FontName { get; set; }
+    public float FontSize { get; set; }
+    public XFontStyle FontStyle { get; set; }
+    public XBrush FontColor { get; set; }
+
+    public File()
+    {
+        LoadFonts();
+        Document = new PdfDocument();
+        Pages = new List<Page>();
+        // The bottom margin of 180 leaves space for the footer and watermark area.
+        Margin = new Thickness(40, 40, 40, 180);
+        FontName = "Poppins";
+        FontSize = 12;
+        FontStyle = XFontStyle.Regular;
+        FontColor = XBrushes.Black;
+    }
+
+    /// <summary>
+    /// Draws every page in turn; a failing page is recorded and skipped so the rest are still
+    /// drawn.
+    /// </summary>
+    public virtual PdfDocument Create(out List<Exception> exceptions)
+    {
+        exceptions = new List<Exception>();
+        foreach (var page in Pages)
+        {
+            try
+            {
+                page.Draw();
+            }
+            catch (Exception e)
+            {
+                exceptions.Add(e);
+            }
+        }
+        return Document;
+    }
+
+    /// <summary>
+    /// Sets the process-wide font collection, so each new File replaces the one that was set
+    /// before.
+    /// </summary>
+    public void LoadFonts()
+    {
+        var pfc = new XPrivateFontCollection();
+        Uri uriPoppints = new Uri($"pack://application:,,,/WashAndGo.Commons;component/Assets/Fonts/#Poppins Medium");
+        // The family names given here are the ones used as FontName elsewhere.
+        pfc.Add(uriPoppints, "./#Poppins");
+
+        Uri uriPoppinteBold = new Uri($"pack://application:,,,/WashAndGo.Commons;component/Assets/Fonts/#Poppins Bold");
+        pfc.Add(uriPoppinteBold,"./#Poppins Bold");
+
+        XPrivateFontCollection.SetGlobalFontCollection(pfc);
+    }
+}

@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Media;
+
+namespace WashAndGo.Helper
+{
+    public static class ViewHelper
+    {
+        /// <summary>
+        /// Finds all children of a parent of the given type and its derived types.
+        /// </summary>
+        /// <typeparam name="T">The type of children to look for.</typeparam>
+        /// <param name="parent">The <see cref="DependencyObject"/> which should contain the children.</param>
+        public static IEnumerable<T> FindVisualChildren<T>(this DependencyObject parent) where T : DependencyObject
+        {
+            // Because this is an iterator, the null check runs on first enumeration, not at the
+            // call.
+            if (parent == null)
+            {
+                throw new ArgumentNullException(nameof(parent));
+            }
+
+            // Breadth-first, so shallower matches come first. The parent itself is never returned.
+            var queue = new Queue<DependencyObject>(new[] { parent });
+            while (queue.Any())
+            {
+                var currentDependencyObject = queue.Dequeue();
+                var currentDependencyObjectChildrenCount = VisualTreeHelper.GetChildrenCount(currentDependencyObject);
+
+                for (var index = 0; index < currentDependencyObjectChildrenCount; index++)
+                {
+                    var currentChild = VisualTreeHelper.GetChild(currentDependencyObject, index);
+                    if (currentChild is T tChild)
+                    {
+                        yield return tChild;
+                    }
+
+                    // Every child is queued whether it matches or not, so matches nested inside
+                    // other matches are also found.
+                    queue.Enqueue(currentChild);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using System.Windows.Controls;
+
+namespace WashAndGo.View.Views
+{
+    public partial class CleaningResultView : UserControl
+    {
+        public CleaningResultView()
+        {
+            // InitializeComponent loads the XAML markup; the view's controls do not exist before
+            // this call.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using System.Windows;
+using System.Windows.Input;
+using WashAndGo.Position;
+
+namespace WashAndGo.ViewModel.Commands
+{
+    /// <summary>
+    /// Minimizes the main window. It is disabled while the window is already minimized.
+    /// </summary>
+    public class MinimizeApplicationCommand
+        : ICommand
+    {
+        public void Execute(object parameter)
+        {
+            Application.Current.MainWindow.WindowState = WindowState.Minimized;
+
+            // Tells bound controls to query CanExecute again.
+            if (CanExecuteChanged == null) return;
+            CanExecuteChanged(this, EventArgs.Empty);
+        }
+
+        public bool CanExecute(object parameter)
+        {
+            if (Application.Current.MainWindow.WindowState == WindowState.Minimized)
+                return false;
+            return true;
+        }
+
+        public event EventHandler CanExecuteChanged;
+    }
+}

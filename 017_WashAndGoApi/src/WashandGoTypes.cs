@@ -1,0 +1,10 @@
+using AbFlexTrans;
+using System;
+
+namespace WashAndGo.Api
+{
+    /// <summary>
+    /// Delegate for getting the currently selected UI language
+    /// </summary>
+    public delegate LanguageInfo LanguageCallBack();
+}
