@@ -22,7 +22,7 @@ public class ContentPage : LogoPage
         LineSpace = 5;
     }
 
-    public bool AddLine(string text, float fontSize, XFontStyle style)
+    public bool AddLine(string text, float fontSize, XFontStyleEx style)
     {
         return AddLine(new Line()
         {
@@ -34,7 +34,7 @@ public class ContentPage : LogoPage
         });
     }
 
-    public bool AddLine(string text, XFontStyle style)
+    public bool AddLine(string text, XFontStyleEx style)
     {
         return AddLine(new Line()
         {
@@ -136,7 +136,7 @@ public class ContentPage : LogoPage
                 // Loaded from the directory of the running assembly on every draw, so the file has
                 // to be deployed next to it.
                 var image = new System.Windows.Media.Imaging.BitmapImage(new Uri(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetModules()[0].FullyQualifiedName), "Assets/Images/Rectangle.png")));
-                handle.DrawImage(XImage.FromBitmapSource(image),0,yOffset, Width,38);
+                handle.DrawImage(Helper.FromBitmapSource(image),0,yOffset, Width,38);
             }
 
             if (line.Icon != null)
@@ -188,7 +188,7 @@ public class ContentPage : LogoPage
             {
                 // Uses a fixed font name that must match the bold face registered in
                 // File.LoadFonts.
-                XFont boldFont = new XFont("Poppins Bold", line.FontSize + 2, XFontStyle.Bold);
+                XFont boldFont = new XFont("Poppins Bold", line.FontSize + 2, XFontStyleEx.Bold);
                 // Measured with the line's own font, so the bold text begins 5 points after the
                 // width of the unwrapped line.
                 XSize boldSize = line.GetTextSize(handle);

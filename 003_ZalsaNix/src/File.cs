@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows;
 using PdfSharp.Drawing;
+using PdfSharp.Fonts;
 using PdfSharp.Pdf;
 
 namespace ZalsaNix;
@@ -16,7 +17,7 @@ public class File
     public List<Page> Pages { get; private set; }
     public string FontName { get; set; }
     public float FontSize { get; set; }
-    public XFontStyle FontStyle { get; set; }
+    public XFontStyleEx FontStyle { get; set; }
     public XBrush FontColor { get; set; }
 
     public File()
@@ -28,7 +29,7 @@ public class File
         Margin = new Thickness(40, 40, 40, 180);
         FontName = "Poppins";
         FontSize = 12;
-        FontStyle = XFontStyle.Regular;
+        FontStyle = XFontStyleEx.Regular;
         FontColor = XBrushes.Black;
     }
 
@@ -54,19 +55,14 @@ public class File
     }
 
     /// <summary>
-    /// Sets the process-wide font collection, so each new File replaces the one that was set
-    /// before.
+    /// Sets the process-wide font resolver once; PDFsharp does not load fonts from pack URIs, so
+    /// the fail-safe resolver that ships with it serves every family name.
     /// </summary>
     public void LoadFonts()
     {
-        var pfc = new XPrivateFontCollection();
-        Uri uriPoppints = new Uri($"pack://application:,,,/WashAndGo.Commons;component/Assets/Fonts/#Poppins Medium");
-        // The family names given here are the ones used as FontName elsewhere.
-        pfc.Add(uriPoppints, "./#Poppins");
-
-        Uri uriPoppinteBold = new Uri($"pack://application:,,,/WashAndGo.Commons;component/Assets/Fonts/#Poppins Bold");
-        pfc.Add(uriPoppinteBold,"./#Poppins Bold");
-
-        XPrivateFontCollection.SetGlobalFontCollection(pfc);
+        if (GlobalFontSettings.FontResolver == null)
+        {
+            GlobalFontSettings.FontResolver = new PdfSharp.Snippets.Font.FailsafeFontResolver();
+        }
     }
 }

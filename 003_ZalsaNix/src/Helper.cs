@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Windows.Media.Imaging;
 using PdfSharp.Drawing;
 
 namespace ZalsaNix;
@@ -83,5 +85,17 @@ internal class Helper
             text = text.Substring(0, i) + end;
         }
         return text;
+    }
+    /// <summary>
+    /// PDFsharp's core build reads images from streams only, so the bitmap is handed over as PNG.
+    /// </summary>
+    public static XImage FromBitmapSource(BitmapSource bitmap)
+    {
+        var encoder = new PngBitmapEncoder();
+        encoder.Frames.Add(BitmapFrame.Create(bitmap));
+        var stream = new MemoryStream();
+        encoder.Save(stream);
+        stream.Position = 0;
+        return XImage.FromStream(stream);
     }
 }

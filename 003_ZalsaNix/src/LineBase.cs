@@ -10,7 +10,7 @@ public class LineBase
     public string Text { get; set; }
     public string FontName { get; set; }
     public float FontSize { get; set; }
-    public XFontStyle Style { get; set; }
+    public XFontStyleEx Style { get; set; }
     public XBrush Color { get; set; }
     public double SpaceBelow { get; set; }
 
@@ -21,7 +21,7 @@ public class LineBase
     {
         FontName = "Poppins";
         FontSize = 12;
-        Style = XFontStyle.Regular;
+        Style = XFontStyleEx.Regular;
         Color = XBrushes.Black;
     }
 

@@ -11,7 +11,7 @@ public class Page
 {
     public string FontName { get; set; }
     public float FontSize { get; set; }
-    public XFontStyle FontStyle { get; set; }
+    public XFontStyleEx FontStyle { get; set; }
     public XBrush FontColor { get; set; }
     /// <summary>
     /// Shared by every page of the file; a change applies to all of them.
@@ -68,7 +68,7 @@ public class Page
     protected virtual void OnDraw(XGraphics handle)
     {
         // Fills with the background color before subclasses draw.
-        Graphics.Clear(Color);
+        Graphics.DrawRectangle(new XSolidBrush(Color), 0, 0, Width, Height);
     }
 
 }

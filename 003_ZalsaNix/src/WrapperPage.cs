@@ -15,7 +15,7 @@ public class WrapperPage : LogoPage
     {
         Text = string.Empty;
         FontSize = 20;
-        FontStyle = XFontStyle.Bold;
+        FontStyle = XFontStyleEx.Bold;
     }
 
     protected override void OnDraw(XGraphics handle)
@@ -26,9 +26,9 @@ public class WrapperPage : LogoPage
         {
             bitmapimage = new BitmapImage(Image);
             // The image covers the whole page, including the header already drawn by the base.
-            handle.DrawImage(XImage.FromBitmapSource(bitmapimage), 0, 0, Width, Height);
+            handle.DrawImage(Helper.FromBitmapSource(bitmapimage), 0, 0, Width, Height);
             // Fixed size 48 regular, ignoring the FontSize and FontStyle set in the constructor.
-            XFont font = new XFont(FontName, 48,XFontStyle.Regular);
+            XFont font = new XFont(FontName, 48,XFontStyleEx.Regular);
             // Text is drawn only when an image is set.
             handle.DrawString(Text, font, XBrushes.Black, 50, Height / 2 -100);
         }
