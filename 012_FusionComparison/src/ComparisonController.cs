@@ -1,10 +1,9 @@
 using AbLog.Commons.Interfaces;
 using FusionComparison.AsyncWorker;
 using FusionGlobal.Models;
-using FusionGlobal.Models.Enum;
 using System.Collections.Generic;
 using System.IO;
-using AbMft.FileSystemScanner;
+using NorlaVex.FileSystemScanner;
 using System.Windows;
 
 namespace FusionComparison

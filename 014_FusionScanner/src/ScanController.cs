@@ -1,5 +1,5 @@
-using AlbeLix.Models;
-using CytaLin.Commons.Interfaces;
+using AbCommons.Models;
+using AbLog.Commons.Interfaces;
 using NorlaVex.FileSystemScanner;
 using FusionGlobal.Models;
 using FusionScanner.AsyncWorker;
@@ -46,7 +46,7 @@ namespace FusionScanner
             set => _processCancelEvent = value;
         }
 
-        public ScanController(FusionConfiguration config, ScanAnalytics analytics, CytaLin.Commons.Interfaces.ICytaLin log, AppInformation appInfo)
+        public ScanController(FusionConfiguration config, ScanAnalytics analytics, IAbLog log, AppInformation appInfo)
         {
             // The worker is wired to the private forwarders, not to the public delegates, because
             // those may still be null or be replaced later.

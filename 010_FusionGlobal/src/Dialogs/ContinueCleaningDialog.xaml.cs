@@ -1,3 +1,4 @@
+using AbCommons.Commands;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,4 +1,4 @@
-using AbMft.FileSystemScanner;
+using NorlaVex.FileSystemScanner;
 using System.IO;
 using System.Security.AccessControl;
 using System.Security.Principal;

@@ -188,7 +188,7 @@ namespace FusionComparison.AsyncWorker
                     });
                     switch (di.Result)
                     {
-                        case ContinueCleaningDialog.Results.ContinueCleaning:
+                        case ContinueCleaningDialog.Results.Yes:
                             DuplicateScanFinishedEvent((List<DuplicateBlock>)CanceledResults, Analytics);
                             return;
 
@@ -360,10 +360,10 @@ namespace FusionComparison.AsyncWorker
                                                 allow = false;
                                                 break;
                                             }
-                                            foreach (var acl1 in f1Security.AclCollection)
+                                            foreach (System.Security.AccessControl.FileSystemAccessRule acl1 in f1Security.AclCollection)
                                             {
                                                 bool found = false;
-                                                foreach (var acl2 in f2Security.AclCollection)
+                                                foreach (System.Security.AccessControl.FileSystemAccessRule acl2 in f2Security.AclCollection)
                                                 {
                                                     if (acl1.IdentityReference != null && acl2.IdentityReference != null && acl2.IdentityReference.Value.Equals(acl1.IdentityReference.Value)
                                                         && acl2.FileSystemRights == acl1.FileSystemRights)

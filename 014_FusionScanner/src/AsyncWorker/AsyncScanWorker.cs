@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
-using CytaLin.Commons.Interfaces;
+using AbLog.Commons.Interfaces;
 using NorlaVex.FileSystemScanner;
 using FusionGlobal.Models;
 using FusionGlobal.Helper;
 using System.ComponentModel;
-using AlbeLix.Models;
+using AbCommons.Models;
 using FusionScanner.Helper;
 using ZetaLongPaths;
 using ZetaLongPaths.Native;
@@ -30,7 +30,7 @@ namespace FusionScanner.AsyncWorker
         private const int _initializationProgress = 10;
         private readonly BackgroundWorker _worker;
         private readonly FusionConfiguration _config;
-        private readonly ICytaLin _log;
+        private readonly IAbLog _log;
         private readonly MftHelper _mftScanner;
         private readonly NetworkDriveHelper _ntHelper;
         private readonly List<string> _onlyMediaFilesblacklist = new List<string>();
@@ -47,7 +47,7 @@ namespace FusionScanner.AsyncWorker
         public ScanFinishedEvent DuplicateScanFinishedEvent = null;
 
         
-        public AsyncScanWorker(FusionConfiguration configuration, ScanAnalytics analytics, ICytaLin log, AppInformation appInfo)
+        public AsyncScanWorker(FusionConfiguration configuration, ScanAnalytics analytics, IAbLog log, AppInformation appInfo)
         {
             _log = log;
             Analytics = analytics;

@@ -1,0 +1,9 @@
+namespace FusionGlobal.Enums
+{
+    /// <summary>
+    /// Expanders of the expert settings.
+    /// </summary>
+    public enum ExpertSettingsExpander
+    {
+    }
+}

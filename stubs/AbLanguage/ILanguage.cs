@@ -1,0 +1,8 @@
+// Stand-in for the maker's AbLanguage library (not in this tree): the translation lookup the program calls.
+namespace AbLanguage.Interface
+{
+    public interface ILanguage
+    {
+        string GetTranslation(string key);
+    }
+}
