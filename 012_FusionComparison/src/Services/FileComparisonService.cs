@@ -20,12 +20,10 @@ namespace FusionComparison.Services
         public ProgressUpdateEvent UpdateProgressEvent;
 
         private const int BUFFER_SIZE = 81920;
-        private readonly FusionConfiguration config;
         private readonly IAbLog log;
 
         public FileComparisonService(FusionConfiguration configuration, IAbLog log)
         {
-            config = configuration;
             this.log = log;
         }
 
