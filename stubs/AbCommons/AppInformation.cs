@@ -3,5 +3,7 @@ namespace AbCommons.Models
 {
     public class AppInformation
     {
+        public string CompanyName { get; set; }
+        public string AppName { get; set; }
     }
 }

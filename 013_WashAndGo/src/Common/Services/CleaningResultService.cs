@@ -190,7 +190,7 @@ namespace WashAndGo.Common.Services
                             allTimeCleaningResult.CategoryResults.Add(category);
                         }
                     }
-                    AllTimeCleaningResult = allTimeCleaningResult;
+                    SetSettings();
                 }
                 catch (Exception e)
                 {

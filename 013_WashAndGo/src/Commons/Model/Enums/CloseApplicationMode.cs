@@ -1,0 +1,7 @@
+namespace WashAndGo.Commons.Model.Enums
+{
+    public enum CloseApplicationMode
+    {
+        Browser
+    }
+}

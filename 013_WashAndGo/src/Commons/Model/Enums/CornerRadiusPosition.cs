@@ -1,0 +1,8 @@
+namespace WashAndGo.Commons.Model.Enums
+{
+    public enum CornerRadiusPosition
+    {
+        Left,
+        Right
+    }
+}

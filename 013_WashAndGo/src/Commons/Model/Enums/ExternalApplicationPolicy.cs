@@ -1,0 +1,9 @@
+namespace WashAndGo.Commons.Model.Enums
+{
+    public enum ExternalApplicationPolicy
+    {
+        AskFirst,
+        Ignore,
+        Close
+    }
+}

@@ -1,0 +1,10 @@
+namespace WashAndGo.Commons.Model.Enums
+{
+    public enum KeepFileTime
+    {
+        Week,
+        TwoWeeks,
+        ThreeWeeks,
+        FourWeeks
+    }
+}

@@ -1,0 +1,24 @@
+// Stand-in for the maker's AbLanguage library (not in this tree): the translations of one language.
+using System.Collections.Generic;
+using AbLanguage.Interface;
+
+namespace AbLanguage
+{
+    public class Language : ILanguage
+    {
+        private readonly IDictionary<string, string> _translations;
+
+        public Language(IDictionary<string, string> translations)
+        {
+            _translations = translations;
+        }
+
+        /// <summary>
+        /// A key without a translation comes back as it is.
+        /// </summary>
+        public string GetTranslation(string key)
+        {
+            return key != null && _translations.TryGetValue(key, out var translation) ? translation : key;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for the maker's AbNotification library (not in this tree): a plain notification.
+using AbNotification.Interface;
+
+namespace AbNotification.ViewModel.ViewModels
+{
+    public class NotificationViewModel : INotificationViewModel
+    {
+    }
+}
