@@ -7,13 +7,13 @@ namespace MessageBoxHelper
     {
         bool Show(
             string titleKey,
-            string messageKey,
+            string message,
             string questionKey = null,
             MessageBoxButton buttons = MessageBoxButton.OK,
             MessageBoxFlag flags = MessageBoxFlag.None,
             string customCaptionKey = null,
             Func<bool?> customCallback = null,
-            params object[] fmtArgs);
+            params object[] arguments);
         void ShowException(object ex);
     }
 
@@ -26,6 +26,11 @@ namespace MessageBoxHelper
     {
         None = 0,
         IsErrorOrWarning = 1,
-        IsNegativeConfirmation = 2
+        IsNegativeConfirmation = 2,
+        Ok = 4,
+        Error = 8,
+        Warning = 16,
+        Question = 32,
+        ButtonCancel = 64
     }
 }

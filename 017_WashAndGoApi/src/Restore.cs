@@ -287,7 +287,6 @@ namespace WashAndGo.Api
                     System.Windows.MessageBoxButton.OK, 
                     MessageBoxFlag.Error, 
                     null, 
-                    "ErrorWarningGlyph", 
                     null, 
                     helper.CanNotRestoreFolder.FullName);
             }

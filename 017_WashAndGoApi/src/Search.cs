@@ -307,8 +307,8 @@ namespace WashAndGo.Api
 						.ToList();
 
 					applicationPatterns.Sort();
-					var resultTreeNode = new ResultTreeNode(log, "SEARCH", applicationPatterns, false);
-					_allSoftwares = new ResultTreeNode(log, "ROOT", new List<ResultTreeNode> { resultTreeNode }, false);
+					var resultTreeNode = new ResultTreeNode(log, "SEARCH", applicationPatterns, false, null);
+					_allSoftwares = new ResultTreeNode(log, "ROOT", new List<ResultTreeNode> { resultTreeNode }, false, null);
 
 					log?.Info($"Done loading software patterns.");
 				}

@@ -198,7 +198,6 @@ namespace WashAndGo.Api.Model
                             MessageBoxFlag.ButtonCancel,
                             null,
                             null,
-                            null,
                             ex.Message) == true)
                         {
                             success = false;
