@@ -178,7 +178,7 @@ namespace WashAndGo.Api
         public Restore Restore()
         {
             // When there is no backup this passes null.
-            return new Restore(m_backupFile);
+            return new Restore(m_backupFile, AbLogHelper.AbLogInstance.Instance);
         }
 
         /// <summary>

@@ -10,6 +10,7 @@ namespace WashAndGo.Api
     using RegCleaner;
     using WashAndGo.Api.Results.ResultTree;
     using File = ZalsaNix.File;
+    using Protocol = WashAndGo.Api.Results.ResultTree.Protocol;
 
     /// <summary>
     /// Builds the cleanup report from the cleaner's protocol. The constructor assembles the
@@ -56,7 +57,7 @@ namespace WashAndGo.Api
 
             var overview = new TreeLine
             {
-                Text = TranslateLanguageRessource("WashAndGo.Pdf.ExecClean"), FontSize = 24, Style = XFontStyle.Bold
+                Text = TranslateLanguageRessource("WashAndGo.Pdf.ExecClean"), FontSize = 24, Style = XFontStyleEx.Bold
             };
             // Adds four blank rows under the heading to space it from the application table below.
             overview = CreateEmptyLine(overview, 4);
@@ -66,13 +67,13 @@ namespace WashAndGo.Api
             var topLine = new TreeLine
             {
                 Text = TranslateLanguageRessource("WashAndGo.Pdf.Name"),
-                Style = XFontStyle.Bold,
+                Style = XFontStyleEx.Bold,
                 FontSize = 12,
                 FontName = "Poppins Bold",
                 Color = new XSolidBrush(XColor.FromArgb(74, 80, 100)),
                 RightAdditions = new List<LineBase> { new LineBase
                 {
-                    Text = TranslateLanguageRessource("WashAndGo.Pdf.Size"), Style = XFontStyle.Bold, Color = new XSolidBrush(XColor.FromArgb(74, 80, 100)),
+                    Text = TranslateLanguageRessource("WashAndGo.Pdf.Size"), Style = XFontStyleEx.Bold, Color = new XSolidBrush(XColor.FromArgb(74, 80, 100)),
                     FontName = "Poppins Bold", FontSize = 12
                 } }
             };
@@ -89,7 +90,7 @@ namespace WashAndGo.Api
             {
                 Text = TranslateLanguageRessource("WashAndGo.Pdf.DetailedReport"),
                 FontSize = 24,
-                Style = XFontStyle.Bold,
+                Style = XFontStyleEx.Bold,
                 Color = XBrushes.Black
             });
 
@@ -101,13 +102,13 @@ namespace WashAndGo.Api
             {
                 Text = TranslateLanguageRessource("WashAndGo.Pdf.ExecClean"),
                 FontSize = 18,
-                Style = XFontStyle.Bold,
+                Style = XFontStyleEx.Bold,
                 Color = XBrushes.Black,
                 SubLines = new List<TreeLine>
                 {
                     new TreeLine
                     {
-                        Text = " ", Style = XFontStyle.Bold, FontSize = 18, Color = XBrushes.Black
+                        Text = " ", Style = XFontStyleEx.Bold, FontSize = 18, Color = XBrushes.Black
                     },
                     new TreeLine
                     {
@@ -121,7 +122,7 @@ namespace WashAndGo.Api
                             }, new LineBase
                             {
                                 Text = TranslateLanguageRessource("WashAndGo.Pdf.Legend"),
-                                Style = XFontStyle.Bold,
+                                Style = XFontStyleEx.Bold,
                                 FontSize = 16,
                                 Color = new XSolidBrush(XColor.FromArgb(51, 97, 255))
                             }
@@ -134,7 +135,7 @@ namespace WashAndGo.Api
                                 Text = "  - " + TranslateLanguageRessource("WashAndGo.Pdf.EntryDeleted"),
                                 FontSize = 12,
                                 Color = new XSolidBrush(XColor.FromArgb(74, 80, 100)),
-                                Icon = XImage.FromBitmapSource(new BitmapImage(WgoResultsToTreeConverter.GenerateImageUri(this._log, "PDF-DeleteIcon.ico", false))),
+                                Icon = ZalsaNix.Helper.FromBitmapSource(new BitmapImage(WgoResultsToTreeConverter.GenerateImageUri(this._log, "PDF-DeleteIcon.ico", false))),
                                 SpaceBelow = 14
                             },
                             new TreeLine
@@ -142,7 +143,7 @@ namespace WashAndGo.Api
                                 Text = "  - " + TranslateLanguageRessource("WashAndGo.Pdf.EntryChanged"),
                                 FontSize = 12,
                                 Color = new XSolidBrush(XColor.FromArgb(74, 80, 100)),
-                                Icon = XImage.FromBitmapSource(new BitmapImage(WgoResultsToTreeConverter.GenerateImageUri(this._log, "PDF-Changed.ico", false))),
+                                Icon = ZalsaNix.Helper.FromBitmapSource(new BitmapImage(WgoResultsToTreeConverter.GenerateImageUri(this._log, "PDF-Changed.ico", false))),
                                 SpaceBelow = 14
                             },
                             new TreeLine
@@ -150,7 +151,7 @@ namespace WashAndGo.Api
                                 Text = "  - " + TranslateLanguageRessource("WashAndGo.Pdf.EntryDeletedOnReboot"),
                                 FontSize = 12,
                                 Color = new XSolidBrush(XColor.FromArgb(74, 80, 100)),
-                                Icon = XImage.FromBitmapSource(new BitmapImage(WgoResultsToTreeConverter.GenerateImageUri(this._log, "PDF-RebootIcon.ico", false))),
+                                Icon = ZalsaNix.Helper.FromBitmapSource(new BitmapImage(WgoResultsToTreeConverter.GenerateImageUri(this._log, "PDF-RebootIcon.ico", false))),
                                 SpaceBelow = 14
                             },
                             new TreeLine
@@ -158,7 +159,7 @@ namespace WashAndGo.Api
                                 Text = "  - " + TranslateLanguageRessource("WashAndGo.Pdf.EntrySkipped"),
                                 FontSize = 12,
                                 Color = new XSolidBrush(XColor.FromArgb(74, 80, 100)),
-                                Icon = XImage.FromBitmapSource(new BitmapImage(WgoResultsToTreeConverter.GenerateImageUri(this._log, "PDF-SkippedIcon.ico", false)))
+                                Icon = ZalsaNix.Helper.FromBitmapSource(new BitmapImage(WgoResultsToTreeConverter.GenerateImageUri(this._log, "PDF-SkippedIcon.ico", false)))
                             }
                         }
                     }
@@ -181,7 +182,7 @@ namespace WashAndGo.Api
             {
                 var reg = new TreeLine
                 {
-                    Text = TranslateLanguageRessource("WashAndGo.Pdf.DeleteRegkey"), FontSize = 14, Style = XFontStyle.Bold
+                    Text = TranslateLanguageRessource("WashAndGo.Pdf.DeleteRegkey"), FontSize = 14, Style = XFontStyleEx.Bold
                 };
 
                 reg.SubLines = CreateRegistry();
@@ -348,7 +349,7 @@ namespace WashAndGo.Api
 
         private static XImage GetXImageFromUri(Uri imageUri)
         {
-            return XImage.FromBitmapSource(new BitmapImage(imageUri));
+            return ZalsaNix.Helper.FromBitmapSource(new BitmapImage(imageUri));
         }
 
         /// <summary>
@@ -402,7 +403,7 @@ namespace WashAndGo.Api
                 {
                     // Applications without their own image get a default icon. If loading either
                     // one throws, the row is still added, just without an icon.
-                    icon = node.Image == null ? XImage.FromBitmapSource(new BitmapImage(WgoResultsToTreeConverter.GenerateImageUri(this._log, "VisualBasic.ico", false))) : XImage.FromBitmapSource(new BitmapImage(node.Image));
+                    icon = node.Image == null ? ZalsaNix.Helper.FromBitmapSource(new BitmapImage(WgoResultsToTreeConverter.GenerateImageUri(this._log, "VisualBasic.ico", false))) : ZalsaNix.Helper.FromBitmapSource(new BitmapImage(node.Image));
                 }
                 catch (Exception ex)
                 {
@@ -498,7 +499,7 @@ namespace WashAndGo.Api
                     {
                         // A null or unreadable image is caught and logged, and the header row is
                         // then drawn without an icon.
-                        icon = XImage.FromBitmapSource(new BitmapImage(app.Image));
+                        icon = ZalsaNix.Helper.FromBitmapSource(new BitmapImage(app.Image));
                     }
                     catch (Exception ex)
                     {
@@ -509,7 +510,7 @@ namespace WashAndGo.Api
                     {
                         FontSize = 16,
                         Text = string.Format(TranslateLanguageRessource("WashAndGo.Pdf.Traces2"), app.GetDisplayName(_isGermanLanguage), app.GetTraces(),
-                                             app.CleanDataSize / 1024f), Icon = icon, Style = XFontStyle.Bold
+                                             app.CleanDataSize / 1024f), Icon = icon, Style = XFontStyleEx.Bold
                     };
                     appLine.SubLines.Add(new TreeLine { Text = TranslateLanguageRessource("WashAndGo.Pdf.FilesDir"), FontSize = 14 });
                     // Two blank rows under the files heading before the first status group.
@@ -539,16 +540,16 @@ namespace WashAndGo.Api
                             var deleteStatus = _cleaner.CleaningProtocol.GetDeleteStatus(dir);
                             if (lastEntryValue == Protocol.DeleteStatus.UNDEFINED || lastEntryValue != deleteStatus)
                             {
-                                if (deleteStatus == Protocol.DeleteStatus.MARKED_FOR_DELETION)
+                                if (deleteStatus == Protocol.DeleteStatus.DELETE_SUCCESS)
                                 {
                                     appLine = CreateEmptyLine(appLine, 4);
                                     appLine.SubLines.Add(new TreeLine
                                     {
                                         Text = "  " + TranslateLanguageRessource("WashAndGo.Pdf.EntryDeleted"),
                                         FontSize = 18,
-                                        Style = XFontStyle.Bold,
+                                        Style = XFontStyleEx.Bold,
                                         Color = new XSolidBrush(XColor.FromArgb(74, 80, 100)),
-                                        Icon = XImage.FromBitmapSource(
+                                        Icon = ZalsaNix.Helper.FromBitmapSource(
                                             new BitmapImage(WgoResultsToTreeConverter.GenerateImageUri(this._log, "PDF-DeleteIcon.ico", false))),
                                         HasGradientBackground = true
                                     });
@@ -562,9 +563,9 @@ namespace WashAndGo.Api
                                     {
                                         Text = "  " + TranslateLanguageRessource("WashAndGo.Pdf.EntryDeletedOnReboot"),
                                         FontSize = 18,
-                                        Style = XFontStyle.Bold,
+                                        Style = XFontStyleEx.Bold,
                                         Color = new XSolidBrush(XColor.FromArgb(74, 80, 100)),
-                                        Icon = XImage.FromBitmapSource(new BitmapImage(WgoResultsToTreeConverter.GenerateImageUri( this._log ,"PDF-RebootIcon.ico", false
+                                        Icon = ZalsaNix.Helper.FromBitmapSource(new BitmapImage(WgoResultsToTreeConverter.GenerateImageUri( this._log ,"PDF-RebootIcon.ico", false
                                    ))),
                                         HasGradientBackground = true
                                     });
@@ -588,16 +589,16 @@ namespace WashAndGo.Api
                             {
                                 // Matches the folder loop, except that a status equal to the
                                 // previous one never repeats a header.
-                                if (lastEntryValue != deleteStatus && deleteStatus == Protocol.DeleteStatus.MARKED_FOR_DELETION)
+                                if (lastEntryValue != deleteStatus && deleteStatus == Protocol.DeleteStatus.DELETE_SUCCESS)
                                 {
                                     appLine = CreateEmptyLine(appLine, 4);
                                     appLine.SubLines.Add(new TreeLine
                                     {
                                         Text = "  " + TranslateLanguageRessource("WashAndGo.Pdf.EntryDeleted"),
                                         FontSize = 18,
-                                        Style = XFontStyle.Bold,
+                                        Style = XFontStyleEx.Bold,
                                         Color = new XSolidBrush(XColor.FromArgb(74, 80, 100)),
-                                        Icon = XImage.FromBitmapSource(
+                                        Icon = ZalsaNix.Helper.FromBitmapSource(
                                             new BitmapImage(WgoResultsToTreeConverter.GenerateImageUri(this._log, "PDF-DeleteIcon.ico", false))),
                                         HasGradientBackground = true
                                     });
@@ -612,9 +613,9 @@ namespace WashAndGo.Api
                                     {
                                         Text = "  " + TranslateLanguageRessource("WashAndGo.Pdf.EntryDeletedOnReboot"),
                                         FontSize = 18,
-                                        Style = XFontStyle.Bold,
+                                        Style = XFontStyleEx.Bold,
                                         Color = new XSolidBrush(XColor.FromArgb(74, 80, 100)),
-                                        Icon = XImage.FromBitmapSource(
+                                        Icon = ZalsaNix.Helper.FromBitmapSource(
                                             new BitmapImage(WgoResultsToTreeConverter.GenerateImageUri(this._log, "PDF-RebootIcon.ico", false))),
                                         HasGradientBackground = true
                                     });
@@ -638,7 +639,7 @@ namespace WashAndGo.Api
                                 FontSize = 18,
                                 Color = new XSolidBrush(XColor.FromArgb(74, 80, 100)),
                                 HasGradientBackground = true,
-                                Icon = XImage.FromBitmapSource(
+                                Icon = ZalsaNix.Helper.FromBitmapSource(
                                     new BitmapImage(WgoResultsToTreeConverter.GenerateImageUri(this._log, "PDF-Changed.ico", false)))
                             });
                             appLine = CreateEmptyLine(appLine, 4);

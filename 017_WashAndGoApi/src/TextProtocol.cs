@@ -329,7 +329,7 @@ namespace WashAndGo.Api
             {
                 // Any status not matched below, and UNDEFINED, produce no suffix, so the entry is
                 // printed with its name alone.
-                if (m_cleaner.CleaningProtocol.GetDeleteStatus(item) == DeleteStatus.MARKED_TO_BE_DELETED)
+                if (m_cleaner.CleaningProtocol.GetDeleteStatus(item) == DeleteStatus.DELETE_SUCCESS)
                 {
                     return @"(" + TranslateLanguageRessource("WashAndGo.Pdf.EntryDeleted") + @")";
                 }

@@ -7,6 +7,7 @@ using System.Text;
 using System.Threading;
 using RegCleaner;
 using WashAndGo.Api.Results.ResultTree;
+using Protocol = WashAndGo.Api.Results.ResultTree.Protocol;
 
 namespace WashAndGo.Api
 {
@@ -146,7 +147,7 @@ namespace WashAndGo.Api
         /// </summary>
         private string GetStatusString(IResultTreeNode item)
         {
-            if (_cleaner.CleaningProtocol.GetDeleteStatus(item) == Protocol.DeleteStatus.DELETED_SUCCESS)
+            if (_cleaner.CleaningProtocol.GetDeleteStatus(item) == Protocol.DeleteStatus.DELETE_SUCCESS)
                 return "(" + TranslateLanguageRessource("WashAndGo.Pdf.EntryDeleted") + ")";
             if (_cleaner.CleaningProtocol.GetDeleteStatus(item) ==
                 Protocol.DeleteStatus.MARKED_TO_BE_DELETED_AT_SYSTEM_START)

@@ -19,6 +19,7 @@ namespace AbLog
         public string LogFile { get; }
 
         public void Fatal(string message, Exception exception = null) => Write("FATAL", message, exception);
+        public void Fatal(Exception exception) => Write("FATAL", exception?.Message, exception);
         public void Error(string message, Exception exception = null) => Write("ERROR", message, exception);
         public void Error(Exception exception) => Write("ERROR", exception?.Message, exception);
         public void Warn(string message, Exception exception = null) => Write("WARN", message, exception);

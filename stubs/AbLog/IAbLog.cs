@@ -6,6 +6,7 @@ namespace AbLog.Commons.Interfaces
     public interface IAbLog
     {
         void Fatal(string message, Exception exception = null);
+        void Fatal(Exception exception);
         void Error(string message, Exception exception = null);
         void Error(Exception exception);
         void Warn(string message, Exception exception = null);

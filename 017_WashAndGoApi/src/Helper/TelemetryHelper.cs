@@ -2,8 +2,10 @@ using System;
 using System.Threading.Tasks;
 using AbLog.Commons.Interfaces;
 using AbTelemetry;
+using RegCleaner.Enums;
 using WashAndGo.Api.Model;
 using WashAndGo.Api.Model.Enums;
+using WashAndGo.Api.Results.ResultTree;
 
 namespace WashAndGo.Api.Helper
 {
@@ -43,7 +45,7 @@ namespace WashAndGo.Api.Helper
             string paramCleanMode = cleaningMode.ToString().ToLower();
             // Actions are built as "result:<mode>:<metric>" with the mode lower-cased, for example
             // "result:radical:size".
-            RecordEvent(TelemetryCategories.Cleanup, "result:" + paramCleanMode + ":size", "totalMB", result.Size, true, log);
+            RecordEvent(TelemetryCategories.Cleanup, "result:" + paramCleanMode + ":size", "totalMB", result.SizeInMB, true, log);
             RecordEvent(TelemetryCategories.Cleanup, "result:" + paramCleanMode + ":traces", "totalCount", result.Traces, true, log);
             // Duration is rounded to whole seconds.
             RecordEvent(TelemetryCategories.Cleanup, "result:" + paramCleanMode + ":duration", "totalSeconds",
@@ -69,7 +71,7 @@ namespace WashAndGo.Api.Helper
                 RecordRadicalOptionTelemetry(options.RecycleBin, "cleanRecycleBin", true, log);
             }
 
-            if (currentSearch.ScanRegistry)
+            if (CleaningModeResult.GetRegistryScannerTypesForCleaningMode(cleaningMode) != RegScannerTypes.None)
             {
                 // Same string as TelemetryCategories.RegistryCleaner.
                 RecordEvent("tool.regCleaner", "start", null, 0, isAutoCleanup, log);
