@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using AbRegistryScanner;
+using AbRegistryScanner.Interfaces;
+using AbRegistryScanner.Scanner;
+using AbRegistryWrapper.Backup;
+using AbRegistryWrapper.Backup.Model;
+using Microsoft.Win32;
+using RegCleaner;
+using Xunit;
+
+namespace WashAndGo.Tests.Registry
+{
+    using Registry = Microsoft.Win32.Registry;
+
+    /// <summary>
+    /// Writes an MRU list into HKCU and two file extensions into HKCR, one whose open command
+    /// names a missing file, one whose command names this test assembly; removes them afterwards.
+    /// </summary>
+    public class RegistryScanTests : IDisposable
+    {
+        private const string MruKey = @"Software\Microsoft\Windows\CurrentVersion\Explorer\RunMRU\wgtest";
+        private const string SoundKey = @"Software\Microsoft\Windows\CurrentVersion\Explorer\RunMRU\wgsound";
+        private static readonly byte[] Entry = Encoding.Unicode.GetBytes(@"c:\docs\a.txt");
+        private readonly List<(RegistryKey Root, string Path)> _created = new List<(RegistryKey, string)>();
+        private readonly List<RegistryKey> _open = new List<RegistryKey>();
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+
+        public RegistryScanTests()
+        {
+            var mru = Create(Registry.CurrentUser, MruKey);
+            mru.SetValue("a", Entry);
+            mru.SetValue("MRUList", Encoding.Unicode.GetBytes("a"));
+            Create(Registry.CurrentUser, SoundKey).SetValue("Color", Entry);
+            Create(Registry.ClassesRoot, @".wgmissing\shell\open\command").SetValue("", "/no/such/wgapp.exe");
+            Create(Registry.ClassesRoot, @".wgsound\shell\open\command").SetValue("", typeof(RegistryScanTests).Assembly.Location);
+        }
+
+        private RegistryKey Create(RegistryKey root, string path)
+        {
+            var parts = path.Split('\\');
+            var top = Enumerable.Range(1, parts.Length).Select(n => string.Join(@"\", parts.Take(n))).First(p => { using (var key = root.OpenSubKey(p)) return key == null; });
+            _created.Add((root, top));
+            _open.Add(root.CreateSubKey(path));
+            return _open.Last();
+        }
+
+        public void Dispose()
+        {
+            _open.ForEach(k => k.Close());
+            _created.ForEach(c => c.Root.DeleteSubKeyTree(c.Path, false));
+            if (Directory.Exists(_folder)) Directory.Delete(_folder, true);
+        }
+
+        private static List<AbScanResultItem> Scan()
+        {
+            var found = new List<AbScanResultItem>();
+            foreach (var scanner in new IScanner[] { new MruScanner(), new FileExtensionsScanner() })
+            {
+                scanner.OnEntryFound += found.Add;
+                scanner.Execute();
+            }
+
+            return found;
+        }
+
+        private static bool Has(List<AbScanResultItem> found, string key, string valueName) =>
+            found.Any(i => i.Key.Equals(key, StringComparison.OrdinalIgnoreCase) && i.ValueName == valueName);
+
+        [Fact]
+        public void ScanFindsMruListsAndCommandsOfMissingFilesButNotSoundEntries()
+        {
+            var found = Scan();
+
+            Assert.True(Has(found, MruKey, "a"));
+            Assert.Equal(@"c:\docs\a.txt", found.First(i => i.ValueName == "a").Value);
+            Assert.True(Has(found, @".wgmissing\shell\open\command", "Default"));
+            Assert.False(Has(found, SoundKey, "Color"));
+            Assert.DoesNotContain(found, i => i.Key.StartsWith(".wgsound", StringComparison.OrdinalIgnoreCase));
+        }
+
+        [Fact]
+        public void BackupOfFoundEntriesIsRestoredAfterTheyWereRemoved()
+        {
+            var items = Scan().Where(i => i.Key.IndexOf("wg", StringComparison.OrdinalIgnoreCase) >= 0)
+                .Select(i => new AbRegistryBackupItem(i.RegistryView, i.RegistryHive, i.Key, i.ValueName, i.Value)).ToList();
+            Directory.CreateDirectory(_folder);
+            new AbRegistryBackup().StartBackup(_folder, items, out _);
+            _open[0].DeleteValue("a");
+            Registry.ClassesRoot.DeleteSubKeyTree(".wgmissing");
+
+            RegScanner.Restore(Directory.GetFiles(_folder, "*.wgreg").Single(), null);
+
+            Assert.Equal(Entry, Registry.CurrentUser.OpenSubKey(MruKey).GetValue("a"));
+            Assert.Equal(RegistryValueKind.Binary, Registry.CurrentUser.OpenSubKey(MruKey).GetValueKind("a"));
+            Assert.Equal("/no/such/wgapp.exe", Registry.ClassesRoot.OpenSubKey(@".wgmissing\shell\open\command").GetValue(""));
+        }
+    }
+}
