@@ -14,6 +14,7 @@ namespace WashAndGo.Tests.Engine
     /// Runs the shipped WashAndGo.snf on a folder tree that stands in for the user's folders, as
     /// Search runs it for a quick search (no SQLite index).
     /// </summary>
+    [Collection("Environment")]
     public class ActionPerformerTests : IDisposable
     {
         private const long TempId = 636251015041693541, LogsId = 635487911536337256;
