@@ -12,6 +12,7 @@ using Xunit;
 
 namespace WashAndGo.Tests.Commons
 {
+    [Collection("Environment")]
     public class AutomationServiceTests : IDisposable
     {
         private const string Executable = "WashAndGo.CleanUp.exe";

@@ -5,6 +5,7 @@ using Xunit;
 
 namespace WashAndGo.Tests.Commons
 {
+    [Collection("Environment")]
     public class CleaningResultServiceTests
     {
         [Fact]
