@@ -45,6 +45,8 @@ namespace WashAndGo.Api
 		private readonly ConcurrentDictionary<string, byte> _garbageFiles = new ConcurrentDictionary<string, byte>();
 		private DateTime _lastWgoResultsCreationDate = DateTime.Now;
 		private WgoResults _searchResults;
+
+		internal WgoResults SearchResults => _searchResults;
 		private readonly object _syncLockBadKeys = new object();
 		private readonly object _refreshThreadsSyncLock = new object();
 		private readonly object _refreshStatisticsSyncLock = new object();
@@ -104,6 +106,7 @@ namespace WashAndGo.Api
 			if (_actionPerformer == null)
 			{
 				Log?.Warn("ActionPerformer was null!. Cancelling search");
+				_cancellationTokenSource.Cancel();
 				return;
 			}
 

@@ -168,7 +168,7 @@ namespace WashAndGo.Api
         {
             StringBuilder stringBuilder = new StringBuilder();
             stringBuilder.AppendLine(
-                string.Format(TranslateLanguageRessource("WashAndGo.Pdf.CleanReport")));
+                string.Format(TranslateLanguageRessource("WashAndGo.Pdf.CleanReport"), DateTime.Now));
             stringBuilder.AppendLine(TranslateLanguageRessource("WashAndGo.Pdf.Info"));
             stringBuilder.AppendLine("");
             stringBuilder.AppendLine("");

@@ -38,6 +38,12 @@ namespace RegCleaner
         public long BadRegistryKeysCount => FoundBadKeys.Values.Sum(keys => keys.Count);
 
         /// <summary>
+        /// The same keys as one list per scanner type.
+        /// </summary>
+        public IEnumerable<(RegScannerTypes Type, HashSet<BadRegistryKey> BadKeys)> Scans =>
+            FoundBadKeys.Select(pair => (pair.Key, pair.Value));
+
+        /// <summary>
         /// Full paths (a BadRegistryKey's UIPath) that the next scans pass over, in every registry
         /// view, besides the entries of AbScanner's blacklist file.
         /// </summary>

@@ -1,6 +1,5 @@
 // Stand-in for the maker's RegCleaner library: the older scanner form, a full RegScanner scan seen as one list of keys per type.
 using System.Collections.Generic;
-using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using RegCleaner.Enums;
@@ -13,8 +12,7 @@ namespace RegCleaner
 
         public long BadRegistryKeysCount => _regScanner.BadRegistryKeysCount;
 
-        public IEnumerable<(RegScannerTypes Type, HashSet<BadRegistryKey> BadKeys)> Scans =>
-            _regScanner.FoundBadKeys.Select(pair => (pair.Key, pair.Value));
+        public IEnumerable<(RegScannerTypes Type, HashSet<BadRegistryKey> BadKeys)> Scans => _regScanner.Scans;
 
         public Task ScanAllAsync() => _regScanner.ScanAllAsync((RegScannerTypes)(-1), CancellationToken.None);
     }

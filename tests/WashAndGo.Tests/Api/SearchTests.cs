@@ -42,7 +42,7 @@ namespace WashAndGo.Tests.Api
     /// WashAndGo.snf, as the program starts a quick scan.
     /// </summary>
     [Collection("Environment")]
-    public class SearchTests : IClassFixture<ApplicationDataFolder>, IDisposable
+    public partial class SearchTests : IClassFixture<ApplicationDataFolder>, IDisposable
     {
         private const long TempId = 636251015041693541, ChromeCacheId = 634249845749382960, LogsId = 635487911536337256;
 
@@ -136,6 +136,19 @@ namespace WashAndGo.Tests.Api
             var temp = search.CleaningModeResults[0].CleaningCategoryResults.Single(category => category.CleaningCategory == CleaningCategory.Temp);
             Assert.Equal(2, Math.Floor(temp.SizeInMB));
             Assert.Equal(6, search.NumberOfFilesAndDirsToBeDeletedOrChanged);
+        }
+
+        [Fact]
+        public void Cancel_EndsTheSearchAsCancelled()
+        {
+            var search = new Search(_log, "WashAndGo", new object(), false, null, new CancellationTokenSource()) { QuickSearch = true };
+            var cancelled = new ManualResetEventSlim();
+            search.Cancelled += (sender, args) => cancelled.Set();
+
+            search.Cancel();
+            search.Start();
+
+            Assert.True(cancelled.Wait(30000));
         }
 
         [Fact]
