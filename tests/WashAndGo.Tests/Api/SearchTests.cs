@@ -181,5 +181,21 @@ namespace WashAndGo.Tests.Api
 
             Assert.False(logs.IgnoredByCleaner);
         }
+
+        [Fact]
+        public void SoftwareCatalogue_ListsTheApplicationPatternsAndSwitchesEachOnAndOff()
+        {
+            var applications = Search.GetAllApplicationsInDictionary(Search.GetAllSoftwares("WashAndGo", _log));
+            Assert.Contains(TempId, applications.Keys);
+            Assert.Contains(ChromeCacheId, applications.Keys);
+            Assert.DoesNotContain(100L, applications.Keys);
+
+            applications[ChromeCacheId].IgnoredByCleaner = true;
+
+            Assert.True(ResultBlacklistManager.Instance().IsPatternIdBlacklisted(ChromeCacheId, false));
+            Assert.False(applications[TempId].IgnoredByCleaner);
+            applications[ChromeCacheId].IgnoredByCleaner = false;
+            Assert.False(ResultBlacklistManager.Instance().IsPatternIdBlacklisted(ChromeCacheId, false));
+        }
     }
 }
