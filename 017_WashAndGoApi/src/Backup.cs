@@ -33,8 +33,8 @@ namespace WashAndGo.Api
             Folder = string.IsNullOrEmpty(folder) ? DefaultBackupFolder : folder;
             IsGermanLanguage = isGermanLanguage;
             Version = version;
-            // One archive per run, named after its start: "20240131_142501.zip".
-            BackupFile = new Uri(Path.Combine(Folder, DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".zip"));
+            // One archive per run, named after its start: "20240131_142501.bk".
+            BackupFile = new Uri(Path.Combine(Folder, DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".bk"));
         }
 
         public Search From { get; }

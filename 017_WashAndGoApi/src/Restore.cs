@@ -124,7 +124,7 @@ namespace WashAndGo.Api
         public void RestoreRegistry()
         {
             // Registry backup lives beside the archive as archive name plus ".wgreg"; for
-            // C:\b\x.zip the name is x.zip.wgreg.
+            // C:\b\x.bk the name is x.bk.wgreg.
             string[] registryFileNameTokens = string.Format("{0}.wgreg", BackupFile.LocalPath).Split('\\');
             string regfileName = registryFileNameTokens[registryFileNameTokens.Length - 1];
 

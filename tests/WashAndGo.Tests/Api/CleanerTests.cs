@@ -45,6 +45,7 @@ namespace WashAndGo.Tests.Api
             Assert.True(File.Exists(Original("User/Documents/letter.doc")));
             var archive = cleaner.Backup.BackupFile.LocalPath;
             Assert.True(File.Exists(archive));
+            Assert.Matches(@"\d{8}_\d{6}\.bk$", archive);
             // Express removes no registry entries: the registry backup is written all the same, empty.
             Assert.Equal("", File.ReadAllText(archive + ".wgreg"));
             Assert.Equal(3, cleaner.Result.Traces);

@@ -1,0 +1,98 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Forms;
+using AbApi;
+using AbCommons.Helper;
+using AbCommons.Models;
+using AbDefault;
+using AbLog;
+using AbLog.Commons.Interfaces;
+using AbLogHelper;
+using WashAndGo.Helper;
+using WashAndGo.Model.Settings;
+using WashAndGo.Services;
+using Application = System.Windows.Application;
+
+namespace WashAndGo
+{
+    /// <summary>
+    /// The program: sets up the shared log, the application information, the string table and the
+    /// settings before any view is shown.
+    /// </summary>
+    public partial class App : Application
+    {
+        public static WashAndGoSettings Settings { get; private set; }
+        public static EventAggregator EventAggregator { get; } = new EventAggregator();
+        public static bool IsLanvenex { get; set; }
+        public static bool IsLanvenexOnline { get; set; }
+        public static NotifyIcon TrayIcon { get; } = new NotifyIcon { Text = "WashAndGo" };
+        internal static ProcessWatcher BackgroundCleaner { get; private set; }
+
+        private IAbLog _log;
+
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            base.OnStartup(e);
+
+            var appInformation = new AppInformation
+            {
+                CompanyName = "Obrotia",
+                AppName = "WashAndGo",
+                Version = Assembly.GetExecutingAssembly().GetName().Version,
+#if DEBUG
+                DebugMode = true,
+#endif
+            };
+            _log = new FileLog(Path.Combine(ApplicationPathHelper.GetApplicationLocalAppDataPath(appInformation), "WashAndGo.log"));
+            AbLogInstance.Instance = _log;
+
+            AbstractApplication.AppInformation = appInformation;
+            AbstractApplication.Language = new AbLanguage.Language(ReadStringTable());
+            AbstractApplication.Log = _log;
+
+            var commandLineResult = CommandLineApi.ExecuteCommandLineCommandsAndShutdownIfNecessary(e.Args);
+            if (commandLineResult != null)
+            {
+                _log.Error("Command line", commandLineResult);
+            }
+
+            Settings = WashAndGoSettings.Load();
+            // Old backups, reports and logs go on a worker thread, so the window is not held up.
+            Task.Run(() => DirectoryCleaner.CleanupBackupsAndLogs(_log));
+            BackgroundCleaner = new ProcessWatcher();
+        }
+
+        /// <summary>
+        /// The strings of the application's resources (the merged string table), by key.
+        /// </summary>
+        private Dictionary<string, string> ReadStringTable()
+        {
+            var strings = new Dictionary<string, string>();
+            foreach (var dictionary in Resources.MergedDictionaries)
+            {
+                foreach (DictionaryEntry entry in dictionary)
+                {
+                    if (entry.Key is string key && entry.Value is string text)
+                    {
+                        strings[key] = text;
+                    }
+                }
+            }
+            return strings;
+        }
+
+        /// <summary>
+        /// The free version offers the full version's features through the shop.
+        /// </summary>
+        public void OpenFreeScreen(string source)
+        {
+            _log?.Info($"Free version screen from {source}");
+            Process.Start(Settings.GetTranslatedString("dlg.buy.link"));
+        }
+    }
+}
