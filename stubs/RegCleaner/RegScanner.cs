@@ -86,7 +86,9 @@ namespace RegCleaner
                 foreach (var item in scanner.ResultItems)
                 {
                     var type = GetRegScannerType(item.ScanType);
-                    if (!types.HasFlag(type))
+                    var badKey = GetBadRegistryKey(item, type);
+                    // AbScanner's ignore list matches a value by its ValueName only.
+                    if (!types.HasFlag(type) || IgnoreKeyList.Contains(badKey.UIPath))
                     {
                         continue;
                     }
@@ -96,13 +98,24 @@ namespace RegCleaner
                         found[type] = keys = new HashSet<BadRegistryKey>();
                     }
 
-                    var hiveName = RegistryKey.OpenBaseKey(item.RegistryHive, RegistryView.Default).Name;
-                    keys.Add(new BadRegistryKey(Problem.ValueMatch, hiveName, item.Key, item.ValueName, type, item));
+                    keys.Add(badKey);
                 }
 
                 FoundBadKeys = found;
                 _log?.Info($"Registry scan found {BadRegistryKeysCount} keys");
             }, token);
+        }
+
+        /// <summary>
+        /// A CleanValue finding names its value in ValueName, or else in Value (neither: the default
+        /// value); only a CleanKey finding stands for the whole key.
+        /// </summary>
+        public static BadRegistryKey GetBadRegistryKey(AbScanResultItem item, RegScannerTypes type)
+        {
+            var hiveName = RegistryKey.OpenBaseKey(item.RegistryHive, RegistryView.Default).Name;
+            var valueName = item.CleanAction == AbCleanActionEnum.CleanKey ? null : !string.IsNullOrEmpty(item.ValueName) ? item.ValueName
+                : string.IsNullOrEmpty(item.Value) ? "Default" : item.Value;
+            return new BadRegistryKey(Problem.ValueMatch, hiveName, item.Key, valueName, type, item);
         }
 
         /// <summary>

@@ -20,6 +20,7 @@ namespace WashAndGo.Tests.Registry
     /// Writes an MRU list into HKCU and two file extensions into HKCR, one whose open command
     /// names a missing file, one whose command names this test assembly; removes them afterwards.
     /// </summary>
+    [Collection("Environment")]
     public class RegistryScanTests : IDisposable
     {
         private const string MruKey = @"Software\Microsoft\Windows\CurrentVersion\Explorer\RunMRU\wgtest";
@@ -41,11 +42,18 @@ namespace WashAndGo.Tests.Registry
 
         private RegistryKey Create(RegistryKey root, string path)
         {
-            var parts = path.Split('\\');
-            var top = Enumerable.Range(1, parts.Length).Select(n => string.Join(@"\", parts.Take(n))).First(p => { using (var key = root.OpenSubKey(p)) return key == null; });
-            _created.Add((root, top));
+            _created.Add((root, FirstMissing(root, path)));
             _open.Add(root.CreateSubKey(path));
             return _open.Last();
+        }
+
+        /// <summary>
+        /// The topmost key of path that does not exist yet: deleting it removes all that creating path adds.
+        /// </summary>
+        internal static string FirstMissing(RegistryKey root, string path)
+        {
+            var parts = path.Split('\\');
+            return Enumerable.Range(1, parts.Length).Select(n => string.Join(@"\", parts.Take(n))).First(p => { using (var key = root.OpenSubKey(p)) return key == null; });
         }
 
         public void Dispose()
