@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Windows;
 using AbCommons.Collections;
-using AbCommons.Environment;
 using AbGui.Models;
 
 namespace AbApi

@@ -116,5 +116,7 @@ namespace AbApi
         [German("Problem beim Zugriff auf das Internet. Vielleicht ein Firewall-Problem?")]
         [DefaultValue("Problem accessing the internet - did you prevent access to the internet with a firewall?")]
         public string NetworkIssueText { get; set; }
+        [DefaultValue("The service is under maintenance at the moment. Please try again later.")]
+        public string MaintainanceMessage { get; set; }
     }
 }
