@@ -45,6 +45,11 @@ namespace WashAndGo.Api
 
         public long TracesToBeDeletedCount { get; private set; }
 
+        /// <summary>
+        /// The files and registry entries handled so far, against TracesToBeDeletedCount.
+        /// </summary>
+        public long CurrentOffset { get; private set; }
+
         public long FilesDeletedCount { get; private set; }
 
         public long DeletedRegistryKeyCount => CleanedKeys.Count;
@@ -107,6 +112,7 @@ namespace WashAndGo.Api
                     notDeleted.Add(state);
                 }
 
+                CurrentOffset++;
                 InvokeProgressChangedEvent();
             }
 
@@ -116,6 +122,8 @@ namespace WashAndGo.Api
                 {
                     CleanedKeys.Add(key);
                 }
+
+                CurrentOffset++;
             }
 
             AddGroup(cleaned, ResultFunctions.SUCCESS_GROUP_NAME, deleted);

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using WashAndGo.Api;
 using WashAndGo.Api.Results.ResultTree;
 using WashAndGo.Api.Model;
+using AbLog.Commons.Interfaces;
+using WashAndGo.Common.Services;
 
 namespace WashAndGo.Commons.Services
 {
@@ -39,5 +41,23 @@ namespace WashAndGo.Commons.Services
   {
     public bool FinishedWithError;
     public CleaningResultValueObject Result;
+  }
+
+  /// <summary>
+  /// Makes the scan-and-clean service. 017's reports translate through one static callback, which
+  /// is set here for all of them.
+  /// </summary>
+  public static class WgoApiFactory
+  {
+    /// <summary>
+    /// The results go to cleaningResultService; version is the program's, written into the backup
+    /// protocol and the report; the four images are those of the PDF report.
+    /// </summary>
+    public static WgoApiService CreateWgoApiService(IAbLog log, string appName, CleaningResultService cleaningResultService, ReportBase.TranslateLanguageCallback translate,
+      double version, Uri reportLogo, Uri reportHeader, Uri reportFooter, Uri reportWatermark)
+    {
+      ReportBase.TranslateLanguageRessource = translate;
+      return new WgoApiService(log, appName, cleaningResultService, version, reportLogo, reportHeader, reportFooter, reportWatermark);
+    }
   }
 }
