@@ -5,5 +5,8 @@ namespace AbCommons.Models
     {
         public string CompanyName { get; set; }
         public string AppName { get; set; }
+        public double Version { get; set; }
+        public bool DebugMode { get; set; }
+        public Purpose Purpose { get; set; }
     }
 }

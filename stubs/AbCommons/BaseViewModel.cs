@@ -1,6 +1,8 @@
 // Stand-in for the maker's AbCommons library (not in this tree): base of view models that raise PropertyChanged.
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 
 namespace AbCommons.ViewModels
@@ -9,7 +11,7 @@ namespace AbCommons.ViewModels
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
-        protected void InvokePropertyChanged(string propertyName)
+        protected void InvokePropertyChanged([CallerMemberName] string propertyName = null)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
@@ -23,6 +25,14 @@ namespace AbCommons.ViewModels
             field = value;
             InvokePropertyChanged(propertyName);
             return true;
+        }
+
+        /// <summary>
+        /// As SetProperty above, the property named by the lambda: () => Name.
+        /// </summary>
+        protected bool SetProperty<T>(ref T field, T value, Expression<Func<T>> property)
+        {
+            return SetProperty(ref field, value, ((MemberExpression)property.Body).Member.Name);
         }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the maker's AbLanguage library (not in this tree): the translations of one language.
 using System.Collections.Generic;
 using AbLanguage.Interface;
+using AbLanguage.Model;
 
 namespace AbLanguage
 {
@@ -12,6 +13,16 @@ namespace AbLanguage
         {
             _translations = translations;
         }
+
+        /// <summary>
+        /// Raised when another language is chosen; the stand-in holds the one table it was given.
+        /// </summary>
+        public event LanguageChangedEventHandler LanguageChanged;
+
+        /// <summary>
+        /// Whether the table given is the German one; it is not unless the application says so.
+        /// </summary>
+        public bool IsGermanSelected { get; set; }
 
         /// <summary>
         /// A key without a translation comes back as it is.
