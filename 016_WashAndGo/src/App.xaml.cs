@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Threading.Tasks;
@@ -43,7 +44,7 @@ namespace WashAndGo
             {
                 CompanyName = "Obrotia",
                 AppName = "WashAndGo",
-                Version = Assembly.GetExecutingAssembly().GetName().Version,
+                Version = double.Parse(Assembly.GetExecutingAssembly().GetName().Version.ToString(2), CultureInfo.InvariantCulture),
 #if DEBUG
                 DebugMode = true,
 #endif
