@@ -34,7 +34,7 @@ namespace WashAndGo
 
         #region Events
 
-        public event Helper.Event<List<Processes>>  ProcessesClosed;
+        public event GuiUtils.Helper.Event<List<Processes>>  ProcessesClosed;
 
         #endregion
 

@@ -1,6 +1,6 @@
 // Stand-in for the maker's AbCommons library (not in this tree): settings kept as a JSON file.
 using System.IO;
-using System.Runtime.Serialization.Json;
+using System.Text.Json;
 
 namespace AbCommons.Models
 {
@@ -12,10 +12,17 @@ namespace AbCommons.Models
             {
                 return new T();
             }
-            using (var stream = File.OpenRead(filePath))
-            {
-                return (T)new DataContractJsonSerializer(typeof(T)).ReadObject(stream);
-            }
+            return JsonSerializer.Deserialize<T>(File.ReadAllText(filePath));
+        }
+
+        /// <summary>
+        /// Writes every public property of the settings' own type; the folder is created when
+        /// missing.
+        /// </summary>
+        public void Save(string filePath)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(filePath));
+            File.WriteAllText(filePath, JsonSerializer.Serialize(this, GetType(), new JsonSerializerOptions { WriteIndented = true }));
         }
     }
 }

@@ -9,6 +9,21 @@ namespace WashAndGo.Helper
     public static class ViewHelper
     {
         /// <summary>
+        /// Runs the action on the application's GUI thread: at once when called there, otherwise
+        /// waiting until the GUI thread has run it. Without an application it runs on the caller.
+        /// </summary>
+        public static void ExecuteOnGuiThread(Action action)
+        {
+            var dispatcher = Application.Current?.Dispatcher;
+            if (dispatcher == null || dispatcher.CheckAccess())
+            {
+                action();
+                return;
+            }
+            dispatcher.Invoke(action);
+        }
+
+        /// <summary>
         /// Finds all children of a parent of the given type and its derived types.
         /// </summary>
         /// <typeparam name="T">The type of children to look for.</typeparam>

@@ -1,4 +1,5 @@
 using Microsoft.Win32;
+using MoreLinq;
 using Prefetch;
 using System;
 using System.Collections.Generic;

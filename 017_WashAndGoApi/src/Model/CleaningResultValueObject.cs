@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
+using System.Text.Json.Serialization;
 using WashAndGo.Api.Model;
+using WashAndGo.Api.Results.ResultTree;
 
 namespace WashAndGo.Api.Model
 {
@@ -14,6 +17,21 @@ namespace WashAndGo.Api.Model
         public long Traces { get; set; }
 
         public double SizeInMB { get; set; }
+
+        /// <summary>
+        /// The program's screens' name for SizeInMB: the same value.
+        /// </summary>
+        [JsonIgnore]
+        public double Size => SizeInMB;
+
+        /// <summary>
+        /// The freed MB per file category, summed from CategoryResults; a category without
+        /// results is missing.
+        /// </summary>
+        [JsonIgnore]
+        public Dictionary<Filecategories, double> fileCats => CategoryResults
+            .GroupBy(result => result.CleaningCategory.ToFilecategory())
+            .ToDictionary(group => group.Key, group => group.Sum(result => result.SizeInMB));
         /// <summary>
         /// Size in MB that is not cleared by the normal cleaning that can only be freed after a restart
         /// </summary>

@@ -36,7 +36,7 @@ namespace WashAndGo.Commons.Helpers
             return string.Format(formatString, doubleDataSize);
         }
 
-        private static (double dataSize, DataSize size) Refactor(double dataSize, DataSize size)
+        internal static (double dataSize, DataSize size) Refactor(double dataSize, DataSize size)
         {
             // Steps up one unit only while the value divided by 1024 is strictly above 1, so 2048
             // MB becomes 2 GB but exactly 1024 MB stays "1024 MB". GByte is the ceiling.

@@ -4,6 +4,7 @@ using System.Windows.Data;
 using AbDefault;
 using Shredder;
 using WashAndGo.Api.Model.Enums;
+using WashAndGo.Commons.Model.Enums;
 using WashAndGo.Model.Enums;
 
 namespace WashAndGo.ViewModel.Converters

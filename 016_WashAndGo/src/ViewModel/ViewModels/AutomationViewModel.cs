@@ -14,7 +14,9 @@ using AbLog.Commons.Interfaces;
 using WashAndGo.Api.Model.Enums;
 using WashAndGo.Helper;
 using WashAndGo.Model.Enums;
-using WashAndGo.Model.Storage;
+using WashAndGo.Commons.Model.Enums;
+using WashAndGo.Commons.Model.Storage;
+using WashAndGo.Commons.Model.Storage.v1;
 
 namespace WashAndGo.ViewModel.ViewModels
 {

@@ -11,6 +11,7 @@ using System.Diagnostics;
 using System.Windows;
 using System.Windows.Input;
 using WashAndGo.Helper;
+using WashAndGo.Commons.Model.Enums;
 using WashAndGo.Model.Enums;
 using WashAndGo.View.Controls;
 using WashAndGo.View.Dialogs;

@@ -7,6 +7,7 @@ using AbLog.Commons.Interfaces;
 using WashAndGo.Api;
 using WashAndGo.Api.Model;
 using WashAndGo.Services;
+using CleanProtocol = WashAndGo.Api.CleanProtocol;
 
 namespace WashAndGo.ViewModel.ViewModels
 {

@@ -83,7 +83,7 @@ namespace WashAndGo.ViewModel.ViewModels
             // A pattern is rejected if it contains any existing entry's text, ignoring case. For
             // example, with "temp" present, "MyTemp" cannot be added.
             return !string.IsNullOrWhiteSpace(ExceptionPattern) &&
-                   !CleaningExceptions.Any(ce => ExceptionPattern.Contains(ce.Text, StringComparison.InvariantCultureIgnoreCase));
+                   !CleaningExceptions.Any(ce => ExceptionPattern.IndexOf(ce.Text, StringComparison.InvariantCultureIgnoreCase) >= 0);
         }
 
         private void InitList()

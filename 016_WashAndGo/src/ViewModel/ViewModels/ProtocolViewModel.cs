@@ -15,6 +15,7 @@ using WashAndGo.Api;
 using WashAndGo.Api.Helper;
 using WashAndGo.Api.Model;
 using WashAndGo.Services;
+using CleanProtocol = WashAndGo.Api.Model.CleanProtocol;
 
 namespace WashAndGo.ViewModel.ViewModels
 {

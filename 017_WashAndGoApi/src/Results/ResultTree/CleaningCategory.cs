@@ -18,6 +18,15 @@ namespace WashAndGo.Api.Results.ResultTree
         WinUpdate,
         OfficeMeta,
         RepairRegistry,
-        BrowserData
+        BrowserData,
+        // Names the program's category views use; the scan's grouping does not produce them.
+        Download,
+        DirectX,
+        Windows,
+        Browser,
+        TemporaryFiles,
+        RecycleBin,
+        Thumbnails,
+        LogFiles
     }
 }

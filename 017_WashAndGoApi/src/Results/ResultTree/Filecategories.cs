@@ -27,6 +27,53 @@ namespace WashAndGo.Api.Results.ResultTree
         registry,
         cache,
         none,
-        winUpdate
+        winUpdate,
+        // The categories a cleaning result's fileCats counts the freed space under.
+        logfiles,
+        misc,
+        uncritical,
+        winupdates
+    }
+
+    public static class FilecategoriesExtensions
+    {
+        /// <summary>
+        /// The file category a cleaning category's freed space counts under: caches (browser,
+        /// DirectX, thumbnails) under misc, the rest that is not temporary, downloads, recycle
+        /// bin, logs, Windows updates or registry under uncritical.
+        /// </summary>
+        public static Filecategories ToFilecategory(this CleaningCategory category)
+        {
+            switch (category)
+            {
+                case CleaningCategory.Temp:
+                case CleaningCategory.TemporaryFiles:
+                    return Filecategories.temp;
+                case CleaningCategory.Downloads:
+                case CleaningCategory.Download:
+                    return Filecategories.downloads;
+                case CleaningCategory.Recycle:
+                case CleaningCategory.RecycleBin:
+                    return Filecategories.recycle;
+                case CleaningCategory.Logs:
+                case CleaningCategory.LogFiles:
+                    return Filecategories.logfiles;
+                case CleaningCategory.Cache:
+                case CleaningCategory.BrowserData:
+                case CleaningCategory.Browser:
+                case CleaningCategory.DirectX:
+                case CleaningCategory.Thumbnails:
+                    return Filecategories.misc;
+                case CleaningCategory.WinUpdate:
+                    return Filecategories.winupdates;
+                case CleaningCategory.Registry:
+                case CleaningCategory.RepairRegistry:
+                    return Filecategories.registry;
+                case CleaningCategory.None:
+                    return Filecategories.none;
+                default:
+                    return Filecategories.uncritical;
+            }
+        }
     }
 }

@@ -1,5 +1,6 @@
 using AbLog.Commons.Interfaces;
-using WashAndGo.Model.Storage;
+using WashAndGo.Commons.Model.Storage;
+using WashAndGo.Commons.Model.Storage.v1;
 
 namespace AbBrowser.Core.Service
 {

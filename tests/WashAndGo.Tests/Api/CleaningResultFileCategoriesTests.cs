@@ -1,0 +1,33 @@
+using WashAndGo.Api.Model;
+using WashAndGo.Api.Results.ResultTree;
+using Xunit;
+
+namespace WashAndGo.Tests.Api
+{
+    public class CleaningResultFileCategoriesTests
+    {
+        [Fact]
+        public void TheFreedSpaceIsSummedByFileCategory()
+        {
+            var result = new CleaningResultValueObject
+            {
+                SizeInMB = 122,
+                CategoryResults =
+                {
+                    new CleaningCategoryResult(CleaningCategory.Temp, 100, 10),
+                    new CleaningCategoryResult(CleaningCategory.Logs, 10, 3),
+                    new CleaningCategoryResult(CleaningCategory.Cache, 5, 1),
+                    new CleaningCategoryResult(CleaningCategory.BrowserData, 7, 2),
+                    new CleaningCategoryResult(CleaningCategory.OfficeMeta, 0, 4),
+                }
+            };
+
+            Assert.Equal(122, result.Size);
+            Assert.Equal(100, result.fileCats[Filecategories.temp]);
+            Assert.Equal(10, result.fileCats[Filecategories.logfiles]);
+            Assert.Equal(12, result.fileCats[Filecategories.misc]);
+            Assert.Equal(0, result.fileCats[Filecategories.uncritical]);
+            Assert.False(result.fileCats.ContainsKey(Filecategories.downloads));
+        }
+    }
+}
