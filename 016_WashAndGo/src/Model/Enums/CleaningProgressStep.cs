@@ -5,9 +5,11 @@ namespace WashAndGo.Model.Enums
     /// </summary>
     public enum CleaningProgressStep
     {
+        Introduction,
         Scanning,
         ScanCancelled,
         OptionsStep,
+        Cleaning,
         CleaningCancelled,
         ResultStep
     }

@@ -9,6 +9,7 @@ using AbCommons.Models;
 using AbDefault;
 using WashAndGo.Api.Model;
 using WashAndGo.Commons.Model.Enums;
+using WashAndGo.Dialog.Schedule;
 using WashAndGo.Model.Enums;
 
 namespace WashAndGo.Model.Settings
@@ -17,7 +18,7 @@ namespace WashAndGo.Model.Settings
     /// The program's settings (App.Settings), kept as JSON in the application's local data folder.
     /// Every change raises PropertyChanged; nothing is written before Save.
     /// </summary>
-    public class WashAndGoSettings : BaseSettings, INotifyPropertyChanged
+    public class WashAndGoSettings : BaseSettings, ISettings
     {
         private const string SettingsFileName = "WashAndGoSettings.json";
         private const string BackupFolderName = "Backups";
@@ -38,6 +39,8 @@ namespace WashAndGo.Model.Settings
         private bool _automationActive;
         private bool _cleaningActive;
         private AutoClean _autoCleaning;
+        private DailyContainer _autoCleaningDailyTiming = new DailyContainer();
+        private WeeklyContainer _autoCleaningWeeklyTiming = new WeeklyContainer();
         private bool _autoCleanAfterScan;
         private bool _showAmPmTime;
         private bool _showOnboardingOnStart = true;
@@ -129,6 +132,18 @@ namespace WashAndGo.Model.Settings
         {
             get => _autoCleaning;
             set => SetProperty(ref _autoCleaning, value);
+        }
+
+        public DailyContainer AutoCleaningDailyTiming
+        {
+            get => _autoCleaningDailyTiming;
+            set => SetProperty(ref _autoCleaningDailyTiming, value);
+        }
+
+        public WeeklyContainer AutoCleaningWeeklyTiming
+        {
+            get => _autoCleaningWeeklyTiming;
+            set => SetProperty(ref _autoCleaningWeeklyTiming, value);
         }
 
         public bool AutoCleanAfterScan

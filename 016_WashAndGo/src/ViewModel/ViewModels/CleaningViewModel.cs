@@ -204,7 +204,7 @@ namespace WashAndGo.ViewModel.ViewModels
             {
                 case ReportFileType.Pdf:
                     return ReportType.PDF;
-                case ReportFileType.Txt:
+                case ReportFileType.Text:
                     return ReportType.TEXT;
                 default:
                     return ReportType.NO_REPORT;

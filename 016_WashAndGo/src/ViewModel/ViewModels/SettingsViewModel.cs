@@ -1,18 +1,11 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Collections.Generic;
-using AbCommons.Enums;
 using AbCommons.Helper;
-using AbCommons.Interfaces;
-using AbCommons.Singleton;
-using AbCommons.Types;
 using AbDefault;
 using AbDefault.ViewModel.ViewModels.Settings;
-using AbHelper;
-using AbLanguage.AbLanguage;
 using AbLogger;
 using AbRegistration;
-using AbUpdate;
 using NmGui;
 using NmGui.Model.ValueObject;
 using WashAndGo.Dialog.Schedule;
@@ -20,7 +13,6 @@ using WashAndGo.Model;
 using WashAndGo.Model.Settings;
 using WashAndGo.Model.Setup;
 using WashAndGo.Model.ValueObject.Settings;
-using DateTimers = WashAndGo.Dialog.Schedule.DateTimers;
 
 namespace WashAndGo.ViewModel.ViewModels
 {

@@ -1,5 +1,4 @@
 using AbCommons.Commands;
-using AbCommons.Images;
 using AbCommons.ViewModels;
 using AbGui.Controls.Dialogs.AbMessageBox.Interfaces;
 using AbLog.Commons.Interfaces;

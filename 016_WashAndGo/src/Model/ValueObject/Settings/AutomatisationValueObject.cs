@@ -1,3 +1,4 @@
+using WashAndGo.Dialog.Schedule;
 using WashAndGo.Model.Settings;
 
 namespace WashAndGo.Model.ValueObject.Settings
@@ -27,5 +28,21 @@ namespace WashAndGo.Model.ValueObject.Settings
     /// </summary>
     public class AutomatisationScheduleValueObject : AutomatisationWithDescriptionValueObject
     {
+    }
+
+    /// <summary>
+    /// A choice that runs every day, at the time of its schedule.
+    /// </summary>
+    public class AutomatisationDailyValueObject : AutomatisationScheduleValueObject
+    {
+        public DailyContainer Schedule { get; set; }
+    }
+
+    /// <summary>
+    /// A choice that runs on the weekdays of its schedule.
+    /// </summary>
+    public class AutomatisationWeeklyValueObject : AutomatisationScheduleValueObject
+    {
+        public WeeklyContainer Schedule { get; set; }
     }
 }
