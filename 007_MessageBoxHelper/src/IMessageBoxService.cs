@@ -6,8 +6,8 @@ namespace MessageBoxHelper
     public interface IMessageBoxService
     {
         bool Show(
-            string titleKey,
-            string message,
+            string titleKey = null,
+            string message = null,
             string questionKey = null,
             MessageBoxButton buttons = MessageBoxButton.OK,
             MessageBoxFlag flags = MessageBoxFlag.None,

@@ -24,6 +24,19 @@ namespace WashAndGo.Helper
         }
 
         /// <summary>
+        /// The nearest parent of the given type in the visual tree, or null.
+        /// </summary>
+        public static T TryFindParent<T>(DependencyObject child) where T : DependencyObject
+        {
+            var parent = VisualTreeHelper.GetParent(child);
+            while (parent != null && !(parent is T))
+            {
+                parent = VisualTreeHelper.GetParent(parent);
+            }
+            return parent as T;
+        }
+
+        /// <summary>
         /// Finds all children of a parent of the given type and its derived types.
         /// </summary>
         /// <typeparam name="T">The type of children to look for.</typeparam>

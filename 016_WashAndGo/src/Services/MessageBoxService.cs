@@ -38,7 +38,7 @@ namespace WashAndGo.Services
             // matching arguments throw FormatException.
             if (fmtArgs != null)
             {
-                title = string.Format(title, fmtArgs);
+                title = title != null ? string.Format(title, fmtArgs) : null;
                 message = string.Format(message, fmtArgs);
                 question = question != null ? string.Format(question, fmtArgs) : null;
                 // An absent custom caption becomes an empty string here rather than staying null.

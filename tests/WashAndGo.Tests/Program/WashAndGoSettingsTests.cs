@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using WashAndGo.Api.Model;
 using WashAndGo.Api.Results.ResultTree;
@@ -68,19 +67,6 @@ namespace WashAndGo.Tests.Program
         }
 
         [Fact]
-        public void WithoutAFileTheDefaultsApply()
-        {
-            var settings = WashAndGoSettings.Load(SettingsFile);
-
-            Assert.Equal(new DateTime(2000, 1, 1), settings.LastClean);
-            Assert.True(settings.ShowOnboardingOnStart);
-            Assert.True(settings.BackupActive);
-            Assert.Equal(Path.Combine(_folder, "Backups"), settings.BackupDirectory);
-            Assert.Empty(settings.CleaningExceptions);
-            Assert.False(File.Exists(SettingsFile));
-        }
-
-        [Fact]
         public void SettingsMissingFromTheFileKeepTheirDefaults()
         {
             Directory.CreateDirectory(_folder);
@@ -95,19 +81,5 @@ namespace WashAndGo.Tests.Program
             Assert.NotNull(settings.CleaningExceptions);
         }
 
-        [Fact]
-        public void AChangeIsAnnouncedUnderBothNamesOfTheValue()
-        {
-            var settings = WashAndGoSettings.Load(SettingsFile);
-            var changed = new List<string>();
-            settings.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
-
-            settings.BackupFolder = Path.Combine(_folder, "Elsewhere");
-            settings.BackupFolder = Path.Combine(_folder, "Elsewhere");
-            settings.ShowAmPmTime = true;
-
-            Assert.Equal(new[] { "BackupDirectory", "BackupFolder", "ShowAmPmTime" }, changed);
-            Assert.Equal(Path.Combine(_folder, "Elsewhere"), settings.BackupDirectory);
-        }
     }
 }

@@ -151,7 +151,7 @@ namespace WashAndGo.ViewModel.ViewModels
             _restoreModel.RestorePath = RestoreToOriginalLocation ? null : new Uri(TargetFolder);
             _restoreModel.Started += OnStarted;
             _restoreModel.Finished += OnFinished;
-            _restoreModel.StatusChanged += OnStatusChanged;
+            _restoreModel.ProgressChanged += OnStatusChanged;
             _restoreModel.BadPassword += OnBadPassword;
             _restoreModel.ExceptionHandler += HandleException;
 
@@ -190,7 +190,7 @@ namespace WashAndGo.ViewModel.ViewModels
                     ResetProgress();
                     // Cancelling keeps the dialog open and shows an error box. Only success closes
                     // it with OK.
-                    if (_restoreModel.Canceled)
+                    if (_restoreModel.Cancelled)
                     {
                         _log?.Warn("Restore was cancelled by the user.");
                         MessageBoxServiceHelper.Instance?.Show("WashAndGo.Restore.Title", "WashAndGo.Restore.Result.Cancelled", null, MessageBoxButton.OK, MessageBoxFlag.Error);

@@ -8,10 +8,14 @@ using System;
 using System.Threading;
 using System.Windows;
 using System.Windows.Input;
+using System.Windows.Media.Imaging;
+using AbGui.Controls.Dialogs.AbMessageBox;
 using WashAndGo.Api.Helper;
 using WashAndGo.Api.Model;
 using WashAndGo.Api.Results.ResultTree;
 using WashAndGo.Helper;
+using WashAndGo.Services;
+using WashAndGo.View.Dialogs;
 using WashAndGo.ViewModel.Dtos;
 
 namespace WashAndGo.ViewModel.ViewModels
@@ -27,6 +31,8 @@ namespace WashAndGo.ViewModel.ViewModels
 		private readonly WashAndGoBaseViewModel _washAndGoBaseViewModel;
 
         private readonly IAbLog _log;
+
+		private WindowsProfileService _windowsProfileService;
 
 		private bool _lastCleaningKnown;
 		public bool LastCleaningKnown
@@ -67,7 +73,28 @@ namespace WashAndGo.ViewModel.ViewModels
 			set { SetProperty(ref _lastCleaningPieChartSeries, value, () => LastCleaningPieChartSeries); }
 		}
 		
+		private string _userProfileName;
+		public string UserProfileName
+		{
+			get { return _userProfileName; }
+			set { SetProperty(ref _userProfileName, value); }
+		}
+
+		private BitmapImage _userProfileImage;
+		public BitmapImage UserProfileImage
+		{
+			get { return _userProfileImage; }
+			set { SetProperty(ref _userProfileImage, value); }
+		}
+
+		/// <summary>
+		/// Set by the backup toggle dialog, which asks once whether a cleaning should go without backup.
+		/// </summary>
+		public bool DontShowToggleBackupDialogAgain { get; set; }
+
 		public ICommand StartScanCommand { get; set; }
+
+		public ICommand ShowUserProfileDialogCommand { get; set; }
 		
 		public ICommand ShowLastCleaningReportCommand { get; set; }
 
@@ -85,6 +112,9 @@ namespace WashAndGo.ViewModel.ViewModels
             }
 
             InitCommands();
+            _windowsProfileService = new WindowsProfileService(log);
+            UserProfileName = _windowsProfileService.GetProfileName();
+            UserProfileImage = _windowsProfileService.GetProfileImage();
             UpdateLastCleaning();
             UpdateLastCleaningResult();
 
@@ -172,6 +202,22 @@ namespace WashAndGo.ViewModel.ViewModels
 		{
 			StartScanCommand = new RelayCommand(StartScan, CanStartScan);
 			ShowLastCleaningReportCommand = new RelayCommand(ShowLastCleaningReport, CanShowLastCleaningReport);
+			ShowUserProfileDialogCommand = new RelayCommand(ShowUserProfileDialog);
+		}
+
+		public void UpdateUserProfileName(string userName)
+		{
+			UserProfileName = userName;
+		}
+
+		public void UpdateUserProfileImage(BitmapImage userImage)
+		{
+			UserProfileImage = userImage;
+		}
+
+		private void ShowUserProfileDialog(object obj)
+		{
+			AbMessageBox.ShowInternal(new UserProfileDialog { DataContext = new UserProfileDialogViewModel(_log, _windowsProfileService, this) });
 		}
 
         private bool CanStartScan(object obj)

@@ -6,6 +6,8 @@ using AbCommons.ViewModels;
 using AbDefault;
 using WashAndGo.ViewModel.Language;
 using System.Threading;
+using AbRegistration;
+using WashAndGo.Commons.Interfaces;
 using MessageBoxButton = System.Windows.MessageBoxButton;
 
 namespace WashAndGo.ViewModel.ViewModels
@@ -14,7 +16,7 @@ namespace WashAndGo.ViewModel.ViewModels
     /// Navigation hub for the main window. It holds the current view name, which the UI binds to in
     /// order to switch content.
     /// </summary>
-    public class MainWindowViewModel : BaseViewModel
+    public class MainWindowViewModel : BaseViewModel, IDialogHost
     {
         private readonly WashAndGoBaseViewModel _washAndGoBaseViewModel;
 
@@ -22,12 +24,33 @@ namespace WashAndGo.ViewModel.ViewModels
         public readonly string BackupsAndResultsView = "Backup";
         public readonly string SettingsView = "Settings";
         public readonly string DevView = "Dev";
-        private const string DashboardView = "Dashboard";
+        public readonly string AutomationView = "Automation";
+        public readonly string DashboardView = "Dashboard";
 
         private bool _showDialog;
         private string _selectedView;
 
         public bool IsDebug { get; set; }
+
+        private bool _isStatisticsShown;
+        private bool _showStatisticsButton = true;
+
+        /// <summary>
+        /// Nobody is registered: the free version.
+        /// </summary>
+        public bool IsFreeVersion => string.IsNullOrEmpty(AbRegistrationFacade.GetUserEmail());
+
+        public bool IsStatisticsShown
+        {
+            get => _isStatisticsShown;
+            set => SetProperty(ref _isStatisticsShown, value);
+        }
+
+        public bool ShowStatisticsButton
+        {
+            get => _showStatisticsButton;
+            set => SetProperty(ref _showStatisticsButton, value);
+        }
 
         public string SelectedView
         {
@@ -41,7 +64,7 @@ namespace WashAndGo.ViewModel.ViewModels
             }
         }
 
-        public string DefaultMainView { get; } = DashboardView;
+        public string DefaultMainView => DashboardView;
 
         public bool ShowDialog
         {

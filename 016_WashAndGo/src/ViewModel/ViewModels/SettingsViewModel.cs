@@ -9,6 +9,7 @@ using AbRegistration;
 using NmGui;
 using NmGui.Model.ValueObject;
 using WashAndGo.Dialog.Schedule;
+using WashAndGo.Helper;
 using WashAndGo.Model;
 using WashAndGo.Model.Settings;
 using WashAndGo.Model.Setup;
@@ -28,6 +29,7 @@ namespace WashAndGo.ViewModel.ViewModels
         private WeeklyContainer _weeklyAutomatisation;
         private AutoClean _autoCleaning = App.Settings.AutoCleaning;
         private List<AutomatisationValueObject> _automatisationList;
+        private WashAndGoBaseViewModel _washAndGoBaseViewModel;
 
         public SettingsViewModel()
             : base(
@@ -37,6 +39,25 @@ namespace WashAndGo.ViewModel.ViewModels
                 language: AbstractApplication.Language,
                 username: AbRegistrationFacade.GetUserEmail())
         {
+        }
+
+        public SettingsViewModel(WashAndGoBaseViewModel washAndGoBaseViewModel)
+            : this()
+        {
+            _washAndGoBaseViewModel = washAndGoBaseViewModel;
+        }
+
+        /// <summary>
+        /// A change is raised as the settings' own change of ShowAmPmTime, which the plans listen for.
+        /// </summary>
+        public bool ShowAmPmTime
+        {
+            get { return App.Settings.ShowAmPmTime; }
+            set
+            {
+                App.Settings.ShowAmPmTime = value;
+                Save();
+            }
         }
 
         public void Save()

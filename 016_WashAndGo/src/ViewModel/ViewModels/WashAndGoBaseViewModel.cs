@@ -1,4 +1,6 @@
 using System.Windows;
+using System.Windows.Threading;
+using AbGui.Controls.Dialogs.AbMessageBox;
 using AbCommons.ViewModels;
 using AbDefault;
 using AbLog.Commons.Interfaces;
@@ -52,6 +54,7 @@ namespace WashAndGo.ViewModel.ViewModels
         public DevViewModel DevViewModel { get; set; }
         public BackupSettingsViewModel BackupSettingsViewModel { get; set; }
         public CleaningResultViewModel CleaningResultViewModel { get; set; }       
+        public StatisticsViewModel StatisticsViewModel { get; set; }
 
         #endregion
 
@@ -67,11 +70,14 @@ namespace WashAndGo.ViewModel.ViewModels
             DashboardViewModel = new( this, log );
             CleaningViewModel = new( this, log );
             BackupsAndResultsViewModel = new( this, log );
+            // The plans of the automation screen listen to the settings, so these come first.
+            SettingsViewModel = new( this );
             AutomationViewModel = new( this, log );
             ToolsAndHelperViewModel = new( this, log );
             FindDuplicatesViewModel = new( this, log );
             MainWindowViewModel = new( this );
-            SettingsViewModel = new( this );
+            // The result step of the cleaning reads the statistics, which read the main window's commands.
+            StatisticsViewModel = new( log, this, CleaningViewModel.CleaningResultService, Dispatcher.CurrentDispatcher );
             CleaningSelectionViewModel = new( this, log );
             CleaningExceptionsViewModel = new( this );
             WashAndGoViewModel = new();
@@ -81,5 +87,15 @@ namespace WashAndGo.ViewModel.ViewModels
         }
 
         #endregion
+
+        /// <summary>
+        /// Shows a view with the given data context in the dialog layer of the main window.
+        /// </summary>
+        public void ShowDialog(FrameworkElement view, object dataContext)
+        {
+            view.DataContext = dataContext;
+            MainWindowViewModel.ShowDialog = true;
+            AbMessageBox.ShowInternal(view, owner: Application.Current.MainWindow, callback: result => MainWindowViewModel.ShowDialog = false);
+        }
     }
 }
