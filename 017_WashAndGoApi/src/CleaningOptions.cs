@@ -25,5 +25,7 @@ namespace WashAndGo.Api.Model.Enums
         Express = 1,
         Intensive = Express << 1, // 1 << 1 = 0000.0010 --> 2
         Radical = Express << 2, // 1 << 2 = 0000.0100 --> 4
+        Regular = Express << 3, // 1 << 3 = 0000.1000 --> 8
+        SmartClean = Express << 4, // 1 << 4 = 0001.0000 --> 16
     }
 }

@@ -12,11 +12,13 @@ using AbCommons.ViewModels;
 using AbDefault;
 using AbLog.Commons.Interfaces;
 using WashAndGo.Api.Model.Enums;
+using WashAndGo.Commons.Helpers;
 using WashAndGo.Helper;
 using WashAndGo.Model.Enums;
 using WashAndGo.Commons.Model.Enums;
 using WashAndGo.Commons.Model.Storage;
 using WashAndGo.Commons.Model.Storage.v1;
+using WashAndGo.Model;
 
 namespace WashAndGo.ViewModel.ViewModels
 {
@@ -51,6 +53,31 @@ namespace WashAndGo.ViewModel.ViewModels
         /// several edits made within one timer period are saved together.
         /// </summary>
         private bool _automationSettingsChanged;
+
+        private List<CleaningPlanViewModel> _cleaningPlanViewModels = new List<CleaningPlanViewModel>();
+        private string _selectedView;
+
+        /// <summary>
+        /// The cleaning plans, one scheduled task each.
+        /// </summary>
+        public WashAndGo.Common.Services.AutomationService AutomationService { get; }
+
+        public List<CleaningPlanViewModel> CleaningPlanViewModels
+        {
+            get => _cleaningPlanViewModels;
+            private set => SetProperty(ref _cleaningPlanViewModels, value);
+        }
+
+        /// <summary>
+        /// "Overview" (the plans), "Introduction" (no plan yet) or "EditPlan".
+        /// </summary>
+        public string SelectedView
+        {
+            get => _selectedView;
+            set => SetProperty(ref _selectedView, value);
+        }
+
+        public EditPlanViewModel EditPlanViewModel { get; }
 
         public bool ShowNotifications
         {
@@ -230,6 +257,8 @@ namespace WashAndGo.ViewModel.ViewModels
             _automationService = new AutomationService(log, new StorageEndpoint<AutomationSettings>(log, ApplicationPathHelper.GetApplicationLocalAppDataPath(AbstractApplication.AppInformation), "automation.json"));
             _executablePath = Path.Combine(ApplicationPathHelper.GetApplicationPath(), "WashAndGo.CleanUp.exe");
             _washAndGoBaseViewModel = washAndGoBaseViewModel;
+            AutomationService = new WashAndGo.Common.Services.AutomationService(log, AbstractApplication.Language, AbstractApplication.AppInformation,
+                new StorageEndpoint<List<WashAndGo.Commons.Model.Storage.v2.AutomationSettings>>(log, ApplicationPathHelper.GetApplicationLocalAppDataPath(AbstractApplication.AppInformation), "automations.json"));
 
             // Returning here skips InitSettingsTimer, so no background save runs inside the
             // designer.
@@ -240,6 +269,35 @@ namespace WashAndGo.ViewModel.ViewModels
             InitSettingsTimer();
 
             CleaningModes = Enum.GetValues(typeof(CleaningMode)).Cast<CleaningMode>().ToList();
+
+            // The plans and the editor listen to the settings screen, which must exist by now.
+            EditPlanViewModel = new EditPlanViewModel(log, washAndGoBaseViewModel, AutomationService);
+            UpdateCleaningPlanViewModels();
+            SelectedView = CleaningPlanViewModels.Any() ? "Overview" : "Introduction";
+        }
+
+        /// <summary>
+        /// Lists the stored plans (the first time with the single job of older versions taken
+        /// over), each with the state and next run of its task.
+        /// </summary>
+        public void UpdateCleaningPlanViewModels()
+        {
+            CleaningPlanViewModels = AutomationService.FetchExistingAutomationJobsFromJson().Select(settings =>
+            {
+                var (isEnabled, nextRun) = AutostartHelper.GetAutostartEntryStatusAndNextRun(_log, AbstractApplication.AppInformation,
+                    "WashAndGo_BackgroundCleanup_" + settings.SettingId, _executablePath);
+                return new CleaningPlanViewModel(_log, AbstractApplication.AppInformation, this, _washAndGoBaseViewModel,
+                    new CleaningPlan { AutomationSettings = settings, IsActive = isEnabled == true, JobNextRunTime = nextRun });
+            }).ToList();
+        }
+
+        /// <summary>
+        /// Stores a plan changed in place (its new name) and lists the plans again.
+        /// </summary>
+        public void UpdateCleaningPlanViewModel(WashAndGo.Commons.Model.Storage.v2.AutomationSettings automationSettings)
+        {
+            AutomationService.UpdateAutomationSetting(automationSettings);
+            UpdateCleaningPlanViewModels();
         }
 
         /// <summary>
@@ -329,11 +387,13 @@ namespace WashAndGo.ViewModel.ViewModels
         /// </summary>
         private void SaveAutostartSettings()
         {
+            var interval = _automationSettings.ScheduleIntervalType == ScheduleIntervalType.Weekly ? _automationSettings.WeeklySettings : _automationSettings.DailySettings;
             if (CleaningActive)
-                AutostartHelper.SettingAutostartEntryByScheduleIntervalSetting(_log, 
-                    "WashAndGo_BackgroundCleanup", _executablePath, _automationSettings, true);
+                AutostartHelper.SettingAutostartEntryByScheduleIntervalSetting(_log, AbstractApplication.AppInformation,
+                    "WashAndGo_BackgroundCleanup", _executablePath, new WashAndGo.Commons.Model.Storage.v2.AutomationSettings { ScheduleIntervalType = _automationSettings.ScheduleIntervalType,
+                        ScheduleSettings = { StartDate = DateTime.Today + interval.Time, Interval = interval.Interval, ActiveWeekdays = interval.ActiveWeekdays } }, true);
             else
-                AutostartHelper.DeleteAutostartEntry(_log, "WashAndGo_BackgroundCleanup", _executablePath);
+                AutostartHelper.DeleteAutostartEntry(_log, AbstractApplication.AppInformation, "WashAndGo_BackgroundCleanup", _executablePath);
 
             // Saves the app-wide settings too, which include AutomationActive.
             App.Settings.Save();

@@ -249,7 +249,7 @@ namespace WashAndGo.ViewModel.ViewModels {
             SelectedCleaningMode = CleaningModeViewModels.FirstOrDefault(x => x.CleaningMode == _cleaningPlan.AutomationSettings.CleaningMode);
             // The next run shown here is read from the registered job, not computed from the
             // schedule.
-            _nextRunTime = AutostartHelper.GetNextRun(_log, AbstractApplication.AppInformation, _cleaningPlan.AutomationSettings.JobName, _executablePath);
+            _nextRunTime = AutostartHelper.GetNextRun(_log, AbstractApplication.AppInformation, "WashAndGo_BackgroundCleanup_" + _cleaningPlan.AutomationSettings.SettingId, _executablePath);
         }
 
         /// <summary>
@@ -362,7 +362,7 @@ namespace WashAndGo.ViewModel.ViewModels {
             DayOfWeek startDayOfWeek = startDate.DayOfWeek;
             DayOfWeek dayOfWeek;
             if (dayOfWeekList.Exists(c => c >= startDayOfWeek)) {
-                dayOfWeek = dayOfWeekList.Find(c => c >= startDayOfWeek);
+                dayOfWeek = dayOfWeekList.Where(c => c >= startDayOfWeek).Min();
             }
             else {
                 dayOfWeek = dayOfWeekList.OrderBy(x => x).FirstOrDefault();
@@ -438,7 +438,7 @@ namespace WashAndGo.ViewModel.ViewModels {
         private void UpdateJobNameIfRequired (List<AutomationSettings> list) {
 
             if (list.Exists(c => c.JobName != null && c.JobName.Equals(_automationSettings.JobName, StringComparison.OrdinalIgnoreCase))) {
-                var count = list.Count(c => c.JobName != null && c.JobName.StartsWith(_automationSettings.JobName));
+                var count = list.Count(c => c.JobName != null && c.JobName.StartsWith(_automationSettings.JobName, StringComparison.OrdinalIgnoreCase));
                 _automationSettings.JobName = $"{_automationSettings.JobName} {count}";
             }
         }
