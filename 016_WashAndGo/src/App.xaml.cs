@@ -16,7 +16,9 @@ using AbLog.Commons.Interfaces;
 using AbLogHelper;
 using WashAndGo.Helper;
 using WashAndGo.Model.Settings;
+using MessageBoxHelper;
 using WashAndGo.Services;
+using WashAndGo.ViewModel.ViewModels;
 using Application = System.Windows.Application;
 
 namespace WashAndGo
@@ -35,6 +37,7 @@ namespace WashAndGo
         internal static ProcessWatcher BackgroundCleaner { get; private set; }
 
         private IAbLog _log;
+        private WashAndGoBaseViewModel _washAndGoBaseViewModel;
 
         protected override void OnStartup(StartupEventArgs e)
         {
@@ -66,6 +69,9 @@ namespace WashAndGo
             // Old backups, reports and logs go on a worker thread, so the window is not held up.
             Task.Run(() => DirectoryCleaner.CleanupBackupsAndLogs(_log));
             BackgroundCleaner = new ProcessWatcher();
+
+            _washAndGoBaseViewModel = new WashAndGoBaseViewModel(_log);
+            MessageBoxServiceHelper.Instance = new MessageBoxService(_washAndGoBaseViewModel, _log);
         }
 
         /// <summary>
