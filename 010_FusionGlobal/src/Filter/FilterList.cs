@@ -1,7 +1,7 @@
 namespace FusionGlobal.Filter
 {
     /// <summary>
-    /// Extensions (without the dot) of the media file types.
+    /// Extensions (without the dot) of the media and document file types.
     /// </summary>
     public static class FilterList
     {
@@ -14,6 +14,11 @@ namespace FusionGlobal.Filter
         public static readonly string[] IMAGES =
         {
             "jpg", "jpeg", "png", "gif", "bmp", "tif", "tiff", "heic", "webp", "raw", "cr2", "nef"
+        };
+
+        public static readonly string[] DOCUMENTS =
+        {
+            "pdf", "doc", "docx", "xls", "xlsx", "ppt", "pptx", "odt", "ods", "odp", "rtf", "txt", "csv"
         };
     }
 }
