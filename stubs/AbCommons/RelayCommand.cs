@@ -15,7 +15,15 @@ namespace AbCommons.Commands
             _canExecute = canExecute;
         }
 
-        public event EventHandler CanExecuteChanged;
+        /// <summary>
+        /// Bound controls ask CanExecute again whenever WPF requeries the commands
+        /// (CommandManager.InvalidateRequerySuggested, input, focus).
+        /// </summary>
+        public event EventHandler CanExecuteChanged
+        {
+            add => CommandManager.RequerySuggested += value;
+            remove => CommandManager.RequerySuggested -= value;
+        }
 
         public bool CanExecute(object parameter) => _canExecute == null || _canExecute(parameter);
 
