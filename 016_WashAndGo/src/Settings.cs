@@ -4,6 +4,7 @@ using System.Drawing.Imaging;
 using System.IO;
 
 using System.Windows.Forms;
+using WashAndGo.Api;
 
 namespace WashAndGo
 {

@@ -27,6 +27,12 @@ namespace WashAndGo.Api
         /// <summary>
         /// Protocol as a NO_PROTOCOL-file
         /// </summary>
-        NO_PROTOCOL
+        NO_PROTOCOL,
+        /// <summary>
+        /// The older settings' names of the three, kept there as the numbers 0 to 2
+        /// </summary>
+        Days = 0,
+        Counter = 1,
+        No = 2
     };
 }

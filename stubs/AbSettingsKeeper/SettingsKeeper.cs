@@ -1,9 +1,11 @@
 // Stand-in for the maker's AbSettingsKeeper library (not in this tree): settings kept in an XML file of their own.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
+using AbSettingsKeeper.Managers;
 
 namespace AbSettingsKeeper
 {
@@ -19,7 +21,38 @@ namespace AbSettingsKeeper
             _entries = Load();
         }
 
+        /// <summary>
+        /// The settings of an application, in Settings.xml in its folder under the user's local
+        /// application data, or under the common application data when they are not per user.
+        /// XML is the only way of keeping them here.
+        /// </summary>
+        public SettingsKeeper(ManagerType managerType, string applicationName, bool perUser)
+            : this(Path.Combine(Environment.GetFolderPath(perUser ? Environment.SpecialFolder.LocalApplicationData : Environment.SpecialFolder.CommonApplicationData),
+                applicationName, "Settings.xml"))
+        {
+        }
+
         public string File { get; }
+
+        /// <summary>
+        /// The value stored under key, read as the type of the default; the default when none is stored.
+        /// </summary>
+        public T GetValue<T>(string key, T defaultValue)
+        {
+            lock (_lock)
+            {
+                var entry = _entries.Find(element => element.Key == key);
+                return entry == null ? defaultValue : (T)Convert.ChangeType(entry.Value, typeof(T), CultureInfo.InvariantCulture);
+            }
+        }
+
+        /// <summary>
+        /// Stores value under key as invariant text and saves the file.
+        /// </summary>
+        public void SetEntry(string key, object value)
+        {
+            SetEntry(new SettingEntry(key, null, Convert.ToString(value, CultureInfo.InvariantCulture), null));
+        }
 
         public List<SettingEntry> GetAllEntries(string category)
         {

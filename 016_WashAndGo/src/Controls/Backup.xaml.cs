@@ -124,7 +124,7 @@ namespace WashAndGo.Controls
 
         private void m_protocolBackup_Click(object sender, MouseButtonEventArgs e)
         {
-            Protocol.OpenZippedProtocol();
+            Protocol.OpenZippedReport();
         }
     }
 }

@@ -108,7 +108,7 @@ namespace WashAndGo.Dialog
             m_cancel.IsEnabled = false;
             ThreadPool.QueueUserWorkItem(delegate
             {
-                WashAndGo.Api.UnzipHelper ziphelper = new WashAndGo.Api.UnzipHelper(new Uri(m_zipFile), "");
+                WashAndGo.Api.UnzipHelper ziphelper = new WashAndGo.Api.UnzipHelper(AbLogHelper.AbLogInstance.Instance, new Uri(m_zipFile), "");
                 String result = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
                 if (!result.EndsWith("/"))
                     result = result.Insert(result.Length, @"\");
