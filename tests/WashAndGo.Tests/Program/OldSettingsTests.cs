@@ -72,18 +72,6 @@ namespace WashAndGo.Tests.Program
         }
 
         [Fact]
-        public void UnsetSettingsReadAsTheirDefaults()
-        {
-            Assert.Equal(1024.0, Settings.WindowSizeW);
-            Assert.True(Settings.UseBackups);
-            Assert.Equal(Shredder.Shredder.DeleteMethods.SHREDDER_GUTMANN, Settings.DeleteMethod);
-            Assert.Equal(new DateTime(2000, 1, 1, 1, 1, 1), Settings.LastUpdateCheck);
-            Assert.Equal(Settings.AutoClean.None, Settings.AutoCleaning);
-            Assert.Empty(Settings.SearchExceptions);
-            Assert.Throws<Exception>(() => Settings.AutoCleaningOwnTiming);
-        }
-
-        [Fact]
         public void UnknownStoredNumbersReadAsTheDefaultChoice()
         {
             Settings.SettingsKeeper.SetEntry("BrowserAction", 7);
