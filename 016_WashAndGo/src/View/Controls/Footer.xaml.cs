@@ -3,7 +3,6 @@ using System.Linq;
 using System.Management;
 using System.Windows.Controls;
 using AbDefault;
-using AbLog.Interfaces;
 
 namespace WashAndGo.View.Controls;
 
@@ -26,6 +25,7 @@ public partial class Footer : UserControl
         InitializeComponent();
         
         FillInfo();
+        DataContext = this;
     }
 
     #endregion
