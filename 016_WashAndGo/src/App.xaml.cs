@@ -72,6 +72,15 @@ namespace WashAndGo
 
             _washAndGoBaseViewModel = new WashAndGoBaseViewModel(_log);
             MessageBoxServiceHelper.Instance = new MessageBoxService(_washAndGoBaseViewModel, _log);
+
+            // On the first start the tour comes first; its view model clears the flag.
+            var onboardingViewModel = Settings.ShowOnboardingOnStart ? new OnboardingViewModel(_log, _washAndGoBaseViewModel) : null;
+            MainWindow = new WashAndGo.MainWindow(_washAndGoBaseViewModel, onboardingViewModel);
+            if (onboardingViewModel != null)
+            {
+                _washAndGoBaseViewModel.MainWindowViewModel.SelectedView = WashAndGo.MainWindow.OnboardingView;
+            }
+            MainWindow.Show();
         }
 
         /// <summary>
