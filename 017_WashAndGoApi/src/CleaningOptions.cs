@@ -9,7 +9,7 @@ namespace WashAndGo.Api
 
     public enum StatusType
     {
-        NotStarted, Started, Done, Error
+        NotStarted, Started, Done, Error, SpecialRequestPause
     }
 }
 

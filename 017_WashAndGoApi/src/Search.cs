@@ -438,6 +438,12 @@ namespace WashAndGo.Api
 
 		public List<CleaningModeResult> CleaningModeResults => _cleaningModeResults;
 
+		/// <summary>
+		/// The results of the scan as a tree: ROOT with the node SEARCH, which holds the applications
+		/// with their entries. Made anew on each read.
+		/// </summary>
+		public IResultTreeNode ResultsTree => new WgoResultsToTreeConverter(Log, _searchResults, WgoResultsToTreeConverter.ResultTreeType.AFTER_SEARCH, TemporaryBlacklistedIds).Tree;
+
 		public IPerformer ActionPerformer => _actionPerformer;
 
 		public SynchronizedList<long> TemporaryBlacklistedIds => _temporaryBlacklistedIds;

@@ -94,6 +94,20 @@ namespace WashAndGo.Tests.Commons
         }
 
         [Fact]
+        public void ScanResultsTree_HoldsTheFoundApplicationsAndTheirFilesUnderSearch()
+        {
+            // The older cleaner form's review of a scan reads this tree of the service's search.
+            Scan("Temp/sub", CleaningMode.Express);
+
+            var applications = _service.Search.ResultsTree.GetChildNodeWithName("SEARCH").ChildNodes.ToList();
+
+            Assert.All(applications, application => Assert.Equal(ResultTreeNodeType.APPLICATION, application.TreeNodeType));
+            var files = applications.SelectMany(application => application.GetAllSubnodesOfType(ResultTreeNodeType.FILE)).Select(file => file.Name).ToList();
+            // The cleaning exception keeps b.dat out of the tree as well.
+            Assert.Equal(new[] { "a.tmp", "setup.log" }, files.OrderBy(name => name));
+        }
+
+        [Fact]
         public void CleanupOfOneMode_DeletesItsFilesWritesTheBackupArchiveAndStoresTheResult()
         {
             var express = Scan("User/Documents", CleaningMode.Express);

@@ -53,6 +53,16 @@ namespace WashAndGo.Commons.Services
     public event EventHandler<CleanupFinishedEventArgs> CleanupFinished;
 
     /// <summary>
+    /// The search of the last scan; null before the first.
+    /// </summary>
+    public Search Search => _search;
+
+    /// <summary>
+    /// The cleaner of the last cleanup; null before the first.
+    /// </summary>
+    public Cleaner Cleaner => _cleaner;
+
+    /// <summary>
     /// The report images (logo of the first page, header, footer, watermark) are used by the PDF
     /// report only.
     /// </summary>

@@ -40,6 +40,10 @@ namespace WashAndGo.ViewModel.ViewModels
         public static event EventHandler CleaningDone;
 
         public CleaningResultService CleaningResultService { get; }
+        /// <summary>
+        /// Runs the scan and the cleanup; the older cleaner form hands on to it as well.
+        /// </summary>
+        public WgoApiService WgoApiService => _wgoApiService;
         public WorkerService WorkerService { get; }
 
         public IntroductionStepViewModel IntroductionStepViewModel { get; }
