@@ -36,6 +36,13 @@ namespace WashAndGo
         public static NotifyIcon TrayIcon { get; } = new NotifyIcon { Text = "WashAndGo" };
         internal static ProcessWatcher BackgroundCleaner { get; private set; }
 
+        /// <summary>
+        /// The older screens' names: the root's settings view model, and the state of the older
+        /// cleaner form, whose scan is the cleaning screen's.
+        /// </summary>
+        public static SettingsViewModel SettingsVM { get; private set; }
+        public static WAndGoVM MainViewModel { get; private set; }
+
         private IAbLog _log;
         private WashAndGoBaseViewModel _washAndGoBaseViewModel;
 
@@ -71,11 +78,14 @@ namespace WashAndGo
             BackgroundCleaner = new ProcessWatcher();
 
             _washAndGoBaseViewModel = new WashAndGoBaseViewModel(_log);
+            SettingsVM = _washAndGoBaseViewModel.SettingsViewModel;
             MessageBoxServiceHelper.Instance = new MessageBoxService(_washAndGoBaseViewModel, _log);
 
             // On the first start the tour comes first; its view model clears the flag.
             var onboardingViewModel = Settings.ShowOnboardingOnStart ? new OnboardingViewModel(_log, _washAndGoBaseViewModel) : null;
             MainWindow = new WashAndGo.MainWindow(_washAndGoBaseViewModel, onboardingViewModel);
+            // It reads the cleaning screen's search through the window.
+            MainViewModel = new WAndGoVM();
             if (onboardingViewModel != null)
             {
                 _washAndGoBaseViewModel.MainWindowViewModel.SelectedView = WashAndGo.MainWindow.OnboardingView;

@@ -10,3 +10,11 @@ namespace WashAndGo.Gui { }
 namespace WashAndGo.Controller.Delegates { }
 namespace WashAndGo.Framework.ErrorReporter { }
 namespace WashAndGo.Logging { }
+namespace AbCommons.Converter { }
+namespace AbCommons.Enums { }
+namespace AbCommons.Interfaces { }
+namespace AbCommons.Model { }
+namespace AbCommons.Singleton { }
+namespace AbCommons.Threads { }
+namespace AbCommons.Types { }
+namespace AbDefault.ViewModel.ViewModels.Support { }

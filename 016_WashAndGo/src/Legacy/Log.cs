@@ -1,5 +1,6 @@
 using System;
 using AbDefault;
+using AbLog.Commons.Interfaces;
 using AbLogger;
 
 namespace WashAndGo.Legacy
@@ -12,6 +13,11 @@ namespace WashAndGo.Legacy
         /// Central error handler.
         /// </summary>
         public static ErrorHandler ErrorHandler => _errorHandler;
+
+        /// <summary>
+        /// The program's log.
+        /// </summary>
+        public static IAbLog Logger => AbstractApplication.Log;
 
         /// <summary>
         /// Init logging mechanism

@@ -13,6 +13,8 @@ namespace WashAndGo.Model.ValueObject
 
         public double Size { get; set; }
 
+        public double SizeOpenTillRestart { get; set; }
+
         public Dictionary<GetNuberOfSizeOfAllGarbageFilesResult.Filecategories, double> fileCats { get; set; } = new Dictionary<GetNuberOfSizeOfAllGarbageFilesResult.Filecategories, double>();
     }
 }

@@ -9,6 +9,7 @@ namespace WashAndGo.View.UserControls
     using AbCommons.Helper;
     using Forms.Dialog;
     using LottieSharp;
+    using WashAndGo.Legacy;
 
     using Message = Forms.Dialog.Message;
 
@@ -151,13 +152,13 @@ namespace WashAndGo.View.UserControls
             // the path is empty, neither file exists and nothing opens.
             if (File.Exists(protocol))
             {
-                WashAndGo.Api.CleanProtocol.OpenZippedProtocol(protocol);
+                WashAndGo.Api.CleanProtocol.OpenZippedReport(protocol);
             }
             else
             {
                 if (File.Exists(zippedProtocol))
                 {
-                    WashAndGo.Api.CleanProtocol.OpenZippedProtocol(zippedProtocol);
+                    WashAndGo.Api.CleanProtocol.OpenZippedReport(zippedProtocol);
                 }
             }
         }
@@ -180,7 +181,7 @@ namespace WashAndGo.View.UserControls
                 Traces = 5400
             };
             (this.DataContext as WAndGoVM).CurrentState = WAndGoState.Result;
-            (this.DataContext as WAndGoVM).CurrentSearch.Status = WashAndGo.Api.StatusTypes.SpecialRequestPause;
+            (this.DataContext as WAndGoVM).CurrentSearch.Status = WashAndGo.Api.StatusType.SpecialRequestPause;
         }
 
         private void StartButton_Click(object sender, RoutedEventArgs e)

@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using AbCommons.Converter;
+using ResultTree = WashAndGo.Api.Results.ResultTree;
 using WashAndGo.Api.Results.ResultTree;
 using WashAndGo.Controller.Delegates;
 using WashAndGo.Framework.ErrorReporter;
@@ -76,39 +77,39 @@ namespace WashAndGo.View.UserControls {
                 {
                     // Red stays as the colour for a category not matched below.
                     Brush SetBrush = Brushes.Red;
-                    if (fc == ResultTree.GetNuberOfSizeOfAllGarbageFilesResult.Filecategories.TEMPFILE)
+                    if (fc == ResultTree.GetNuberOfSizeOfAllGarbageFilesResult.Filecategories.temp)
                     {
                         SetBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#F13C3F"));
 
                         Label_tmp.Text = mb + " MB";
                     }
 
-                    if (fc == ResultTree.GetNuberOfSizeOfAllGarbageFilesResult.Filecategories.WINUPDATEDOWNLOADFILE)
+                    if (fc == ResultTree.GetNuberOfSizeOfAllGarbageFilesResult.Filecategories.downloads)
                     {
                         SetBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#8A0000"));
 
                         Label_downloads.Text = mb + " MB";
                     }
 
-                    if (fc == ResultTree.GetNuberOfSizeOfAllGarbageFilesResult.Filecategories.WINDOWSUPDATELOGFILE)
+                    if (fc == ResultTree.GetNuberOfSizeOfAllGarbageFilesResult.Filecategories.logs)
                     {
                         SetBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FFA679"));
                         Label_logs.Text = mb + " MB";
                     }
 
-                    if (fc == ResultTree.GetNuberOfSizeOfAllGarbageFilesResult.Filecategories.REGISTRYINVALIDKEYS)
+                    if (fc == ResultTree.GetNuberOfSizeOfAllGarbageFilesResult.Filecategories.registry)
                     {
                         SetBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#00FFAB"));
                         Label_registry.Text = mb + " MB";
                     }
 
-                    if (fc == ResultTree.GetNuberOfSizeOfAllGarbageFilesResult.Filecategories.LOGFILE)
+                    if (fc == ResultTree.GetNuberOfSizeOfAllGarbageFilesResult.Filecategories.cache)
                     {
                         SetBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#9FD245"));
                         Label_cache.Text = mb + " MB";
                     }
 
-                    if (fc == ResultTree.GetNuberOfSizeOfAllGarbageFilesResult.Filecategories.SELF)
+                    if (fc == ResultTree.GetNuberOfSizeOfAllGarbageFilesResult.Filecategories.other)
                     {
                         SetBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#0082FF"));
                         Label_other.Text = mb + " MB";

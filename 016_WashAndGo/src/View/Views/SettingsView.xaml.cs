@@ -11,5 +11,13 @@ namespace WashAndGo.View.Views
         {
             InitializeComponent();
         }
+
+        /// <summary>
+        /// Scrolls the backup settings into view.
+        /// </summary>
+        public void ScrollToBackupBehaviour()
+        {
+            backupSettings.BringIntoView();
+        }
     }
 }

@@ -132,7 +132,7 @@ namespace WashAndGo.ViewModel.ViewModels
                 BackUps.Clear();
             // new Uri needs an absolute path; a relative or malformed BackupFolder throws
             // UriFormatException.
-            List<CleanProtocol> backUps = CleanProtocol.FormPath(new Uri(App.Settings.BackupFolder));
+            List<CleanProtocol> backUps = CleanProtocol.FromPath(new Uri(App.Settings.BackupFolder));
             if (backUps.Count > 0)
                 BackUps = backUps.OrderByDescending(p => p.Time).ToList();
         }

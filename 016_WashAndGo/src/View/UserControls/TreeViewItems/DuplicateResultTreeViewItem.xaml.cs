@@ -19,10 +19,10 @@ namespace WashAndGo.View.UserControls.TreeViewItems
             this.InitializeComponent();
             this.AppName = node.GetDisplayName(App.Settings.IsGermanLanguage);
             this.DataContext = this;
-            if(node.TreeNodeType == ResultTreeNodeType.DataResult)
+            if(node.TreeNodeType == ResultTreeNodeType.APPLICATION)
             {
                 // The size adds the clean data size to the number of file results.
-                var size = node.CleanDataSize + node.GetAllSubnodesOfType(ResultTreeNodeType.FileResult).Count();
+                var size = node.CleanDataSize + node.GetAllSubnodesOfType(ResultTreeNodeType.FILE).Count();
                 // The value is shown in three steps, each dividing by 1024; for example, 3,145,728
                 // becomes 3072 and then 3.00 and uses the third text. A size of 0 or less leaves
                 // SizeText empty.
@@ -41,7 +41,7 @@ namespace WashAndGo.View.UserControls.TreeViewItems
                         }
                     }
                 // The registry entry count is appended even when no size text was set.
-                var regs = this.m_node.GetAllSubnodesOfType(ResultTreeNodeType.RegistryResult).Count();
+                var regs = this.m_node.GetAllSubnodesOfType(ResultTreeNodeType.REGISTRY_KEY).Count();
                 if (regs > 0)
                     this.SizeText += string.Format(App.Settings.GetTranslatedString("dlg.forms.cleaner.main.sri.reg"), regs);
             }
