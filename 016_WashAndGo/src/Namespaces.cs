@@ -18,3 +18,8 @@ namespace AbCommons.Singleton { }
 namespace AbCommons.Threads { }
 namespace AbCommons.Types { }
 namespace AbDefault.ViewModel.ViewModels.Support { }
+namespace AbCommons.Images { }
+namespace AbHelper { }
+namespace AbUpdate { }
+namespace AbLanguage.Wpf { }
+namespace AbLanguage.AbLanguage { }

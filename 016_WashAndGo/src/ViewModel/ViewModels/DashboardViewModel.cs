@@ -2,6 +2,7 @@ using AbCommons.Commands;
 using AbCommons.Helper;
 using AbCommons.ViewModels;
 using AbLanguage;
+using AbLanguage.Wpf;
 using AbLog.Commons.Interfaces;
 using LiveCharts;
 using System;

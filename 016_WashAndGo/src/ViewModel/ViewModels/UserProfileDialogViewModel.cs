@@ -1,4 +1,5 @@
 using AbCommons.Commands;
+using AbCommons.Images;
 using AbCommons.ViewModels;
 using AbGui.Controls.Dialogs.AbMessageBox.Interfaces;
 using AbLog.Commons.Interfaces;
