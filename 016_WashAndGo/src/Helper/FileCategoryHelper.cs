@@ -33,17 +33,14 @@ namespace WashAndGo.Helper
                 case Filecategories.downloads:
                     return CreateBrush("#8A0000");
                 case Filecategories.logs:
-                case Filecategories.logfiles:
                     return CreateBrush("#FFA679");
                 case Filecategories.registry:
                     return CreateBrush("#00FFAB");
                 case Filecategories.cache:
-                case Filecategories.misc:
                     return CreateBrush("#9FD245");
                 case Filecategories.recycle:
                     return CreateBrush("#7A4DFF");
                 case Filecategories.winUpdate:
-                case Filecategories.winupdates:
                     return CreateBrush("#FFC400");
                 default:
                     return CreateBrush("#0082FF");

@@ -19,14 +19,15 @@ namespace WashAndGo.Api.Results.ResultTree
         OfficeMeta,
         RepairRegistry,
         BrowserData,
-        // Names the program's category views use; the scan's grouping does not produce them.
-        Download,
+        // Names the program's category views use: three the scan's grouping does not produce, and
+        // the scan's categories under their other names.
         DirectX,
         Windows,
-        Browser,
-        TemporaryFiles,
-        RecycleBin,
         Thumbnails,
-        LogFiles
+        Download = Downloads,
+        Browser = BrowserData,
+        TemporaryFiles = Temp,
+        RecycleBin = Recycle,
+        LogFiles = Logs
     }
 }

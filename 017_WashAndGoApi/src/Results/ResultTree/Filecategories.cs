@@ -28,11 +28,11 @@ namespace WashAndGo.Api.Results.ResultTree
         cache,
         none,
         winUpdate,
-        // The categories a cleaning result's fileCats counts the freed space under.
-        logfiles,
-        misc,
-        uncritical,
-        winupdates
+        // The names the program's result views read the same categories under.
+        logfiles = logs,
+        misc = cache,
+        uncritical = other,
+        winupdates = winUpdate
     }
 
     public static class FilecategoriesExtensions
@@ -47,20 +47,15 @@ namespace WashAndGo.Api.Results.ResultTree
             switch (category)
             {
                 case CleaningCategory.Temp:
-                case CleaningCategory.TemporaryFiles:
                     return Filecategories.temp;
                 case CleaningCategory.Downloads:
-                case CleaningCategory.Download:
                     return Filecategories.downloads;
                 case CleaningCategory.Recycle:
-                case CleaningCategory.RecycleBin:
                     return Filecategories.recycle;
                 case CleaningCategory.Logs:
-                case CleaningCategory.LogFiles:
                     return Filecategories.logfiles;
                 case CleaningCategory.Cache:
                 case CleaningCategory.BrowserData:
-                case CleaningCategory.Browser:
                 case CleaningCategory.DirectX:
                 case CleaningCategory.Thumbnails:
                     return Filecategories.misc;
