@@ -11,7 +11,6 @@ namespace WashAndGo.View.UserControls
     using LottieSharp;
     using WashAndGo.Legacy;
 
-    using Message = Forms.Dialog.Message;
 
     public partial class Analyze : UserControl
     {
