@@ -153,21 +153,31 @@ namespace WashAndGo.Api
 
         /// <summary>
         /// Writes the report beside the backup as "&lt;archive&gt;.pdf.zip" or ".txt.zip" and the
-        /// protocol as "&lt;archive&gt;.wagcp"; without a report only the protocol is written.
+        /// protocol as "&lt;archive&gt;.wagcp", with full paths; without a report only the protocol is written.
         /// </summary>
-        public Model.CleanProtocol CreateProtocol(ReportBase report)
+        public CleanProtocol CreateProtocol(ReportBase report)
         {
-            var archiveName = Path.GetFileName(Backup.BackupFile.LocalPath);
+            string reportArchive = null;
             if (report != null)
             {
                 var reportFile = Backup.BackupFile.LocalPath + (report is TextReport ? ".txt" : ".pdf");
                 report.CreateReport(new Uri(reportFile), Backup.HasBackup, Backup.Version.ToString(CultureInfo.InvariantCulture), Cancelled);
                 UnzipHelper.FileToZip(reportFile);
-                Result.ReportFile = reportFile + ".zip";
+                reportArchive = Result.ReportFile = reportFile + ".zip";
             }
 
-            return Model.CleanProtocol.Create(Log, Backup.Folder, archiveName, !string.IsNullOrEmpty(Backup.UserDefinedPassword),
-                FileGarbageMegaBytes, FileDeletedMegaBytes, TracesToBeDeletedCount);
+            var protocol = new CleanProtocol
+            {
+                BackupFile = Backup.HasBackup ? Backup.BackupFile.LocalPath : null,
+                PdfFile = reportArchive,
+                ProtocolFile = Backup.BackupFile.LocalPath + ".wagcp",
+                Time = DateTime.Now,
+                TracesCount = TracesToBeDeletedCount,
+                FileGarbageMegaBytes = FileGarbageMegaBytes,
+                HasUserDefinedPassword = !string.IsNullOrEmpty(Backup.UserDefinedPassword)
+            };
+            protocol.Save();
+            return protocol;
         }
 
         private static void AddGroup(WgoResults results, string name, IEnumerable<AbstractState> states)

@@ -2,7 +2,9 @@ using AbCommons.Helper;
 using AbLog.Commons.Interfaces;
 using System;
 using System.IO;
+using System.Linq;
 using WashAndGo.Commons.Model.Enums;
+using WashAndGo.Model.Enums;
 
 namespace WashAndGo.Helper
 {
@@ -56,7 +58,8 @@ namespace WashAndGo.Helper
                     DeleteByPostfix(fixedDeleteTime, App.Settings.BackupDirectory, ".wagcp", log);
                     DeleteByPostfix(fixedDeleteTime, App.Settings.BackupDirectory, ".bk.pdf.zip", log);
                     DeleteByPostfix(fixedDeleteTime, App.Settings.BackupDirectory, ".bk.txt.zip", log);
-                    DeleteByPostfix(fixedDeleteTime, App.Settings.BackupDirectory, ".bk.pdf.wgreg", log);
+                    DeleteByPostfix(fixedDeleteTime, App.Settings.BackupDirectory, ".bk.wgreg", log);
+                    DeleteOldestBackupsOverSize(App.Settings.BackupDirectory, App.Settings.SelectedMaxBackupSize, log);
                 }
             }
             catch (Exception e)
@@ -89,6 +92,39 @@ namespace WashAndGo.Helper
 
                 default:
                     return now.AddMonths(-2);
+            }
+        }
+
+        /// <summary>
+        /// Deletes the oldest archives while the archives in the folder together are larger than
+        /// the chosen size; Unlimited deletes none.
+        /// </summary>
+        private static void DeleteOldestBackupsOverSize(string folder, MaxBackupSize maxBackupSize, IAbLog log)
+        {
+            long gigaBytes;
+            switch (maxBackupSize)
+            {
+                case MaxBackupSize.OneGB: gigaBytes = 1; break;
+                case MaxBackupSize.TwoGB: gigaBytes = 2; break;
+                case MaxBackupSize.FiveGB: gigaBytes = 5; break;
+                case MaxBackupSize.TenGB: gigaBytes = 10; break;
+                default: return;
+            }
+
+            var archives = new DirectoryInfo(folder).GetFiles("*.bk").OrderBy(file => file.CreationTime).ToList();
+            var size = archives.Sum(file => file.Length);
+            foreach (var archive in archives.TakeWhile(file => size > gigaBytes * 1024 * 1024 * 1024))
+            {
+                try
+                {
+                    log?.Info($"Backups are larger than {maxBackupSize}, removing file '{archive.FullName}'");
+                    archive.Delete();
+                    size -= archive.Length;
+                }
+                catch (Exception e)
+                {
+                    log?.Error($"Error while removing file '{archive.FullName}'", e);
+                }
             }
         }
 

@@ -63,6 +63,7 @@ namespace WashAndGo.ViewModel.ViewModels
             InitCommands();
             InitCollectionViewSources();
             LoadBackups();
+            CleanProtocol.CleanProtocolSaved += (sender, args) => ReloadBackups();
         }
 
         private void InitCollectionViewSources()

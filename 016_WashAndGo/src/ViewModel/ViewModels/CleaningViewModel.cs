@@ -72,6 +72,17 @@ namespace WashAndGo.ViewModel.ViewModels
         public ICommand CancelBackupCommand { get; }
         public ICommand CancelCleaningCommand { get; }
 
+        /// <summary>
+        /// The scan-and-clean service with the program's name, version and texts; the PDF report
+        /// gets the program's images (Resources/Images/Report).
+        /// </summary>
+        public static WgoApiService CreateWgoApiService(IAbLog log, CleaningResultService cleaningResultService)
+        {
+            Uri ReportImage(string name) => new Uri($"pack://application:,,,/WashAndGo;component/Resources/Images/Report/{name}.png");
+            return WgoApiFactory.CreateWgoApiService(log, AbstractApplication.AppInformation.AppName, cleaningResultService, AbstractApplication.Language.GetTranslation,
+                AbstractApplication.AppInformation.Version, ReportImage("Logo"), ReportImage("Header"), ReportImage("Footer"), ReportImage("Watermark"));
+        }
+
         public CleaningViewModel(WashAndGoBaseViewModel washAndGoBaseViewModel, IAbLog log)
         {
             _washAndGoBaseViewModel = washAndGoBaseViewModel;
@@ -80,8 +91,7 @@ namespace WashAndGo.ViewModel.ViewModels
 
             CleaningResultService = new CleaningResultService(log, AbstractApplication.AppInformation);
             WorkerService = new WorkerService(CleaningResultService);
-            _wgoApiService = WgoApiFactory.CreateWgoApiService(log, AbstractApplication.AppInformation.AppName, CleaningResultService,
-                AbstractApplication.Language.GetTranslation, AbstractApplication.AppInformation.Version, null, null, null, null);
+            _wgoApiService = CreateWgoApiService(log, CleaningResultService);
 
             IntroductionStepViewModel = new IntroductionStepViewModel(log, this, WorkerService);
             ScanningStepViewModel = new ScanningStepViewModel(log, this);
