@@ -1,8 +1,10 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows;
@@ -70,6 +72,11 @@ namespace WashAndGo
             if (commandLineResult != null)
             {
                 _log.Error("Command line", commandLineResult);
+            }
+            else if (e.Args.Contains("-uninstall", StringComparer.OrdinalIgnoreCase))
+            {
+                // The uninstall is reported and the application shuts down: the start ends here.
+                return;
             }
 
             Settings = WashAndGoSettings.Load();
