@@ -58,9 +58,11 @@ namespace WashAndGo.ViewModel.ViewModels
             set
             {
                 // Any view change clears the cancelled flag, so a cancelled cleaning scan never
-                // carries over into the next visit.
+                // carries over into the next visit, and closes the statistics, which lie over every view.
                 SetProperty(ref _selectedView, value);
                 _washAndGoBaseViewModel.CleaningViewModel.ScanCancelled = false;
+                IsStatisticsShown = false;
+                ShowStatisticsButton = true;
             }
         }
 
