@@ -192,6 +192,7 @@ namespace FusionComparison.AsyncWorker
                             DuplicateScanFinishedEvent((List<DuplicateBlock>)CanceledResults, Analytics);
                             return;
 
+                        case ContinueCleaningDialog.Results.No:
                         case ContinueCleaningDialog.Results.Cancel:
                             Analytics.ProcessCanceled = true;
                             ProcessCancelEvent(Analytics);
