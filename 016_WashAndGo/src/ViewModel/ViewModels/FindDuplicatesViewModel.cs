@@ -324,14 +324,14 @@ namespace WashAndGo.ViewModel.ViewModels
         }
 
         /// <summary>
-        /// The chosen files of every block; a block whose files are all chosen keeps its first
+        /// The chosen files of the blocks shown; a block whose files are all chosen keeps its first
         /// file, the original.
         /// </summary>
         private List<DeletionCandidate> GetDeletionCandidates()
         {
             var candidates = new List<DeletionCandidate>();
             ulong group = 0;
-            foreach (var block in _foundBlocks)
+            foreach (var block in DuplicateBlocks)
             {
                 group++;
                 var keepOriginal = block.Duplicates.All(duplicate => duplicate.IsSelected);
