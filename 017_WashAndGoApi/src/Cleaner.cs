@@ -141,11 +141,12 @@ namespace WashAndGo.Api
             Result.SizeInMB = (double)deletedBytes / ResultFunctions.MEGABYTE_FACTOR;
             Result.Duration = DateTime.Now - start;
             var deletedNames = deleted.Select(state => state.FileName.ToLowerInvariant()).ToList();
+            var scannerKeys = CleanedKeys.Except(_input.BadKeysFromPatterns).Select(key => key.UIPath.ToLowerInvariant()).ToList();
             foreach (var category in _input.CleaningModeResult.CleaningCategoryResults.Where(category => category.IsSelected))
             {
                 var categoryFiles = deleted.Where(state => category.Items.Contains(state.FileName.ToLowerInvariant())).ToList();
                 Result.CategoryResults.Add(new CleaningCategoryResult(category.CleaningCategory, (double)categoryFiles.Sum(state => state.Size) / ResultFunctions.MEGABYTE_FACTOR,
-                    categoryFiles.Count + category.RegistryKeyStates.Count(state => registryStates.Contains(state))));
+                    categoryFiles.Count + category.RegistryKeyStates.Count(state => registryStates.Contains(state)) + scannerKeys.Count(category.Items.Contains)));
             }
 
             Log?.Info($"Cleaning done: {FilesDeletedCount} files, {DeletedRegistryKeyCount} registry entries, {notDeleted.Count} not deleted");

@@ -49,61 +49,73 @@ namespace RegCleaner
         /// </summary>
         public List<string> IgnoreKeyList { get; } = new List<string>();
 
+        /// <summary>
+        /// The scan is done when this returns; the task handed back is finished. A scanner that
+        /// cannot start is logged and leaves no findings.
+        /// </summary>
         public Task ScanAllAsync(RegScannerTypes types, CancellationToken token)
         {
-            return Task.Run(() =>
+            var scanner = new AbScanner();
+            try
             {
-                var scanner = new AbScanner();
                 scanner.Init(_blacklistFile);
-                foreach (var path in IgnoreKeyList)
+            }
+            catch (Exception ex)
+            {
+                _log?.Error("Registry scanner could not start", ex);
+                FoundBadKeys = new Dictionary<RegScannerTypes, HashSet<BadRegistryKey>>();
+                return Task.CompletedTask;
+            }
+
+            foreach (var path in IgnoreKeyList)
+            {
+                foreach (RegistryView view in Enum.GetValues(typeof(RegistryView)))
                 {
-                    foreach (RegistryView view in Enum.GetValues(typeof(RegistryView)))
-                    {
-                        scanner.AddEntryToBlackList(path, view);
-                    }
+                    scanner.AddEntryToBlackList(path, view);
+                }
+            }
+
+            scanner.OnScannerProgress += e =>
+            {
+                if (e.Exception != null)
+                {
+                    _log?.Error("Registry scanner failed", e.Exception);
                 }
 
-                scanner.OnScannerProgress += e =>
+                // The scanners still to come are skipped.
+                if (token.IsCancellationRequested)
                 {
-                    if (e.Exception != null)
+                    foreach (var instance in scanner.Scanners)
                     {
-                        _log?.Error("Registry scanner failed", e.Exception);
+                        instance.ShouldExecute = false;
                     }
+                }
+            };
+            scanner.ScanRegistry();
+            token.ThrowIfCancellationRequested();
 
-                    // The scanners still to come are skipped.
-                    if (token.IsCancellationRequested)
-                    {
-                        foreach (var instance in scanner.Scanners)
-                        {
-                            instance.ShouldExecute = false;
-                        }
-                    }
-                };
-                scanner.ScanRegistry();
-                token.ThrowIfCancellationRequested();
-
-                var found = new Dictionary<RegScannerTypes, HashSet<BadRegistryKey>>();
-                foreach (var item in scanner.ResultItems)
+            var found = new Dictionary<RegScannerTypes, HashSet<BadRegistryKey>>();
+            foreach (var item in scanner.ResultItems)
+            {
+                var type = GetRegScannerType(item.ScanType);
+                var badKey = GetBadRegistryKey(item, type);
+                // AbScanner's ignore list matches a value by its ValueName only.
+                if (!types.HasFlag(type) || IgnoreKeyList.Contains(badKey.UIPath))
                 {
-                    var type = GetRegScannerType(item.ScanType);
-                    var badKey = GetBadRegistryKey(item, type);
-                    // AbScanner's ignore list matches a value by its ValueName only.
-                    if (!types.HasFlag(type) || IgnoreKeyList.Contains(badKey.UIPath))
-                    {
-                        continue;
-                    }
-
-                    if (!found.TryGetValue(type, out var keys))
-                    {
-                        found[type] = keys = new HashSet<BadRegistryKey>();
-                    }
-
-                    keys.Add(badKey);
+                    continue;
                 }
 
-                FoundBadKeys = found;
-                _log?.Info($"Registry scan found {BadRegistryKeysCount} keys");
-            }, token);
+                if (!found.TryGetValue(type, out var keys))
+                {
+                    found[type] = keys = new HashSet<BadRegistryKey>();
+                }
+
+                keys.Add(badKey);
+            }
+
+            FoundBadKeys = found;
+            _log?.Info($"Registry scan found {BadRegistryKeysCount} keys");
+            return Task.CompletedTask;
         }
 
         /// <summary>

@@ -113,12 +113,15 @@ namespace WashAndGo.Tests.Api
                     .Select(item => RegScanner.GetBadRegistryKey(item, RegScanner.GetRegScannerType(item.ScanType))).Distinct().ToList();
                 Assert.Equal(new[] { @"HKEY_CURRENT_USER\" + count + @"\" + stale, @"HKEY_CLASSES_ROOT\.wgempty" }, keys.Select(key => key.UIPath));
                 var express = search.CleaningModeResults.Single(result => result.CleaningMode == CleaningMode.Express);
+                // The search puts the scanner's findings under Registry (ResultFunctions.GetCleaningModeResults).
+                express.AddItems(CleaningCategory.Registry, keys.Select(key => key.UIPath).ToList());
                 var input = new CleaningInput(express, new BadRegistryKey[0], keys, RegScannerTypes.RegistryLeftovers | RegScannerTypes.SoftwareIssue, null, new long[0], new string[0]);
                 var cleaner = new Cleaner(_log, input, new Backup(search, Path.Combine(_root, "Backups"), false, 3.1), true);
 
                 Run(cleaner);
 
                 Assert.Equal(2, cleaner.DeletedRegistryKeyCount);
+                Assert.Equal(2, cleaner.Result.CategoryResults.Single(category => category.CleaningCategory == CleaningCategory.Registry).ItemsDeleted);
                 Assert.Null(Registry.ClassesRoot.OpenSubKey(".wgempty"));
                 using (var key = Registry.CurrentUser.OpenSubKey(count))
                 {

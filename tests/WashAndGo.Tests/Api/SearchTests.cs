@@ -136,6 +136,9 @@ namespace WashAndGo.Tests.Api
             var temp = search.CleaningModeResults[0].CleaningCategoryResults.Single(category => category.CleaningCategory == CleaningCategory.Temp);
             Assert.Equal(2, Math.Floor(temp.SizeInMB));
             Assert.Equal(6, search.NumberOfFilesAndDirsToBeDeletedOrChanged);
+            // The registry scanner cannot start here (AbScanner.Init needs the Windows system folder).
+            Assert.Contains("Registry scanner could not start", File.ReadAllText(_log.LogFile));
+            Assert.Empty(search.RegScanner.FoundBadKeys);
         }
 
         [Fact]

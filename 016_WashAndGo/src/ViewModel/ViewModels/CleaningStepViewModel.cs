@@ -131,6 +131,7 @@ public class CleaningStepViewModel : BaseViewModel
 		ProgressValue = 0;
 		RemovedEntries = 0L;
 		FreedSpace = 0.0;
+		ShowFinishedAnimation = false;
 		// Each run starts in the backup phase again, so Cancel targets the backup first.
 		BackupStep = BackupSteps.BackupCreating;
 	}

@@ -111,7 +111,7 @@ namespace WashAndGo.ViewModel.ViewModels
         /// </summary>
         public void StartScan()
         {
-            var search = _wgoApiService.PrepareScan(App.Settings.CleaningExceptions.Select(exception => exception.Text), App.Settings.IsGermanLanguage);
+            var search = _wgoApiService.PrepareScan(App.Settings.CleaningExceptions.Where(exception => exception.IsChecked).Select(exception => exception.Text), App.Settings.IsGermanLanguage);
             if (!ApplicationCheckHelper.CheckForRunningBrowsers(ExternalApplicationPolicy.AskFirst, search, AbstractApplication.Language.GetTranslation, _log, _washAndGoBaseViewModel.MainWindowViewModel))
             {
                 _log?.Info("Scan not started: running browsers");
