@@ -52,20 +52,12 @@ namespace WashAndGo
         {
             base.OnStartup(e);
 
-            var appInformation = new AppInformation
-            {
-                CompanyName = "Obrotia",
-                AppName = "WashAndGo",
-                Version = double.Parse(Assembly.GetExecutingAssembly().GetName().Version.ToString(2), CultureInfo.InvariantCulture),
-#if DEBUG
-                DebugMode = true,
-#endif
-            };
+            var appInformation = CreateAppInformation();
             _log = new FileLog(Path.Combine(ApplicationPathHelper.GetApplicationLocalAppDataPath(appInformation), "WashAndGo.log"));
             AbLogInstance.Instance = _log;
 
             AbstractApplication.AppInformation = appInformation;
-            AbstractApplication.Language = new AbLanguage.Language(ReadStringTable());
+            AbstractApplication.Language = new AbLanguage.Language(ReadStringTable(Resources));
             AbstractApplication.Log = _log;
 
             var commandLineResult = CommandLineApi.ExecuteCommandLineCommandsAndShutdownIfNecessary(e.Args);
@@ -101,12 +93,29 @@ namespace WashAndGo
         }
 
         /// <summary>
-        /// The strings of the application's resources (the merged string table), by key.
+        /// The program's information (its local data folder, version and debug flag), also that of
+        /// the scheduled cleanup.
         /// </summary>
-        private Dictionary<string, string> ReadStringTable()
+        public static AppInformation CreateAppInformation()
+        {
+            return new AppInformation
+            {
+                CompanyName = "Obrotia",
+                AppName = "WashAndGo",
+                Version = double.Parse(Assembly.GetExecutingAssembly().GetName().Version.ToString(2), CultureInfo.InvariantCulture),
+#if DEBUG
+                DebugMode = true,
+#endif
+            };
+        }
+
+        /// <summary>
+        /// The strings of the given resources' merged dictionaries (the string table), by key.
+        /// </summary>
+        public static Dictionary<string, string> ReadStringTable(ResourceDictionary resources)
         {
             var strings = new Dictionary<string, string>();
-            foreach (var dictionary in Resources.MergedDictionaries)
+            foreach (var dictionary in resources.MergedDictionaries)
             {
                 foreach (DictionaryEntry entry in dictionary)
                 {

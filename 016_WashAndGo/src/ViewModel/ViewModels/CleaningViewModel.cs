@@ -212,7 +212,7 @@ namespace WashAndGo.ViewModel.ViewModels
             });
         }
 
-        private static ReportType GetReportType(ReportFileType reportFileType)
+        public static ReportType GetReportType(ReportFileType reportFileType)
         {
             switch (reportFileType)
             {

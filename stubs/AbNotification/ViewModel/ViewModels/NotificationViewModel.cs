@@ -5,5 +5,8 @@ namespace AbNotification.ViewModel.ViewModels
 {
     public class NotificationViewModel : INotificationViewModel
     {
+        public string Title { get; set; }
+
+        public string Text { get; set; }
     }
 }
