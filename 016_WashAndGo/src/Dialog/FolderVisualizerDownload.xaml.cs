@@ -15,6 +15,7 @@ namespace WashAndGo.Dialog
     {
         private string m_zipFile;
         private WebClient m_client;
+        private bool m_unpacking;
         public static bool Exsits
         {
             get
@@ -49,7 +50,7 @@ namespace WashAndGo.Dialog
             m_client = new WebClient();
             m_client.DownloadFileCompleted += new AsyncCompletedEventHandler(m_client_DownloadFileCompleted);
             m_client.DownloadProgressChanged += new DownloadProgressChangedEventHandler(m_client_DownloadProgressChanged);
-            m_client.DownloadFileAsync(new Uri("http://obrotia.de/FolderVisualizer.zip"), m_zipFile);
+            m_client.DownloadFileAsync(new Uri("https://obrotia.de/FolderVisualizer.zip"), m_zipFile);
             Settings.LanguageChanged += delegate { setLang(); };
             setLang();            
         }
@@ -106,6 +107,7 @@ namespace WashAndGo.Dialog
             // Entpacken über Thread
             this.Cursor = Cursors.Wait;
             m_cancel.IsEnabled = false;
+            m_unpacking = true;
             ThreadPool.QueueUserWorkItem(delegate
             {
                 WashAndGo.Api.UnzipHelper ziphelper = new WashAndGo.Api.UnzipHelper(AbLogHelper.AbLogInstance.Instance, new Uri(m_zipFile), "");
@@ -114,6 +116,7 @@ namespace WashAndGo.Dialog
                     result = result.Insert(result.Length, @"\");
                 result = result.Insert(result.Length, @"Obrotia\WashAndGo\FolderVisualizer\");
                 bool bSilentMode = true;
+                Exception error = null;
                 try
                 {
                     ziphelper.Restore(result, ref bSilentMode, true, null);
@@ -122,23 +125,43 @@ namespace WashAndGo.Dialog
                 {
                     // retry after 5 sec and if works - done
                     System.Threading.Thread.Sleep(5000);
-                    ziphelper.Restore(result, ref bSilentMode, true, null);
+                    try
+                    {
+                        ziphelper.Restore(result, ref bSilentMode, true, null);
+                    }
+                    catch (Exception ex)
+                    {
+                        error = ex;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    error = ex;
                 }
                 this.Dispatcher.Invoke(new ThreadStart(delegate
                 {
+                    m_unpacking = false;
                     this.Cursor = Cursors.Arrow;
-                    DialogResult = true;
+                    if (error != null)
+                        MessageBox.Show(error.Message, Settings.Language.GetEntry("msgtitle.error"),
+                            MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
+                    DialogResult = error == null;
                 }));
             });
         }
 
         /// <summary>
-        /// Löscht die heruntergeladene Datei, wenn der Dialog geschlossen wird
+        /// Löscht die heruntergeladene Datei, wenn der Dialog geschlossen wird; während des Entpackens bleibt er offen
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
         private void Window_Closing(object sender, CancelEventArgs e)
         {
+            if (m_unpacking)
+            {
+                e.Cancel = true;
+                return;
+            }
             m_client.DownloadFileCompleted -= new AsyncCompletedEventHandler(m_client_DownloadFileCompleted);
             m_client.DownloadProgressChanged -= new DownloadProgressChangedEventHandler(m_client_DownloadProgressChanged);
             try
