@@ -123,8 +123,9 @@ namespace WashAndGo.Services
                 OnAppListProgressEventUpdated(new ProgressUpdatedEventArgs(25, UninstallingProgressStep.Detecting, isRefreshing));
 
                 // Newest first, so FirstOrDefault in the loop picks the most recent run among
-                // records inside an app's folder.
-                IOrderedEnumerable<PrefetchFileInfo> prefetches = GetPrefetchInfoFromRaw(rawPrefetches, dirs).OrderByDescending(i => i.LastRun);
+                // records inside an app's folder. Records that failed to parse come as null and
+                // are left out.
+                IOrderedEnumerable<PrefetchFileInfo> prefetches = GetPrefetchInfoFromRaw(rawPrefetches, dirs).Where(i => i != null).OrderByDescending(i => i.LastRun);
 
                 _log?.Info($"Filtered {prefetches.Count()} prefetch records inside known app folders.");
 
@@ -151,11 +152,11 @@ namespace WashAndGo.Services
                         return;
                     }
 
-                    // Null entries are possible because GetPrefetchInfoFromRaw yields null for
-                    // records that failed to parse.
+                    // The location gets a trailing backslash so only its own folder and subfolders
+                    // match; an empty location matches no record.
                     var matchingPrefetch = prefetchList.FirstOrDefault(prefetch =>
-                        prefetch != null && prefetch.ExecutableDirectories != null &&
-                        prefetch.ExecutableDirectories.Any(d => IsSubDir(d, installPath)));
+                        prefetch != null && prefetch.ExecutableDirectories != null && installPath.Length > 0 &&
+                        prefetch.ExecutableDirectories.Any(d => IsSubDir(d, EnsureBackslash(installPath))));
 
                     // Apps with no matching prefetch record get null LastRun and RunCount.
                     result.Add(new InstalledAppInfoEx(app, matchingPrefetch?.LastRun, matchingPrefetch?.RunCount));
@@ -444,6 +445,9 @@ namespace WashAndGo.Services
 
         private IEnumerable<InstalledAppInfo> GetAppInfoFromUninstallRegistry(RegistryKey regKey)
         {
+            // A missing uninstall key, as on a fresh user profile, has no entries.
+            if (regKey == null)
+                yield break;
             string[] subKeyNames = regKey.GetSubKeyNames();
 
             foreach (var subKeyName in subKeyNames)
