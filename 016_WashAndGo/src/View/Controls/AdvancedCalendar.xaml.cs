@@ -50,7 +50,7 @@ namespace WashAndGo.View.Controls
         /// <summary>
         /// Index handlers set this before they write SelectedDate, so OnSelectedDateChanged does
         /// not rebuild indices from a date they just produced. It is cleared after every date
-        /// change.
+        /// change, and by the handler after its write, also when the date stayed the same.
         /// </summary>
         private bool _lockSelectedDate;
 
@@ -104,6 +104,10 @@ namespace WashAndGo.View.Controls
             _selectedMonth = DateTime.Now.Month;
             _selectedYear = DateTime.Now.Year;
 
+            // Each calendar fills its own lists; the registered defaults are one instance for all.
+            Months = new ObservableCollection<string>();
+            Years = new ObservableCollection<string>();
+
             // Month names are rebuilt whenever the application language changes.
             AbstractApplication.Language.LanguageChanged += OnLanguageChanged;
 
@@ -137,7 +141,7 @@ namespace WashAndGo.View.Controls
         {
             var calendar = (AdvancedCalendar)d;
             
-            if (!calendar._lockSelectedDate)
+            if (!calendar._lockSelectedDate && calendar.SelectedDate.HasValue)
             {
                 calendar.DateToIndices();
             }
@@ -159,6 +163,7 @@ namespace WashAndGo.View.Controls
             calendar._lockSelectedDate = true;
             
             calendar.SelectedDate = calendar.GetSelectedDate();
+            calendar._lockSelectedDate = false;
 
             // CreateDays replaced the Days list, so the day index is applied again against it.
             calendar.SelectedDayIndex = calendar._selectedDay - 1;
@@ -175,6 +180,7 @@ namespace WashAndGo.View.Controls
             calendar._lockSelectedDate = true;
             
             calendar.SelectedDate = calendar.GetSelectedDate();
+            calendar._lockSelectedDate = false;
         }
 
         private static void OnSelectedYearIndexChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -182,7 +188,7 @@ namespace WashAndGo.View.Controls
             var calendar = (AdvancedCalendar)d;
 
             // -1 is what Years.IndexOf gives when the year is not listed. The list is rebuilt
-            // starting at the selected date's year.
+            // starting at the selected date's year, and that year is selected in it.
             if ((int)e.NewValue == -1)
             {
                 var year = calendar.SelectedDate.Value.Year;
@@ -190,6 +196,7 @@ namespace WashAndGo.View.Controls
                 calendar.CreateYears(year);
 
                 calendar._selectedYear = year;
+                calendar.SelectedYearIndex = calendar.Years.IndexOf($"{year}");
             }
             else
             {
@@ -201,6 +208,7 @@ namespace WashAndGo.View.Controls
             calendar._lockSelectedDate = true;
             
             calendar.SelectedDate = calendar.GetSelectedDate();
+            calendar._lockSelectedDate = false;
 
             calendar.SelectedDayIndex = calendar._selectedDay - 1;
         }
