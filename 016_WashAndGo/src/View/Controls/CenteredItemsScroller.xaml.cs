@@ -203,6 +203,12 @@ namespace WashAndGo.View.Controls
 
         private void ChangeSelectionByIndex(int index)
         {
+            // An index outside the items, as on an empty list, moves nothing.
+            if (index < 0 || index >= this.PART_List.Items.Count)
+            {
+                return;
+            }
+
             this.SelectedIndex = index;
             // SelectedItem is updated only here. Setting SelectedIndex directly moves the list but
             // leaves SelectedItem as it was.
