@@ -84,7 +84,8 @@ namespace WashAndGo.ViewModel.ViewModels
         /// </summary>
         private void StartRelocating()
         {
-            if (MoveOldBackups)
+            // A saved folder that no longer exists has no backups to move.
+            if (MoveOldBackups && Directory.Exists(App.Settings.BackupDirectory))
                 MoveDirectory(App.Settings.BackupDirectory, BackupDirectory);
 
             // Saved even when some files could not be moved; those failures are only logged.
