@@ -320,7 +320,7 @@ namespace WashAndGo.ViewModel.ViewModels {
                     time = new TimeSpan(_automationSettings.ScheduleSettings.StartDate.Hour, _automationSettings.ScheduleSettings.StartDate.Minute, 0);
                     //Set next start date
                     _nextRunTime = FindNextDayOfMonth(_automationSettings.ScheduleSettings.DayOfTheMonth, GetStartDateOrNextDate(_automationSettings.ScheduleSettings.StartDate, DateTime.Today.AddDays(1), time),
-                    _automationSettings.ScheduleSettings.Interval);
+                    _automationSettings.ScheduleSettings.Interval, _automationSettings.ScheduleSettings.StartDate.Month);
                     break;
 
                 case ScheduleIntervalType.Single:
@@ -375,13 +375,13 @@ namespace WashAndGo.ViewModel.ViewModels {
         }
         
         /// <summary>
-        /// Finds next day of the month from the list of days on or after given a date
+        /// Finds next day of the month on or after given a date, in the start month or a month
+        /// a whole number of intervals after it, as the plan's monthly trigger runs
         /// </summary>
-        private DateTime FindNextDayOfMonth(int dayOfTheMonth, DateTime startDate, short interval) {
-            while (startDate.Day != dayOfTheMonth) {
+        private DateTime FindNextDayOfMonth(int dayOfTheMonth, DateTime startDate, short interval, int startMonth) {
+            while (startDate.Day != dayOfTheMonth || (startDate.Month - startMonth + 12) % interval != 0) {
                 startDate = startDate.AddDays(1);
             }
-            startDate = startDate.AddMonths(interval-1);
             return startDate;
         }
         
