@@ -115,7 +115,7 @@ namespace WashAndGo.ViewModel.ViewModels
         private bool CanRun(object obj)
         {
             var executableExists = !string.IsNullOrWhiteSpace(Executable) && File.Exists(Executable);
-            var isAppNotUninstaller = string.IsNullOrWhiteSpace(UninstallExecutable) || !UninstallExecutable.StartsWith(Executable);
+            var isAppNotUninstaller = string.IsNullOrWhiteSpace(UninstallExecutable) || Executable == null || !UninstallExecutable.StartsWith(Executable);
             return executableExists && isAppNotUninstaller;
         }
 
