@@ -38,7 +38,8 @@ namespace WashAndGo.Controls
 
         private void UpdateCount(object sender, ElapsedEventArgs e)
         {
-            if (IsRunning)
+            // The timer runs on a pool thread; the control is read on its own thread.
+            if (Dispatcher.Invoke(() => IsRunning))
                 return;
             if (_checkedCount == _displayedCount)
             {
@@ -122,7 +123,8 @@ namespace WashAndGo.Controls
                 }
                 catch
                 {
-                    return System.Int64.Parse(m_checkedCount.Text);
+                    // The shown count may carry group separators, e.g. "1,234".
+                    return System.Int64.Parse(m_checkedCount.Text, System.Globalization.NumberStyles.Number);
                 }
             }
             set
