@@ -63,6 +63,12 @@ namespace WashAndGo.View.UserControls {
             // NaN as its width.
             var Single = PIXEL / Sum;
             int index = 0;
+            // Segments and labels of categories the new result lacks do not keep the last result's
+            // widths and texts.
+            foreach (var segment in new[] { p1, p2, p3, p4, p5, p6 })
+                segment.Width = 0;
+            foreach (var label in new[] { Label_tmp, Label_downloads, Label_logs, Label_registry, Label_cache, Label_other })
+                label.Text = "";
             // With no categories the 10-pixel end caps are hidden too, leaving no bar.
             if (vo.fileCats.Keys.Count == 0)
             {
@@ -70,6 +76,8 @@ namespace WashAndGo.View.UserControls {
                 p7.Visibility = Visibility.Collapsed;
                 return;
             }
+            p0.Visibility = Visibility.Visible;
+            p7.Visibility = Visibility.Visible;
             foreach (var fc in vo.fileCats.Keys)
             {
                 double mb = 0.0;
