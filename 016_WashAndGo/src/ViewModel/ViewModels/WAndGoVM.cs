@@ -122,14 +122,14 @@ namespace WashAndGo.ViewModel.ViewModels
         }
 
         /// <summary>
-        /// The current list is cleared in place without notification. If the folder yields no
-        /// backups, BackUps remains that emptied list, or null if it was never set. Otherwise the
+        /// A current list is replaced by an empty one, with notification. If the folder yields no
+        /// backups, BackUps remains that empty list, or null if it was never set. Otherwise the
         /// backups are sorted newest first.
         /// </summary>
         public void LoadBackUps()
         {
             if (BackUps != null)
-                BackUps.Clear();
+                BackUps = new List<CleanProtocol>();
             // new Uri needs an absolute path; a relative or malformed BackupFolder throws
             // UriFormatException.
             List<CleanProtocol> backUps = CleanProtocol.FromPath(new Uri(App.Settings.BackupFolder));

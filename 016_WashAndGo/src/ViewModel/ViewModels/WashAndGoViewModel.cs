@@ -121,14 +121,14 @@ namespace WashAndGo.ViewModel.ViewModels
             FileTraces = "0";
         }
         /// <summary>
-        /// An existing list is cleared in place first. If no backups are found, Backups keeps that
-        /// now-empty list, or stays null, and no change is raised.
+        /// An existing list is replaced by an empty one first, with a change raised. If no backups
+        /// are found, Backups keeps that empty list, or stays null.
         /// </summary>
         public void LoadBackUps()
         {
             if (Backups != null)
             {
-                Backups.Clear();
+                Backups = new List<CleanProtocol>();
             }
             // BackupDirectory must form an absolute URI, or the Uri constructor throws.
             List<CleanProtocol> backups = CleanProtocol.FromPath(new Uri(App.Settings.BackupDirectory));
