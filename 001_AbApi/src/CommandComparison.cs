@@ -7,8 +7,7 @@ namespace AbApi
     {
         /// <summary>
         /// Elements compare by their integer "order" attribute; a missing, blank or unparsable
-        /// value counts as 0. y's order is read only when x's order parses, otherwise y counts as 0
-        /// as well.
+        /// value counts as 0, for x and y alike.
         /// </summary>
         public int Compare(XElement x, XElement y)
         {
@@ -20,13 +19,13 @@ namespace AbApi
                 !string.IsNullOrWhiteSpace(x.Attribute("order").Value) &&
                 int.TryParse(x.Attribute("order").Value, out xi))
             {
-                if (y.HasAttributes &&
-                    y.Attribute("order") != null &&
-                    !string.IsNullOrWhiteSpace(y.Attribute("order").Value)&&
-                    int.TryParse(y.Attribute("order").Value, out yi))
-                {
-                    
-                }
+            }
+            if (y.HasAttributes &&
+                y.Attribute("order") != null &&
+                !string.IsNullOrWhiteSpace(y.Attribute("order").Value)&&
+                int.TryParse(y.Attribute("order").Value, out yi))
+            {
+                
             }
             // Subtraction can overflow for orders far apart in sign, e.g. int.MaxValue minus -1
             // wraps to a negative result.
