@@ -40,7 +40,8 @@ namespace AbApi
 
         public static void ResetInstance()
         {
-            _instance = new LanguageStrings();
+            // The existing instance is refilled, so what is bound to it follows the new language.
+            if (_instance == null) _instance = new LanguageStrings();
             LanguageFactory.FillInstance(typeof(LanguageStrings), _instance, Prefix);
             // After a language switch, listeners are told about every text at once.
             _instance.NotifyAllPropertyChanged();
