@@ -28,7 +28,7 @@ namespace DriveScan
     public struct SHFILEINFO
     {
         public IntPtr hIcon;
-        public IntPtr iIcon;
+        public int iIcon;
         public uint dwAttributes;
         /// <summary>
         /// Fixed inline buffers of 260 and 80 characters. They must match the native layout, or

@@ -86,16 +86,19 @@ namespace DriveScan.DB
             // position.
             int nop = paths.Count;
             string path = "";
-            for (int i = 0; i < nop; i++)
+            lock (_synclock)
             {
-                Info myContainer = new Info
+                for (int i = 0; i < nop; i++)
                 {
-                    EntryType = EntryType.FILE,
-                    Path = paths.Dequeue().ToLowerInvariant(),
-                    Filename = fileNames.Dequeue().ToLowerInvariant()
-                };
-                AddInfo(myContainer);
-                path = myContainer.Path;
+                    Info myContainer = new Info
+                    {
+                        EntryType = EntryType.FILE,
+                        Path = paths.Dequeue().ToLowerInvariant(),
+                        Filename = fileNames.Dequeue().ToLowerInvariant()
+                    };
+                    AddInfo(myContainer);
+                    path = myContainer.Path;
+                }
             }
 
             // Reports the total entry count with the last path of the batch.

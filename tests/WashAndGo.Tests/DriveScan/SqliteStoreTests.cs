@@ -1,6 +1,10 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading.Tasks;
+using DriveScan;
 using DriveScan.DB;
 using Xunit;
 
@@ -51,6 +55,26 @@ namespace WashAndGo.Tests.DriveScan
             db.addIndex(Folders);
             db.CreateTable();
             Assert.Equal(0, db.countAll());
+        }
+
+        [Fact]
+        public void FilesAndFoldersAddedToTheMemoryStoreFromTwoThreadsAreAllKept()
+        {
+            var db = new RamDb();
+            var folders = Enumerable.Range(0, 20000).ToDictionary(i => (ulong)i, i => @"c:\folder" + i);
+            var paths = new Queue<string>(Enumerable.Range(0, 20000).Select(i => @"c:\files" + i));
+            var names = new Queue<string>(Enumerable.Range(0, 20000).Select(i => "file" + i + ".tmp"));
+
+            Parallel.Invoke(() => db.addIndex(paths, names), () => db.addIndex(folders));
+
+            Assert.Equal(40000, db.FsInfos.Count);
+        }
+
+        [Fact]
+        public void TheShellFileInfoHasTheNativeLayout()
+        {
+            Assert.Equal(IntPtr.Size + 4, Marshal.OffsetOf(typeof(SHFILEINFO), "dwAttributes").ToInt32());
+            Assert.Equal(IntPtr.Size + 8, Marshal.OffsetOf(typeof(SHFILEINFO), "szDisplayName").ToInt32());
         }
     }
 }
