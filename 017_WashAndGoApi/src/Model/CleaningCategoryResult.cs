@@ -91,13 +91,13 @@ namespace WashAndGo.Api.Model
         }
 
         /// <summary>
-        /// Integer division runs before the 0.5 is added, so 3,500,000 bytes gives 3 + 0.5 = 3.5.
+        /// The size is kept in MB with two decimals, so 3,500,000 bytes gives 3.34.
         /// ItemsDeleted is set to the number of distinct items, not to the number of calls made.
         /// </summary>
         public void CalculateSize()
         {
             //mb = bytes/1024/1024
-            var mb = (_bytes / (1024 * 1024) + 0.5);
+            var mb = ((double)_bytes / (1024 * 1024));
             ItemsDeleted = Items.Count;
             SizeInMB = Math.Round(mb, 2);
         }

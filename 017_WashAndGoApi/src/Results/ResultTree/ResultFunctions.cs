@@ -482,13 +482,13 @@ namespace WashAndGo.Api.Results.ResultTree
         }
 
         /// <summary>
-        /// Sums the size once per distinct name across the success and delete groups. When a name
-        /// repeats, the first state's size is kept.
+        /// Sums the size once per distinct name across the success and delete-failed groups. When a
+        /// name repeats, the first state's size is kept.
         /// </summary>
         public static long GetSizeOfDeletedAndDeleteFailedFiles(IAbLog log, WgoResults results)
         {
             var fileStates = results.GetFileStates(SUCCESS_GROUP_NAME);
-            fileStates.AddRange(results.GetFileStates(DELETE_GROUP_NAME));
+            fileStates.AddRange(results.GetFileStates(DELETE_FAIL_GROUP_NAME));
             // We use a dictionary here because the user could cancel the work in between and the FileStates might be duplicated
             IDictionary<string, long> returnList = new Dictionary<string, long>();
 
