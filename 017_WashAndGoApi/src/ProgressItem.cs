@@ -136,9 +136,11 @@ namespace WashAndGo.Api {
                 // ProgressChanged after the worker has ended.
                 running = false;
 
-                // Set even after a failure, so a failed run goes Started, Error, Done and raises
-                // Failed and then Finished.
-                Status = StatusType.Done;
+                // A failed run keeps Error, so it raises Failed and not Finished.
+                if (Status != StatusType.Error)
+                {
+                    Status = StatusType.Done;
+                }
             });
         }
 

@@ -180,10 +180,11 @@ namespace WashAndGo.Commons.Services
     {
       _log?.Error("Cleanup finished with an error");
       _cleanupFailed = true;
+      OnCleanupFinished(sender, e);
     }
 
     /// <summary>
-    /// Raised after Failed as well. A failed cleanup writes no protocol and stores no result; a
+    /// Also called for Failed. A failed cleanup writes no protocol and stores no result; a
     /// protocol or report that cannot be written is logged and the result is stored all the same.
     /// </summary>
     private void OnCleanupFinished(object sender, EventArgs e)

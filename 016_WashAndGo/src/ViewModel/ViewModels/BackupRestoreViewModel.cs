@@ -151,6 +151,7 @@ namespace WashAndGo.ViewModel.ViewModels
             _restoreModel.RestorePath = RestoreToOriginalLocation ? null : new Uri(TargetFolder);
             _restoreModel.Started += OnStarted;
             _restoreModel.Finished += OnFinished;
+            _restoreModel.Failed += (sender, e) => HandleException(sender, null);
             _restoreModel.ProgressChanged += OnStatusChanged;
             _restoreModel.BadPassword += OnBadPassword;
             _restoreModel.ExceptionHandler += HandleException;
