@@ -71,10 +71,11 @@ namespace WashAndGo.Services
                 return false;
             }
 
-            var result = ToggleService(service, status);
+            // A service already in its stored state needs no start or stop.
+            var result = IsServiceRunning(service) == status || ToggleService(service, status);
             if (result)
             {
-                // The entry is removed only after a successful toggle, so a failed restore can be
+                // The entry is removed only after a successful restore, so a failed one can be
                 // retried.
                 _serviceStatus.Remove(service);
             }

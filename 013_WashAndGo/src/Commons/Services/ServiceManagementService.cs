@@ -60,11 +60,12 @@ namespace WashAndGo.Commons.Services
         return false;
       }
 
-      var result = ToggleService(service, requestedStatus);
+      // A service already in its stored state needs no start or stop.
+      var result = IsServiceRunning(service) == requestedStatus || ToggleService(service, requestedStatus);
       if (result)
       {
-        // The entry is dropped only when the state actually changed; otherwise a later restore can
-        // try again.
+        // The entry is dropped only when the service is back in its stored state; otherwise a later
+        // restore can try again.
         _serviceStatus.Remove(service);
       }
 
