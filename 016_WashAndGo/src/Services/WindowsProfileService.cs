@@ -98,8 +98,8 @@ namespace WashAndGo.Services
         public BitmapImage SaveCustomImage(string filename)
         {
             // A missing file, including a null name from a cancelled dialog, changes nothing and
-            // returns the current image.
-            if (File.Exists(filename))
+            // returns the current image; so does the stored image itself, which the reset would delete.
+            if (File.Exists(filename) && !string.Equals(filename, _profileSettings.Image, StringComparison.OrdinalIgnoreCase))
             {
                 // Reset image to avoid a file which is already used by the application
                 ResetCustomImage();

@@ -21,8 +21,8 @@ namespace WashAndGo.View.UserControls.TreeViewItems
             this.DataContext = this;
             if(node.TreeNodeType == ResultTreeNodeType.APPLICATION)
             {
-                // The size adds the clean data size to the number of file results.
-                var size = node.CleanDataSize + node.GetAllSubnodesOfType(ResultTreeNodeType.FILE).Count();
+                // The size is the clean data size in bytes.
+                var size = node.CleanDataSize;
                 // The value is shown in three steps, each dividing by 1024; for example, 3,145,728
                 // becomes 3072 and then 3.00 and uses the third text. A size of 0 or less leaves
                 // SizeText empty.
