@@ -40,8 +40,8 @@ namespace WashAndGo.ViewModel.ViewModels
         /// </summary>
         private System.Timers.Timer _timer;
         /// <summary>
-        /// Guards the setters that change _automationSettings and the changed flag. CleaningActive
-        /// and the weekday handler do not take it.
+        /// Guards the setters and the weekday handler that change _automationSettings and the
+        /// changed flag, and the timer's write. CleaningActive does not take it.
         /// </summary>
         private readonly object _lock = new object();
 
@@ -306,12 +306,15 @@ namespace WashAndGo.ViewModel.ViewModels
         /// </summary>
         public void ProcessAutomationSettings()
         {
-            if (!_automationSettingsChanged) return;
+            lock (_lock)
+            {
+                if (!_automationSettingsChanged) return;
 
-            // The flag is cleared after the write. An edit made between these two lines can
-            // therefore be cleared without having been saved until the next edit.
-            _automationService.SetSettings(_automationSettings);
-            _automationSettingsChanged = false;
+                // The flag is cleared after the write; under the lock no edit can come between
+                // the two.
+                _automationService.SetSettings(_automationSettings);
+                _automationSettingsChanged = false;
+            }
         }
 
         private void InitCommands()
@@ -369,15 +372,18 @@ namespace WashAndGo.ViewModel.ViewModels
 
         private void OnWeekDayViewModelChanged(object sender, PropertyChangedEventArgs e)
         {
-            // The active weekday list is rebuilt from all items on any property change of any
-            // item, so the stored order always follows the Monday-first display order.
-            _automationSettings.WeeklySettings.ActiveWeekdays = WeekDayViewModels.Where(x => x.IsActive)
-                .Select(y => y.DayOfWeek).ToList();
+            lock (_lock)
+            {
+                // The active weekday list is rebuilt from all items on any property change of any
+                // item, so the stored order always follows the Monday-first display order.
+                _automationSettings.WeeklySettings.ActiveWeekdays = WeekDayViewModels.Where(x => x.IsActive)
+                    .Select(y => y.DayOfWeek).ToList();
 
-            _automationSettingsChanged = true;
-            InvokePropertyChanged(nameof(WeekDayViewModels));
+                _automationSettingsChanged = true;
+                InvokePropertyChanged(nameof(WeekDayViewModels));
 
-            SaveAutostartSettings();
+                SaveAutostartSettings();
+            }
         }
 
         /// <summary>
