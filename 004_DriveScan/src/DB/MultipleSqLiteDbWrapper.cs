@@ -538,9 +538,12 @@ namespace DriveScan.DB
             throw new System.NotImplementedException();
         }
 
+        /// <summary>
+        /// Without a path every store is queried.
+        /// </summary>
         public List<Info> getInfoList(string sqlCommand)
         {
-            return getInfoList(sqlCommand, "");
+            return _databasePathToDbFileMapping.Values.SelectMany(db => db.getInfoList(sqlCommand)).ToList();
         }
 
         public List<string> getStringList(string sqlCommand)

@@ -58,6 +58,25 @@ namespace WashAndGo.Tests.DriveScan
         }
 
         [Fact]
+        public void TheStoresOfAFolderAnswerAQueryWithoutAPath()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            var stores = new MultipleSqLiteDbWrapper(null, false);
+            stores.OpenOrCreate(folder, new string[0]);
+            stores.CreateTable();
+            var rest = new Sqlite(null, false);
+            rest.OpenOrCreate(Path.Combine(folder, "_restdb_.db3"));
+            rest.addIndex(Folders);
+
+            var found = stores.getInfoList("SELECT path, fileName, filetype FROM indextable");
+
+            Assert.Equal(Folders.Values.OrderBy(p => p), found.Select(i => i.Path).OrderBy(p => p));
+            rest.Close();
+            stores.Close();
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
         public void FilesAndFoldersAddedToTheMemoryStoreFromTwoThreadsAreAllKept()
         {
             var db = new RamDb();
