@@ -59,12 +59,13 @@ namespace DriveScan.DB
         {
             // Each file name is paired with the path dequeued in the same step. The loop is driven
             // by fileNames, so both queues are consumed together.
+            var count = fileNames.Count;
             while (fileNames.Count > 0)
             {
                 _files.Add(Path.Combine(pathes.Dequeue(), fileNames.Dequeue()));
             }
 
-            if (pathes.Count > 0)
+            if (count > 0)
             {
                 InvokeNumberOfFilesScannedChanged(_dirs.Count + _files.Count);
             }

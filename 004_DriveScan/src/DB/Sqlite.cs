@@ -342,10 +342,11 @@ namespace DriveScan.DB
         {
             for (int tryCounter = 1; tryCounter <= 3; tryCounter++)
             {
+                SQLiteConnection conn = null;
                 try
                 {
                     var listFAI = new List<Info>();
-                    var conn = _useMemDb ? _connection : CreateAndOpenConnection();
+                    conn = _useMemDb ? _connection : CreateAndOpenConnection();
                     using (SQLiteCommand cmd = conn.CreateCommand())
                     {
                         cmd.CommandType = CommandType.Text;
@@ -374,6 +375,8 @@ namespace DriveScan.DB
                 }
                 catch (Exception e)
                 {
+                    // A connection opened for a failed attempt is closed as well.
+                    if (!_useMemDb) conn?.Close();
                     if (tryCounter < 3)
                     {
                         Thread.Sleep(50);
@@ -411,10 +414,11 @@ namespace DriveScan.DB
         {
             for (int tryCounter = 1; tryCounter <= 3; tryCounter++)
             {
+                SQLiteConnection conn = null;
                 try
                 {
                     var listFAI = new List<string>();
-                    var conn = _useMemDb ? _connection : CreateAndOpenConnection();
+                    conn = _useMemDb ? _connection : CreateAndOpenConnection();
                     using (SQLiteCommand cmd = conn.CreateCommand())
                     {
                         cmd.CommandType = CommandType.Text;
@@ -447,6 +451,8 @@ namespace DriveScan.DB
                 }
                 catch (Exception e)
                 {
+                    // A connection opened for a failed attempt is closed as well.
+                    if (!_useMemDb) conn?.Close();
                     if (tryCounter < 3)
                     {
                         Wait();
