@@ -25,7 +25,7 @@ public class TreeLine : Line
     }
     /// <summary>
     /// Splits each line into wrapped rows; only the first row keeps the icon and additions, and
-    /// only the last keeps the children.
+    /// only the last keeps the bold text and the children.
     /// </summary>
     private static List<TreeLine> LineMeasure(List<TreeLine> treelines, double width, XGraphics handle)
     {
@@ -41,7 +41,7 @@ public class TreeLine : Line
             }
             else
             {
-                lines = Helper.GetMeasureString(sub.Text, width, new XFont(sub.FontName, sub.FontSize), handle);
+                lines = Helper.GetMeasureString(sub.Text, width, new XFont(sub.FontName, sub.FontSize, sub.Style), handle);
             }
 
             
@@ -66,6 +66,7 @@ public class TreeLine : Line
                     result[result.Count-1].CenterAdditions = sub.CenterAdditions;
                 }
             }
+            result[result.Count - 1].BoldText = sub.BoldText;
             // Children are wrapped against the same full width; indentation is not applied.
             result[result.Count - 1].SubLines = LineMeasure(sub.SubLines, width, handle);
         }
@@ -93,7 +94,8 @@ public class TreeLine : Line
                 RightAdditions = lines[i].RightAdditions,
                 CenterAdditions = lines[i].CenterAdditions,
                 HasGradientBackground = lines[i].HasGradientBackground,
-                SpaceBelow = lines[i].SpaceBelow
+                SpaceBelow = lines[i].SpaceBelow,
+                BoldText = lines[i].BoldText
             });
             // A row that does not fit moves to a new page; a row that does not fit on an empty
             // page either is dropped without notice.
@@ -112,7 +114,8 @@ public class TreeLine : Line
                     RightAdditions = lines[i].RightAdditions,
                     CenterAdditions = lines[i].CenterAdditions,
                     HasGradientBackground = lines[i].HasGradientBackground,
-                    SpaceBelow = lines[i].SpaceBelow
+                    SpaceBelow = lines[i].SpaceBelow,
+                    BoldText = lines[i].BoldText
                 });
             }
             // Children follow their parent immediately, and the page may change inside the
