@@ -16,9 +16,9 @@ public class ContentPage : LogoPage
     private readonly List<Line> _lines = new List<Line>();
     public ContentPage(File file) : base(file)
     {
-        // Layout starts below the header band; LogoHeight is set only in LogoPage.OnDraw, so
-        // before any draw it is still 0 here.
-        YOffset = Margin.Top + LogoHeight;
+        // Layout starts at the top margin; the header band is set after construction, so AddLine
+        // adds LogoHeight when it checks the space left.
+        YOffset = Margin.Top;
         LineSpace = 5;
     }
 
@@ -97,10 +97,11 @@ public class ContentPage : LogoPage
         }
         // Only the first measured height is checked, so a long text that wraps in OnDraw can still
         // run past the bottom margin.
-        if (YOffset + size.Height < Height - Margin.Bottom)
+        if (YOffset + LogoHeight + size.Height < Height - Margin.Bottom)
         {
             YOffset += size.Height;
             YOffset += LineSpace;
+            YOffset += line.SpaceBelow;
             _lines.Add(line);
             result = true;
         }
@@ -110,8 +111,8 @@ public class ContentPage : LogoPage
     protected override void OnDraw(XGraphics handle)
     {
         base.OnDraw(handle);
-        // Drawing restarts from the same origin as the constructor, so the added lines are placed
-        // again in order rather than using YOffset.
+        // Drawing restarts from the origin AddLine counts from, below the header band, so the
+        // added lines are placed again in order rather than using YOffset.
         var yOffset = Margin.Top + LogoHeight;
 
         foreach (Line line in _lines)

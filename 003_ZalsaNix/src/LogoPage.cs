@@ -12,7 +12,10 @@ public class LogoPage : Page
     public XImage Footer { get; set; }
     public XImage WaterMark { get; set; }
     public double LogoWidth { get; private set; }
-    public double LogoHeight { get; private set; }
+    /// <summary>
+    /// Height of the header band: 103 points while a header image is set, otherwise 0.
+    /// </summary>
+    public double LogoHeight => Header != null ? 103 : 0;
     public string FooterText { get; set; }
     public string HeaderText { get; set; }
 
@@ -27,16 +30,17 @@ public class LogoPage : Page
         base.OnDraw(handle);
         if (Header != null)
         {
-            handle.DrawImage(Header, 0, Margin.Top, Width,103);
-            // LogoHeight is only known after the first draw; before that, layout assumes 0.
-            LogoHeight = 103;
+            handle.DrawImage(Header, 0, Margin.Top, Width, LogoHeight);
             LogoWidth = Header.PointWidth;
 
-            XFont font = new XFont(FontName, 16, FontStyle);
-            XSize size = handle.MeasureString(HeaderText,font);
-            // Places the header text 50 points from the right edge, using the image's pixel height
-            // halved as the baseline.
-            handle.DrawString(HeaderText, font, XBrushes.White, Width - (size.Width + 50), Header.PixelHeight / 2 );
+            if (HeaderText != null)
+            {
+                XFont font = new XFont(FontName, 16, FontStyle);
+                XSize size = handle.MeasureString(HeaderText,font);
+                // Places the header text 50 points from the right edge, its baseline half a text
+                // height below the middle of the header band.
+                handle.DrawString(HeaderText, font, XBrushes.White, Width - (size.Width + 50), Margin.Top + (LogoHeight + size.Height) / 2);
+            }
         }
         if(WaterMark != null)
         {
