@@ -124,10 +124,8 @@ namespace AbApi.Handlers
                             }
                             catch (Exception)
                             {
-                              // Falls back to a plain message box, then rethrows the exception
-                              // into the dispatcher.
+                              // Falls back to a plain message box.
                               MessageBox.Show(msg, AbSettings.G.S.AppName);
-                              throw;
                             }
                         }
                         ));
