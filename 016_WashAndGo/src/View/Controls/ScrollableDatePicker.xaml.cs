@@ -34,10 +34,12 @@ namespace WashAndGo.View.Controls
         }
 
         /// <summary>
-        /// Attaches the wheel handler on every opening; only OnMouseWheel detaches it.
+        /// Attaches the wheel handler on every opening, once, however the popup was closed before;
+        /// only OnMouseWheel detaches it.
         /// </summary>
         private void PART_Popup_Opened(object sender, System.EventArgs e)
         {
+            this.MouseWheel -= OnMouseWheel;
             this.MouseWheel += OnMouseWheel;
         }
 

@@ -73,6 +73,7 @@ namespace WashAndGo.ViewModel.ViewModels
         private void Init()
         {
             Name = _resultTreeNode.GetDisplayName(AbstractApplication.Language.IsGermanSelected);
+            InvokePropertyChanged(nameof(Name));
             // The field is set directly, not through IsSelected, so that syncing from the node
             // does not write IgnoredByCleaner back.
             SetProperty(ref _isSelected, !_resultTreeNode.IgnoredByCleaner, nameof(IsSelected));
