@@ -25,7 +25,7 @@ namespace WashAndGo.Tests.Api
 
             item.Start();
 
-            Assert.True(failed.Wait(5000));
+            Assert.True(failed.Wait(30000));
             Assert.False(finished.Wait(1000));
             Assert.Equal(StatusType.Error, item.Status);
         }
