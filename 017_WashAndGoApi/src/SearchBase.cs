@@ -149,9 +149,16 @@ namespace WashAndGo.Api
                         }
                         catch (Exception ex)
                         {
-                            // An exception thrown here escapes on a pool thread with no handler.
-                            // Only the finally block above still runs.
-                            throw ex;
+                            // Kept on this pool thread: the search ends as Error.
+                            Status = StatusTypes.Error;
+                            try
+                            {
+                                AbLogHelper.AbLogInstance.Instance.Error("Error while scanning for patterns", ex);
+                            }
+                            catch (Exception)
+                            {
+
+                            }
                         }
                         finally
                         {
@@ -177,9 +184,12 @@ namespace WashAndGo.Api
 
                     running = false;
 
-                    // Done is set even when the worker failed, because the wait is released by the
-                    // finally block.
-                    Status = StatusTypes.Done;
+                    // The wait is released by the finally block also when the worker failed; that
+                    // search keeps Error.
+                    if (Status != StatusTypes.Error)
+                    {
+                        Status = StatusTypes.Done;
+                    }
                 }
                 catch (Exception e)
                 {
@@ -225,7 +235,15 @@ namespace WashAndGo.Api
                             }
                             catch (Exception stex)
                             {
-                                throw stex;
+                                Status = StatusTypes.Error;
+                                try
+                                {
+                                    AbLogHelper.AbLogInstance.Instance.Error("Error while scanning for patterns", stex);
+                                }
+                                catch (Exception)
+                                {
+
+                                }
                             }
                             finally
                             {
@@ -247,7 +265,10 @@ namespace WashAndGo.Api
                     resetEvent.WaitOne();
 
                     running = false;
-                    Status = StatusTypes.Done;
+                    if (Status != StatusTypes.Error)
+                    {
+                        Status = StatusTypes.Done;
+                    }
                 }
                 catch (Exception ce)
                 {
