@@ -205,8 +205,15 @@ namespace FusionComparison.AsyncWorker
                 ProcessCancelEvent(Analytics);
                 return;
             }
+            // A comparison that threw has no result: it is logged and ends through the cancel event.
+            if (e.Error != null)
+            {
+                log.Error("Error while comparing files", e.Error);
+                ProcessCancelEvent(Analytics);
+                return;
+            }
             // e.Result is the list set at the end of StartComparing. It is read only when the run
-            // was not cancelled.
+            // was neither cancelled nor failed.
             DuplicateScanFinishedEvent((List<DuplicateBlock>)e.Result, Analytics);
         }
 

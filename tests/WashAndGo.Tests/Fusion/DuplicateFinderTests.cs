@@ -63,6 +63,20 @@ namespace WashAndGo.Tests.Fusion
         }
 
         [Fact]
+        public void AFolderScanWithoutFoldersFailsAndEndsThroughTheCancelEvent()
+        {
+            var cancelled = new TaskCompletionSource<bool>();
+            new ScanController(new FusionConfiguration(ScanLocation.Folders, new string[0], new ExpertConfiguration()), new ScanAnalytics(), _log, new AppInformation())
+            {
+                DuplicateScanFinishedEvent = (found, analytics) => cancelled.SetResult(false),
+                ProcessCancelEvent = analytics => cancelled.SetResult(true)
+            }.Scan();
+
+            Assert.True(cancelled.Task.Wait(TimeSpan.FromSeconds(30)));
+            Assert.True(cancelled.Task.Result);
+        }
+
+        [Fact]
         public void OnlyMediaFilesKeepsTheMediaFiles()
         {
             Assert.Equal(new[] { "a1.jpg", "a2.jpg", "c1.png", "c2.png" }, Scan(true).Select(Path.GetFileName).OrderBy(n => n));
