@@ -200,5 +200,18 @@ namespace WashAndGo.Tests.Api
             applications[ChromeCacheId].IgnoredByCleaner = false;
             Assert.False(ResultBlacklistManager.Instance().IsPatternIdBlacklisted(ChromeCacheId, false));
         }
+
+        [Fact]
+        public void ANodeIsPartlyIgnoredOnlyWhileOneOfItsChildrenIsNotIgnored()
+        {
+            var applications = Search.GetAllApplicationsInDictionary(Search.GetAllSoftwares("WashAndGo", _log));
+            var node = new ResultTreeNode(_log, "SEARCH", new[] { applications[TempId], applications[ChromeCacheId] }, false, null);
+            applications[TempId].IgnoredByCleaner = true;
+            Assert.True(node.ChildNodesPartiallyIgnoredByCleaner);
+
+            applications[ChromeCacheId].IgnoredByCleaner = true;
+
+            Assert.False(node.ChildNodesPartiallyIgnoredByCleaner);
+        }
     }
 }

@@ -128,7 +128,7 @@ namespace WashAndGo.Api.Results.ResultTree {
             get {
                 return (ChildNodes.Any(childNode => childNode.ChildNodesPartiallyIgnoredByCleaner) ||
                         ChildNodes.Any(childNode => childNode.IgnoredByCleaner)) && ChildNodes.Any(
-                    childNode => !childNode.ChildNodesPartiallyIgnoredByCleaner || !childNode.IgnoredByCleaner);
+                    childNode => !childNode.IgnoredByCleaner);
             }
         }
 
