@@ -61,7 +61,7 @@ namespace WashAndGo.Api
                 // Any failure, including a wrong password or a missing file, gives the count read
                 // so far, possibly 0.
                 using (ZipInputStream zipInputStream =
-                       new ZipInputStream((Stream) File.Open(_file.LocalPath, FileMode.Open)))
+                       new ZipInputStream((Stream) File.Open(_file.LocalPath, FileMode.Open, FileAccess.Read, FileShare.Read)))
                 {
                     zipInputStream.Password = _password;
                     while (zipInputStream.GetNextEntry() != null)
@@ -87,7 +87,7 @@ namespace WashAndGo.Api
             try
             {
                 using (ZipInputStream zipInputStream =
-                       new ZipInputStream((Stream) File.Open(_file.LocalPath, FileMode.Open)))
+                       new ZipInputStream((Stream) File.Open(_file.LocalPath, FileMode.Open, FileAccess.Read, FileShare.Read)))
                 {
                     zipInputStream.Password = _password;
                     ZipEntry nextEntry;
@@ -126,7 +126,7 @@ namespace WashAndGo.Api
             NotRestoredFiles = new List<string>();
             string fileName = null;
             using (ZipInputStream zipInputStream =
-                   new ZipInputStream((Stream) File.Open(_file.LocalPath, FileMode.Open)))
+                   new ZipInputStream((Stream) File.Open(_file.LocalPath, FileMode.Open, FileAccess.Read, FileShare.Read)))
             {
                 zipInputStream.Password = _password;
                 // A trailing backslash is added so the entry name can be appended by plain string
@@ -287,7 +287,7 @@ namespace WashAndGo.Api
 
 
             using (ZipInputStream zipInputStream =
-                   new ZipInputStream((Stream) File.Open(_file.LocalPath, FileMode.Open)))
+                   new ZipInputStream((Stream) File.Open(_file.LocalPath, FileMode.Open, FileAccess.Read, FileShare.Read)))
             {
                 zipInputStream.Password = _password;
                 ZipEntry nextEntry;

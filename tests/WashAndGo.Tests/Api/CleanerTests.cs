@@ -82,6 +82,19 @@ namespace WashAndGo.Tests.Api
             Assert.Equal(2 * 1024 * 1024, new FileInfo(Path.Combine(target, entry)).Length);
         }
 
+        [Fact]
+        public void Backup_IsReadWhileAnotherReaderHasItOpen()
+        {
+            var archive = CleanExpress().Backup.BackupFile;
+            var entry = Original("Temp/a.tmp").Replace(":", "").TrimStart('/');
+            using (File.Open(archive.LocalPath, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                var reader = new UnzipHelper(_log, archive, "BACKUP_ARCHIVE_PASSWD");
+                Assert.Equal(3, reader.GetFilesCount());
+                Assert.True(reader.RestoreFile(entry, Path.Combine(_root, "Restored")));
+            }
+        }
+
         /// <summary>
         /// A start history whose values name two missing programs and this test assembly, and an
         /// empty file extension key: the findings of one stale value and of the empty key, taken as
