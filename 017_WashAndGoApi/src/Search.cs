@@ -203,10 +203,6 @@ namespace WashAndGo.Api
 			{
 				Log?.Error("Error during Scan for patterns", ex);
 			}
-			finally
-			{
-				UnregisterAtBlacklistManager();
-			}
 		}
 
 		public CleaningInput GetCleaningInput(CleaningModeResult cleaningModeResult)

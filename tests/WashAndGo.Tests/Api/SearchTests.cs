@@ -54,6 +54,7 @@ namespace WashAndGo.Tests.Api
         private readonly string _root = Path.Combine(Path.GetTempPath(), "search-" + Guid.NewGuid().ToString("N"));
         private readonly Dictionary<string, string> _saved = Variables.Keys.ToDictionary(name => name, Environment.GetEnvironmentVariable);
         private readonly FileLog _log;
+        private readonly List<Search> _searches = new List<Search>();
 
         public SearchTests(ApplicationDataFolder appData)
         {
@@ -74,6 +75,7 @@ namespace WashAndGo.Tests.Api
 
         public void Dispose()
         {
+            _searches.ForEach(search => search.Dispose());
             ResultBlacklistManager.Instance().ResetAllValues();
             foreach (var variable in _saved)
             {
@@ -95,6 +97,7 @@ namespace WashAndGo.Tests.Api
         private Search Scan()
         {
             var search = new Search(_log, "WashAndGo", new object(), false, null, new CancellationTokenSource()) { QuickSearch = true };
+            _searches.Add(search);
             var ended = new ManualResetEventSlim();
             search.Finished += (sender, args) => ended.Set();
             search.Failed += (sender, args) => ended.Set();
@@ -183,6 +186,16 @@ namespace WashAndGo.Tests.Api
             ResultBlacklistManager.Instance().ResetAllValues();
 
             Assert.False(logs.IgnoredByCleaner);
+        }
+
+        [Fact]
+        public void AnApplicationIgnoredAfterTheScan_DropsOutOfItsCounts()
+        {
+            var search = Scan();
+
+            Search.GetAllApplicationsInDictionary(search.ResultsTree)[LogsId].IgnoredByCleaner = true;
+
+            Assert.True(SpinWait.SpinUntil(() => search.NumberOfFilesAndDirsToBeDeletedOrChanged == 5, 10000));
         }
 
         [Fact]

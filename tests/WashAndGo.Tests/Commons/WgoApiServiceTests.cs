@@ -50,6 +50,7 @@ namespace WashAndGo.Tests.Commons
 
         public void Dispose()
         {
+            _service.Search?.Dispose();
             for (var i = 0; i < Variables.Length; i++)
             {
                 Environment.SetEnvironmentVariable(Variables[i], _saved[i]);
