@@ -16,8 +16,7 @@ namespace WashAndGo.ViewModel.Commands
             Application.Current.MainWindow.WindowState = WindowState.Minimized;
 
             // Tells bound controls to query CanExecute again.
-            if (CanExecuteChanged == null) return;
-            CanExecuteChanged(this, EventArgs.Empty);
+            CommandManager.InvalidateRequerySuggested();
         }
 
         public bool CanExecute(object parameter)
@@ -27,6 +26,14 @@ namespace WashAndGo.ViewModel.Commands
             return true;
         }
 
-        public event EventHandler CanExecuteChanged;
+        /// <summary>
+        /// Follows CommandManager.RequerySuggested, so bound controls query CanExecute again also
+        /// when the window is restored.
+        /// </summary>
+        public event EventHandler CanExecuteChanged
+        {
+            add => CommandManager.RequerySuggested += value;
+            remove => CommandManager.RequerySuggested -= value;
+        }
     }
 }

@@ -6,19 +6,23 @@ namespace WashFusion.ViewModel.Commands
 {
     public class MinimizeApplicationCommand : ICommand
     {
-        public event EventHandler CanExecuteChanged;
+        /// <summary>
+        /// Follows CommandManager.RequerySuggested, so bound controls query CanExecute again also
+        /// when the window is restored.
+        /// </summary>
+        public event EventHandler CanExecuteChanged
+        {
+            add => CommandManager.RequerySuggested += value;
+            remove => CommandManager.RequerySuggested -= value;
+        }
 
         /// <summary>
-        /// Raises CanExecuteChanged so bound controls query CanExecute again, which is false once
-        /// minimized.
+        /// Asks bound controls to query CanExecute again, which is false once minimized.
         /// </summary>
         public void Execute(object parameter)
         {
             Application.Current.MainWindow.WindowState = WindowState.Minimized;
-            if (CanExecuteChanged != null)
-            {
-                CanExecuteChanged(this, EventArgs.Empty);
-            }
+            CommandManager.InvalidateRequerySuggested();
         }
 
         public bool CanExecute(object parameter)
