@@ -223,7 +223,7 @@ namespace WashAndGo.Api
             catch (Exception)
             {
                 // A single retry after five seconds covers a file held briefly by another reader.
-                // If the delete still fails, the append below adds to the old content.
+                // If the delete still fails, the write below replaces the old content.
                 Thread.Sleep(5000);
                 if (File.Exists(ProtocolFile))
                 {
@@ -239,7 +239,7 @@ namespace WashAndGo.Api
            
             try
             {
-                File.AppendAllText(ProtocolFile, SerializationHelper.Serialize(this));
+                File.WriteAllText(ProtocolFile, SerializationHelper.Serialize(this));
             }
             catch
             {
@@ -253,7 +253,7 @@ namespace WashAndGo.Api
                     savedProtocolFile = true;
                     try
                     {
-                        File.AppendAllText(ProtocolFile, SerializationHelper.Serialize(this));
+                        File.WriteAllText(ProtocolFile, SerializationHelper.Serialize(this));
                     }
                     catch (Exception e)
                     {

@@ -218,9 +218,6 @@ namespace WashAndGo.Api
 
             this.InvokeProgressChangedEvent();
 
-            // Reset before extraction, so a Cancel that arrived during setup is dropped.
-            running = true;
-
             try
             {
                 // if registry is enabled
