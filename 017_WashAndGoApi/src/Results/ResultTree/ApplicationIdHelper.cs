@@ -160,6 +160,10 @@ namespace WashAndGo.Api.Results.ResultTree
             {
                 return true;
             }
+            if (getKeyIfAvailable(apps, 634244857924783079, false) == 1)
+            {
+                return true;
+            }
             if (getKeyIfAvailable(apps, 634383762309617317, false) == 1)
             {
                 return true;
