@@ -14,18 +14,9 @@ namespace WashAndGo.ViewModel.Commands
         public void Execute(object parameter)
         {
             Application.Current.MainWindow.WindowState = WindowState.Minimized;
-            // Restoring the window changes CanExecute back, so bound controls query it then too.
-            Application.Current.MainWindow.StateChanged -= MainWindow_StateChanged;
-            Application.Current.MainWindow.StateChanged += MainWindow_StateChanged;
 
             // Tells bound controls to query CanExecute again.
-            if (CanExecuteChanged == null) return;
-            CanExecuteChanged(this, EventArgs.Empty);
-        }
-
-        private void MainWindow_StateChanged(object sender, EventArgs e)
-        {
-            CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+            CommandManager.InvalidateRequerySuggested();
         }
 
         public bool CanExecute(object parameter)
@@ -35,6 +26,14 @@ namespace WashAndGo.ViewModel.Commands
             return true;
         }
 
-        public event EventHandler CanExecuteChanged;
+        /// <summary>
+        /// Follows CommandManager.RequerySuggested, so bound controls query CanExecute again also
+        /// when the window is restored.
+        /// </summary>
+        public event EventHandler CanExecuteChanged
+        {
+            add => CommandManager.RequerySuggested += value;
+            remove => CommandManager.RequerySuggested -= value;
+        }
     }
 }
