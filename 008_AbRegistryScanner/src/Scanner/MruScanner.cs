@@ -96,29 +96,30 @@ namespace AbRegistryScanner.Scanner
 
         public void ScanMru(string mruPath)
         {
-            var subKeys = _registry.GetAllSubKeys(RegistryHive.CurrentUser, mruPath, RegistryView.Default);
+            // The listed key itself comes first, then each of its subkeys.
+            var subKeys = _registry.GetAllSubKeys(RegistryHive.CurrentUser, mruPath, RegistryView.Default).Select(subKey => mruPath + "\\" + subKey).Prepend(mruPath);
 
             foreach (var subKey in subKeys)
             {
-                var values = _registry.GetAllValues(RegistryHive.CurrentUser, mruPath + "\\" + subKey, RegistryView.Default);
-                // A subkey is reported only when at least one value name looks like an MRU entry,
+                var values = _registry.GetAllValues(RegistryHive.CurrentUser, subKey, RegistryView.Default);
+                // A key is reported only when at least one value name looks like an MRU entry,
                 // but then every value in it is reported.
                 if (values.Where(CheckIfMru).Any())
                 {
                     foreach (var value in values)
                     {
-                        // The subkey is opened again for each value, and a missing subkey ends the
-                        // whole scan of this MRU path, not just this subkey.
+                        // The key is opened again for each value, and a missing key ends the
+                        // whole scan of this MRU path, not just this key.
                         var sk = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Default)
-                            .OpenSubKey(mruPath + "\\" + subKey);
+                            .OpenSubKey(subKey);
                         if(sk == null) return;
-                        // The cast assumes binary data; a value stored as a string or number
-                        // throws here.
-                        byte[] wrtByte = (byte[]) sk.GetValue(value);
-                        string decryptedStr = Encoding.Unicode.GetString(wrtByte);
+                        // Binary data is decoded as UTF-16 text; strings and numbers are shown as
+                        // they are.
+                        var data = sk.GetValue(value);
+                        string decryptedStr = data is byte[] wrtByte ? Encoding.Unicode.GetString(wrtByte) : Convert.ToString(data);
                         // The decoded text goes where the other scanners put the value name, and
                         // the real value name travels in the last argument.
-                        OnEntryFound(new AbScanResultItem(RegistryHive.CurrentUser, mruPath + "\\" + subKey, decryptedStr,
+                        OnEntryFound(new AbScanResultItem(RegistryHive.CurrentUser, subKey, decryptedStr,
                             RegistryView.Default, AbScanTypeEnum.Mru, AbCleanActionEnum.CleanValue, true, value));
                     }
                 }

@@ -19,6 +19,7 @@ namespace WashAndGo.Tests.Registry
     /// <summary>
     /// Writes an MRU list into HKCU and two file extensions into HKCR, one whose open command
     /// names a missing file, one whose command names this test assembly; removes them afterwards.
+    /// PATH and PATHEXT, which the command checks search, are set as on Windows and restored.
     /// </summary>
     [Collection("Environment")]
     public class RegistryScanTests : IDisposable
@@ -29,9 +30,12 @@ namespace WashAndGo.Tests.Registry
         private readonly List<(RegistryKey Root, string Path)> _created = new List<(RegistryKey, string)>();
         private readonly List<RegistryKey> _open = new List<RegistryKey>();
         private readonly string _folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        private readonly string _savedPath = Environment.GetEnvironmentVariable("PATH");
+        private readonly string _savedPathExt = Environment.GetEnvironmentVariable("PATHEXT");
 
         public RegistryScanTests()
         {
+            Environment.SetEnvironmentVariable("PATHEXT", ".com;.exe");
             var mru = Create(Registry.CurrentUser, MruKey);
             mru.SetValue("a", Entry);
             mru.SetValue("MRUList", Encoding.Unicode.GetBytes("a"));
@@ -58,6 +62,8 @@ namespace WashAndGo.Tests.Registry
 
         public void Dispose()
         {
+            Environment.SetEnvironmentVariable("PATH", _savedPath);
+            Environment.SetEnvironmentVariable("PATHEXT", _savedPathExt);
             _open.ForEach(k => k.Close());
             _created.ForEach(c => c.Root.DeleteSubKeyTree(c.Path, false));
             if (Directory.Exists(_folder)) Directory.Delete(_folder, true);
@@ -88,6 +94,18 @@ namespace WashAndGo.Tests.Registry
             Assert.True(Has(found, @".wgmissing\shell\open\command", "Default"));
             Assert.False(Has(found, SoundKey, "Color"));
             Assert.DoesNotContain(found, i => i.Key.StartsWith(".wgsound", StringComparison.OrdinalIgnoreCase));
+        }
+
+        [Fact]
+        public void ScanFindsMruEntriesKeptAsTextAndThoseHeldByTheListedKeyItself()
+        {
+            _open[0].SetValue("b", @"c:\docs\b.txt");
+            Create(Registry.CurrentUser, @"Software\Microsoft\Windows\CurrentVersion\Applets\Paint\Recent File List").SetValue("File1", @"c:\docs\c.png");
+
+            var found = Scan();
+
+            Assert.Equal(@"c:\docs\b.txt", found.Single(i => i.ValueName == "b").Value);
+            Assert.Equal(@"c:\docs\c.png", found.Single(i => i.ValueName == "File1").Value);
         }
 
         [Fact]
