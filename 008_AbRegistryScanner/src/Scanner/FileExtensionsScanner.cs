@@ -15,7 +15,7 @@ namespace AbRegistryScanner.Scanner
 {
     /// <summary>
     /// Reports extension keys under HKCR that have neither subkeys nor values, as whole keys to
-    /// delete. It also reports shell\open\command defaults that File.Exists does not find.
+    /// delete. It also reports shell\open\command defaults whose program CheckPath does not find.
     /// </summary>
     public class FileExtensionsScanner : ScannerBase, IScanner
     {
@@ -136,7 +136,7 @@ namespace AbRegistryScanner.Scanner
                         // Command strings of four characters or fewer are skipped.
                         if (mpath.Length > 4)
                         {
-                            if (!File.Exists(mpath))
+                            if (AbScannerUtils.CheckPath(mpath) == null)
                             {
                                 OnEntryFound(new AbScanResultItem(RegistryHive.ClassesRoot, currentKey + @"\" + ShellOpen, mpath, _registryView, AbScanTypeEnum.FileExtensions, AbCleanActionEnum.CleanValue, true, "Default"));
                             }

@@ -109,6 +109,14 @@ namespace WashAndGo.Tests.Registry
         }
 
         [Fact]
+        public void ScanKeepsOpenCommandsThatQuoteAnExistingProgramBeforeItsArguments()
+        {
+            Create(Registry.ClassesRoot, @".wgquoted\shell\open\command").SetValue("", "\"" + typeof(RegistryScanTests).Assembly.Location + "\" \"%1\"");
+
+            Assert.DoesNotContain(Scan(), i => i.Key.StartsWith(".wgquoted", StringComparison.OrdinalIgnoreCase));
+        }
+
+        [Fact]
         public void BackupOfFoundEntriesIsRestoredAfterTheyWereRemoved()
         {
             var items = Scan().Where(i => i.Key.IndexOf("wg", StringComparison.OrdinalIgnoreCase) >= 0)
