@@ -78,7 +78,7 @@ namespace AbRegistryScanner
                     for (int i = 0; i < pathsToSearch.Length; i++)
                     {
 
-                        string tmpPath = Path.Combine(pathsToSearch[i], pathToCheck);
+                        string tmpPath = Path.Combine(pathsToSearch[i], preparedPath);
                         if (File.Exists(tmpPath))
                         {
                             fullFilenameWithPath = tmpPath;
@@ -157,11 +157,11 @@ namespace AbRegistryScanner
                 var resultString = IsFileExist(tmpString.ToString());
                 if (resultString != null)
                 {
-                    // Empty tokens from repeated spaces are counted, so the result holds no blank
-                    // parameters.
+                    // Empty tokens from repeated spaces among the parameters are counted, so the
+                    // result holds no blank parameters.
                     int numberOfEmptyStrings = 0;
 
-                    for (int j = 0; j < splittedString.Length; j++)
+                    for (int j = i + 1; j < splittedString.Length; j++)
                     {
                         splittedString[j] = splittedString[j].Trim();
                         if (string.IsNullOrEmpty(splittedString[j]))

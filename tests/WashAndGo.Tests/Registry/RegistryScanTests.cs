@@ -117,6 +117,18 @@ namespace WashAndGo.Tests.Registry
         }
 
         [Fact]
+        public void CheckPathFindsProgramsOnThePathAndPathsWithDoubleSpacesBeforeTheirParameters()
+        {
+            Directory.CreateDirectory(_folder);
+            File.WriteAllText(Path.Combine(_folder, "wgtool.exe"), "");
+            File.WriteAllText(Path.Combine(_folder, "wg  tool.exe"), "");
+            Environment.SetEnvironmentVariable("PATH", _folder);
+
+            Assert.Equal(new[] { Path.Combine(_folder, "wgtool.exe"), "/s" }, AbScannerUtils.CheckPath("wgtool /s"));
+            Assert.Equal(new[] { Path.Combine(_folder, "wg  tool.exe"), "/s" }, AbScannerUtils.CheckPath(Path.Combine(_folder, "wg  tool.exe") + " /s"));
+        }
+
+        [Fact]
         public void BackupOfFoundEntriesIsRestoredAfterTheyWereRemoved()
         {
             var items = Scan().Where(i => i.Key.IndexOf("wg", StringComparison.OrdinalIgnoreCase) >= 0)
