@@ -121,9 +121,8 @@ namespace AbRegistryScanner.Scanner
                 return;
             }
 
-            // The command is read through Registry.ClassesRoot, which uses the default view
-            // whatever _registryView holds.
-            var value = Registry.ClassesRoot.OpenSubKey(currentKey + @"\" + ShellOpen);
+            // The command is read in _registryView, the view the finding reports.
+            var value = RegistryKey.OpenBaseKey(RegistryHive.ClassesRoot, _registryView).OpenSubKey(currentKey + @"\" + ShellOpen);
 
             if (value != null)
             {

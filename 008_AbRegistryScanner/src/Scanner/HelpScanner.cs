@@ -152,7 +152,7 @@ namespace AbRegistryScanner.Scanner
 				{
 
 					if (!File.Exists(testPath))
-						OnEntryFound(new AbScanResultItem(RegistryHive.LocalMachine, item.Key, testPath, RegistryView.Default, AbScanTypeEnum.Help, AbCleanActionEnum.CleanValue, true, ""));
+						OnEntryFound(new AbScanResultItem(RegistryHive.LocalMachine, subKey, testPath, RegistryView.Default, AbScanTypeEnum.Help, AbCleanActionEnum.CleanValue, true, item.Key));
 
 				}
 			}
