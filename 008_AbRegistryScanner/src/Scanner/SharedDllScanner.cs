@@ -90,12 +90,12 @@ namespace AbRegistryScanner.Scanner
 
         private void SharedDllScan(string subKey)
         {
-            // SharedDLLs paths are read as subkey names under LocalMachine.
-            foreach(var dll in _registry.GetAllSubKeys(RegistryHive.LocalMachine, subKey, RegistryView.Default))
+            // SharedDLLs paths are read as value names under LocalMachine.
+            foreach(var dll in _registry.GetAllValues(RegistryHive.LocalMachine, subKey, RegistryView.Default))
             {
                 if (AbScannerUtils.IsValidFullPath(dll) && !File.Exists(dll))
                 {
-                   OnEntryFound(new AbScanResultItem(RegistryHive.LocalMachine, subKey, dll, RegistryView.Default, AbScanTypeEnum.SharedDll, AbCleanActionEnum.CleanValue, true, ""));
+                   OnEntryFound(new AbScanResultItem(RegistryHive.LocalMachine, subKey, dll, RegistryView.Default, AbScanTypeEnum.SharedDll, AbCleanActionEnum.CleanValue, true, dll));
                 }
             }
         }
