@@ -317,7 +317,7 @@ namespace AbRegistryScanner
         {
             try
             {
-                RegistryKey hive = RegistryKey.OpenBaseKey(abScanResultItem.RegistryHive, abScanResultItem.RegistryView);
+                using RegistryKey hive = RegistryKey.OpenBaseKey(abScanResultItem.RegistryHive, abScanResultItem.RegistryView);
                 AbScanner.RegResult result;
 
                 Microsoft.Win32.SafeHandles.SafeRegistryHandle handle = null;
@@ -325,7 +325,7 @@ namespace AbRegistryScanner
                 // RegCreateKeyEx opens the key, or creates it if it is missing. With
                 // REG_OPTION_BACKUP_RESTORE, Windows ignores samDesired, which is why 0 is passed,
                 // and opens with backup or restore access when the process holds those privileges.
-                if (AbScanner.RegCreateKeyEx(hive.Handle.DangerousGetHandle().ToInt32(), abScanResultItem.Key, 0, null, RegOption.BackupRestore, 0, null, out handle, out result)!= 0)
+                if (AbScanner.RegCreateKeyEx(hive.Handle.DangerousGetHandle(), abScanResultItem.Key, 0, null, RegOption.BackupRestore, 0, null, out handle, out result)!= 0)
                 {
                     throw new System.ComponentModel.Win32Exception(Marshal.GetLastWin32Error());
                 }
@@ -344,6 +344,7 @@ namespace AbRegistryScanner
                         retval = AbScanner.RegDeleteValue(handle, (abScanResultItem.ValueName.Equals("Default")) ? "" : abScanResultItem.ValueName);
                         break;
                 }
+                handle.Dispose();
 
                 // A value that is already gone counts as success, so deleting the same entry twice
                 // is not an error.
@@ -417,7 +418,7 @@ namespace AbRegistryScanner
         #region ExternalMethods
 
         [DllImport("advapi32.dll", SetLastError = true)]
-        private static extern int RegCreateKeyEx(Int32 hKey, String lpSubKey, Int32 Reserved, String lpClass, RegOption dwOptions, RegSAM samDesired, SECURITY_ATTRIBUTES lpSecurityAttributes, out Microsoft.Win32.SafeHandles.SafeRegistryHandle phkResult, out RegResult lpdwDisposition);
+        private static extern int RegCreateKeyEx(IntPtr hKey, String lpSubKey, Int32 Reserved, String lpClass, RegOption dwOptions, RegSAM samDesired, SECURITY_ATTRIBUTES lpSecurityAttributes, out Microsoft.Win32.SafeHandles.SafeRegistryHandle phkResult, out RegResult lpdwDisposition);
 
         [DllImport("advapi32.dll", EntryPoint = "RegDeleteKey", CharSet = CharSet.Auto, BestFitMapping = false)]
         internal static extern int RegDeleteKey(Microsoft.Win32.SafeHandles.SafeRegistryHandle hKey, String lpSubKey);
