@@ -228,9 +228,8 @@ namespace AbRegistryScanner.Scanner
             // Linq Contains is an exact, case-sensitive match on the enumerated subkey names.
             if (interfaceSubSubKeys.Contains(TypeLib))
             {
-                RegistryKey rk = RegistryKey.OpenBaseKey(RegistryHive.ClassesRoot, _currentView);
-                RegistryKey key = null;
-                key = rk.OpenSubKey(currentKey + @"\TypeLib", RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.ReadKey);
+                using RegistryKey rk = RegistryKey.OpenBaseKey(RegistryHive.ClassesRoot, _currentView);
+                using RegistryKey key = rk.OpenSubKey(currentKey + @"\TypeLib", RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.ReadKey);
                 if (key == null)
                 {
                     return;
@@ -240,7 +239,8 @@ namespace AbRegistryScanner.Scanner
                 {
                     // The existence check goes through Registry.ClassesRoot, which uses the
                     // process's default view rather than _currentView.
-                    if (Registry.ClassesRoot.OpenSubKey(@"TypeLib\" + currentValue) == null) //If does not exist
+                    using RegistryKey typeLib = Registry.ClassesRoot.OpenSubKey(@"TypeLib\" + currentValue);
+                    if (typeLib == null) //If does not exist
                     {
                         OnEntryFound(new AbScanResultItem(RegistryHive.ClassesRoot, currentKey + @"\TypeLib", "", _currentView, AbScanTypeEnum.Classes, AbCleanActionEnum.CleanValue, true, ""));
                     }
