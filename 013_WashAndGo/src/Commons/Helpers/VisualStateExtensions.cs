@@ -58,7 +58,8 @@ namespace WashAndGo.Commons.Helpers
             {
                 IList visualGroups = VisualStateManager.GetVisualStateGroups(control);
 
-                if (visualGroups != null)
+                // A cleared template leaves the element's groups as they are.
+                if (visualGroups != null && e.NewValue != null)
                 {
                     // Every change instantiates the template's content afresh and takes the groups
                     // from its root, which must be a FrameworkElement for this cast.
