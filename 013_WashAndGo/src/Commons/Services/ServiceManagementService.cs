@@ -145,11 +145,10 @@ namespace WashAndGo.Commons.Services
           sc.Stop();
         }
 
-        sc.Refresh();
-
         // Start and Stop return without waiting; after a 500 ms pause a change such as Stopped to
-        // StartPending counts as success. Note that Refresh runs before the pause.
+        // StartPending counts as success.
         Thread.Sleep(500);
+        sc.Refresh();
         return status != sc.Status;
       }
       catch (Win32Exception ex)
