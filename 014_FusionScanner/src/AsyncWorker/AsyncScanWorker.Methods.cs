@@ -441,14 +441,14 @@ namespace FusionScanner.AsyncWorker
                     _worker.ReportProgress((int)percentageDone);
                 }
 
-                // Another folder on the same drive appends to the list that is already there. The
-                // appended entries are not re-sorted, so that list is ordered by size only within
-                // each folder's part.
+                // Another folder on the same drive appends to the list that is already there, and
+                // the list is sorted by size again so equal sizes stay next to each other.
                 if (driveCandidates != null && driveCandidates.Keys.Any(x => x.Name == currentDrive.Name))
                 {
                     List<FileEntry> currentEntries = new List<FileEntry>();
                     driveCandidates.TryGetValue(driveCandidates.Keys.Single(x => x.Name == currentDrive.Name), out currentEntries);
                     currentEntries.AddRange(fileEntries);
+                    currentEntries.Sort((a, b) => a.RealSize.CompareTo(b.RealSize));
                 } else
                 {
                     // The key is built from the folder path. The lookup above compares Name, which

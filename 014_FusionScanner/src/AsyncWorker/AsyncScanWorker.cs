@@ -62,8 +62,8 @@ namespace FusionScanner.AsyncWorker
 
         /// <summary>
         /// Both events are invoked without a null check, so a handler must be attached before
-        /// Execute. An exception from the scan arrives here too, and reading e.Result then rethrows
-        /// it.
+        /// Execute. A scan that failed with an exception is logged and ends through the cancel
+        /// event.
         /// </summary>
         private void WorkerFinished(object sender, RunWorkerCompletedEventArgs e)
         {
@@ -71,6 +71,11 @@ namespace FusionScanner.AsyncWorker
             {
                 this.IsCanceled = true;
                 this.Analytics.ProcessCanceled = true;
+                this.ProcessCancelEvent(this.Analytics);
+            }
+            else if (e.Error != null)
+            {
+                _log.Error("Scan failed", e.Error);
                 this.ProcessCancelEvent(this.Analytics);
             }
             else

@@ -34,11 +34,11 @@ namespace WashAndGo.Tests.Fusion
             File.Delete(_log.LogFile);
         }
 
-        private List<string> Scan(bool onlyMediaFiles)
+        private List<string> Scan(bool onlyMediaFiles, params string[] moreFolders)
         {
             var done = new TaskCompletionSource<List<string>>();
             // The scanner strips a two-character volume prefix ("D:") from a folder; a doubled slash gives a Linux path that shape.
-            var config = new FusionConfiguration(ScanLocation.Folders, new[] { "/" + _dir.FullName }, new ExpertConfiguration { OnlyMediaFiles = onlyMediaFiles });
+            var config = new FusionConfiguration(ScanLocation.Folders, moreFolders.Prepend(_dir.FullName).Select(folder => "/" + folder).ToArray(), new ExpertConfiguration { OnlyMediaFiles = onlyMediaFiles });
             new ScanController(config, new ScanAnalytics(), _log, new AppInformation())
             {
                 DuplicateScanFinishedEvent = (found, analytics) => done.SetResult(found.Values.SelectMany(files => files).Select(f => f.FullPath).ToList())
@@ -60,6 +60,39 @@ namespace WashAndGo.Tests.Fusion
             Assert.Equal(7, files.Count);
             Assert.Equal(new[] { "a1.jpg a2.jpg", "b1.txt b2.txt" }, blocks.Select(b => string.Join(" ", b.Value.Prepend(b.Key).Select(f => Path.GetFileName(f.FullName)).OrderBy(n => n))).OrderBy(n => n));
             Assert.All(blocks, b => Assert.True(files.IndexOf(b.Key) < files.IndexOf(b.Value.Single())));
+        }
+
+        [Fact]
+        public void FoldersOnOneDriveGiveOneListSortedBySize()
+        {
+            var other = Directory.CreateDirectory(_dir.FullName + "-other");
+            try
+            {
+                File.WriteAllText(Path.Combine(other.FullName, "small.txt"), "S");
+                var sizes = Scan(false, other.FullName).Select(f => new FileInfo(f).Length).ToList();
+
+                Assert.Equal(8, sizes.Count);
+                Assert.Equal(sizes.OrderBy(size => size), sizes);
+            }
+            finally
+            {
+                other.Delete(true);
+            }
+        }
+
+        [Fact]
+        public void AScanThatFailsEndsAsCancelled()
+        {
+            var done = new TaskCompletionSource<bool>();
+            // Without an NTFS drive, as here, the computer scan has no source to start with.
+            new ScanController(new FusionConfiguration(ScanLocation.RegularComputer, null, new ExpertConfiguration()), new ScanAnalytics(), _log, new AppInformation())
+            {
+                DuplicateScanFinishedEvent = (found, analytics) => done.SetResult(false),
+                ProcessCancelEvent = analytics => done.SetResult(true)
+            }.Scan();
+
+            Assert.True(done.Task.Wait(TimeSpan.FromSeconds(30)));
+            Assert.True(done.Task.Result);
         }
 
         [Fact]
