@@ -205,8 +205,16 @@ namespace FusionComparison.AsyncWorker
                 ProcessCancelEvent(Analytics);
                 return;
             }
+            // A comparison that failed with an exception is logged and ends through the cancel
+            // event.
+            if (e.Error != null)
+            {
+                log.Error("Comparison failed", e.Error);
+                ProcessCancelEvent(Analytics);
+                return;
+            }
             // e.Result is the list set at the end of StartComparing. It is read only when the run
-            // was not cancelled.
+            // was neither cancelled nor failed.
             DuplicateScanFinishedEvent((List<DuplicateBlock>)e.Result, Analytics);
         }
 
