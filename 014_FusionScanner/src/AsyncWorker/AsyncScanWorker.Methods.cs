@@ -292,7 +292,7 @@ namespace FusionScanner.AsyncWorker
 
         /// <summary>
         /// Works like ScanDrives but per folder. The reparse/system filter runs first and uses
-        /// System.IO without a fallback, so one unreadable file ends the scan with an exception.
+        /// System.IO; a file whose attributes cannot be read is dropped, as in ScanDrives.
         /// </summary>
         private Dictionary<DriveInfo, List<FileEntry>> ScanFolders(FusionConfiguration config, DoWorkEventArgs e)
         {
@@ -344,7 +344,7 @@ namespace FusionScanner.AsyncWorker
                 _log.Info("Scanning Folder: " + correctOrders + "/" + config.Sources.Count());
                 _log.Info("Current Folder: " + config.Sources[i]);
                 _log.Info("Total MFT Items: " + fileEntries.Count);
-                fileEntries = fileEntries.Where(x => !new FileInfo(x.FullPath).Attributes.HasFlag(System.IO.FileAttributes.ReparsePoint)).Where(x => !new FileInfo(x.FullPath).Attributes.HasFlag(System.IO.FileAttributes.System)).ToList();
+                fileEntries = fileEntries.Where(x => !GetFileAttributes(x.FullPath).HasFlag(System.IO.FileAttributes.ReparsePoint)).Where(x => !GetFileAttributes(x.FullPath).HasFlag(System.IO.FileAttributes.System)).ToList();
 
                 currentIterationCount += 1;
                 percentageDone = (currentIterationCount / (double)completeIterationCount) * 100;
@@ -409,7 +409,7 @@ namespace FusionScanner.AsyncWorker
 
                 if (!config.UserConfig.IncludeHiddenFiles)
                 {
-                    fileEntries = fileEntries.Where(x => !new FileInfo(x.FullPath).Attributes.HasFlag(System.IO.FileAttributes.Hidden)).ToList();
+                    fileEntries = fileEntries.Where(x => !GetFileAttributes(x.FullPath).HasFlag(System.IO.FileAttributes.Hidden)).ToList();
                     currentIterationCount += 1;
                     percentageDone = (currentIterationCount / (double)completeIterationCount) * 100;
 
@@ -460,6 +460,22 @@ namespace FusionScanner.AsyncWorker
                 Analytics.ScannedSources.Add(config.Sources[i]);
             }
             return driveCandidates;
+        }
+
+        /// <summary>
+        /// The attributes of a file that cannot be read, for example because it was deleted, is
+        /// locked or its path is too long, come back with every flag set, so the filters drop it.
+        /// </summary>
+        private static System.IO.FileAttributes GetFileAttributes(string path)
+        {
+            try
+            {
+                return new FileInfo(path).Attributes;
+            }
+            catch (Exception)
+            {
+                return (System.IO.FileAttributes)(-1);
+            }
         }
     }
 }
