@@ -238,15 +238,17 @@ namespace FusionScanner.AsyncWorker
                                 break;
                             }
                             FileInfo f = null;
+                            System.IO.FileAttributes attributes;
                             try
                             {
                                 f = new FileInfo(item.FullPath);
+                                attributes = f.Attributes;
                             }
                             catch (Exception e2)
                             {
                                 continue;
                             }
-                            if (!((f.Attributes & System.IO.FileAttributes.Hidden) == System.IO.FileAttributes.Hidden))
+                            if (!((attributes & System.IO.FileAttributes.Hidden) == System.IO.FileAttributes.Hidden))
                             {
                                 fileEntriesNew.Add(item);
                             }
