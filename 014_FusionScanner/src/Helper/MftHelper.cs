@@ -69,16 +69,16 @@ namespace FusionScanner.Helper
         public List<FileEntry> ScanFolderEntries(string folderPath)
         {
             var di = new DirectoryInfo(folderPath);
-            // Here the scanner receives the full root, e.g. "D:\", and the unchanged folder path,
-            // unlike the file-only variant.
-            var driveLetter = di.Root.FullName;
+            // As in the file-only variant, the scanner receives the letter, e.g. "D", and the
+            // path rooted on the drive, e.g. "\Photos".
+            var driveLetter = di.Root.FullName.Substring(0, 1);
 
             using (var scanner = new NorlaVex.NtfsScanner
             {
                 IgnoreDuplicatedFileIds = true
             })
             {
-                return scanner.Scan(driveLetter, folderPath);
+                return scanner.Scan(driveLetter, folderPath.Substring(2, folderPath.Length - 2));
             }
         }
 
