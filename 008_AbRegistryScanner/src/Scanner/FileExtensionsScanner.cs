@@ -15,7 +15,7 @@ namespace AbRegistryScanner.Scanner
 {
     /// <summary>
     /// Reports extension keys under HKCR that have neither subkeys nor values, as whole keys to
-    /// delete. It also reports shell\open\command defaults that File.Exists does not find.
+    /// delete. It also reports shell\open\command defaults whose program CheckPath does not find.
     /// </summary>
     public class FileExtensionsScanner : ScannerBase, IScanner
     {
@@ -121,9 +121,8 @@ namespace AbRegistryScanner.Scanner
                 return;
             }
 
-            // The command is read through Registry.ClassesRoot, which uses the default view
-            // whatever _registryView holds.
-            var value = Registry.ClassesRoot.OpenSubKey(currentKey + @"\" + ShellOpen);
+            // The command is read in _registryView, the view the finding reports.
+            var value = RegistryKey.OpenBaseKey(RegistryHive.ClassesRoot, _registryView).OpenSubKey(currentKey + @"\" + ShellOpen);
 
             if (value != null)
             {
@@ -136,7 +135,7 @@ namespace AbRegistryScanner.Scanner
                         // Command strings of four characters or fewer are skipped.
                         if (mpath.Length > 4)
                         {
-                            if (!File.Exists(mpath))
+                            if (AbScannerUtils.CheckPath(mpath) == null)
                             {
                                 OnEntryFound(new AbScanResultItem(RegistryHive.ClassesRoot, currentKey + @"\" + ShellOpen, mpath, _registryView, AbScanTypeEnum.FileExtensions, AbCleanActionEnum.CleanValue, true, "Default"));
                             }

@@ -238,15 +238,17 @@ namespace FusionScanner.AsyncWorker
                                 break;
                             }
                             FileInfo f = null;
+                            System.IO.FileAttributes attributes;
                             try
                             {
                                 f = new FileInfo(item.FullPath);
+                                attributes = f.Attributes;
                             }
                             catch (Exception e2)
                             {
                                 continue;
                             }
-                            if (!((f.Attributes & System.IO.FileAttributes.Hidden) == System.IO.FileAttributes.Hidden))
+                            if (!((attributes & System.IO.FileAttributes.Hidden) == System.IO.FileAttributes.Hidden))
                             {
                                 fileEntriesNew.Add(item);
                             }
@@ -292,7 +294,7 @@ namespace FusionScanner.AsyncWorker
 
         /// <summary>
         /// Works like ScanDrives but per folder. The reparse/system filter runs first and uses
-        /// System.IO without a fallback, so one unreadable file ends the scan with an exception.
+        /// System.IO; a file whose attributes cannot be read is dropped, as in ScanDrives.
         /// </summary>
         private Dictionary<DriveInfo, List<FileEntry>> ScanFolders(FusionConfiguration config, DoWorkEventArgs e)
         {
@@ -344,7 +346,7 @@ namespace FusionScanner.AsyncWorker
                 _log.Info("Scanning Folder: " + correctOrders + "/" + config.Sources.Count());
                 _log.Info("Current Folder: " + config.Sources[i]);
                 _log.Info("Total MFT Items: " + fileEntries.Count);
-                fileEntries = fileEntries.Where(x => !new FileInfo(x.FullPath).Attributes.HasFlag(System.IO.FileAttributes.ReparsePoint)).Where(x => !new FileInfo(x.FullPath).Attributes.HasFlag(System.IO.FileAttributes.System)).ToList();
+                fileEntries = fileEntries.Where(x => !GetFileAttributes(x.FullPath).HasFlag(System.IO.FileAttributes.ReparsePoint)).Where(x => !GetFileAttributes(x.FullPath).HasFlag(System.IO.FileAttributes.System)).ToList();
 
                 currentIterationCount += 1;
                 percentageDone = (currentIterationCount / (double)completeIterationCount) * 100;
@@ -409,7 +411,7 @@ namespace FusionScanner.AsyncWorker
 
                 if (!config.UserConfig.IncludeHiddenFiles)
                 {
-                    fileEntries = fileEntries.Where(x => !new FileInfo(x.FullPath).Attributes.HasFlag(System.IO.FileAttributes.Hidden)).ToList();
+                    fileEntries = fileEntries.Where(x => !GetFileAttributes(x.FullPath).HasFlag(System.IO.FileAttributes.Hidden)).ToList();
                     currentIterationCount += 1;
                     percentageDone = (currentIterationCount / (double)completeIterationCount) * 100;
 
@@ -441,14 +443,14 @@ namespace FusionScanner.AsyncWorker
                     _worker.ReportProgress((int)percentageDone);
                 }
 
-                // Another folder on the same drive appends to the list that is already there. The
-                // appended entries are not re-sorted, so that list is ordered by size only within
-                // each folder's part.
+                // Another folder on the same drive appends to the list that is already there, and
+                // the list is sorted by size again so equal sizes stay next to each other.
                 if (driveCandidates != null && driveCandidates.Keys.Any(x => x.Name == currentDrive.Name))
                 {
                     List<FileEntry> currentEntries = new List<FileEntry>();
                     driveCandidates.TryGetValue(driveCandidates.Keys.Single(x => x.Name == currentDrive.Name), out currentEntries);
                     currentEntries.AddRange(fileEntries);
+                    currentEntries.Sort((a, b) => a.RealSize.CompareTo(b.RealSize));
                 } else
                 {
                     // The key is built from the folder path. The lookup above compares Name, which
@@ -460,6 +462,22 @@ namespace FusionScanner.AsyncWorker
                 Analytics.ScannedSources.Add(config.Sources[i]);
             }
             return driveCandidates;
+        }
+
+        /// <summary>
+        /// The attributes of a file that cannot be read, for example because it was deleted, is
+        /// locked or its path is too long, come back with every flag set, so the filters drop it.
+        /// </summary>
+        private static System.IO.FileAttributes GetFileAttributes(string path)
+        {
+            try
+            {
+                return new FileInfo(path).Attributes;
+            }
+            catch (Exception)
+            {
+                return (System.IO.FileAttributes)(-1);
+            }
         }
     }
 }

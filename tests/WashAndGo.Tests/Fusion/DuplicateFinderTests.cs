@@ -34,11 +34,11 @@ namespace WashAndGo.Tests.Fusion
             File.Delete(_log.LogFile);
         }
 
-        private List<string> Scan(bool onlyMediaFiles)
+        private List<string> Scan(bool onlyMediaFiles, params string[] moreFolders)
         {
             var done = new TaskCompletionSource<List<string>>();
             // The scanner strips a two-character volume prefix ("D:") from a folder; a doubled slash gives a Linux path that shape.
-            var config = new FusionConfiguration(ScanLocation.Folders, new[] { "/" + _dir.FullName }, new ExpertConfiguration { OnlyMediaFiles = onlyMediaFiles });
+            var config = new FusionConfiguration(ScanLocation.Folders, moreFolders.Prepend(_dir.FullName).Select(folder => "/" + folder).ToArray(), new ExpertConfiguration { OnlyMediaFiles = onlyMediaFiles });
             new ScanController(config, new ScanAnalytics(), _log, new AppInformation())
             {
                 DuplicateScanFinishedEvent = (found, analytics) => done.SetResult(found.Values.SelectMany(files => files).Select(f => f.FullPath).ToList())
@@ -74,6 +74,24 @@ namespace WashAndGo.Tests.Fusion
 
             Assert.True(cancelled.Task.Wait(TimeSpan.FromSeconds(30)));
             Assert.True(cancelled.Task.Result);
+        }
+
+        [Fact]
+        public void FoldersOnOneDriveGiveOneListSortedBySize()
+        {
+            var other = Directory.CreateDirectory(_dir.FullName + "-other");
+            try
+            {
+                File.WriteAllText(Path.Combine(other.FullName, "small.txt"), "S");
+                var sizes = Scan(false, other.FullName).Select(f => new FileInfo(f).Length).ToList();
+
+                Assert.Equal(8, sizes.Count);
+                Assert.Equal(sizes.OrderBy(size => size), sizes);
+            }
+            finally
+            {
+                other.Delete(true);
+            }
         }
 
         [Fact]
