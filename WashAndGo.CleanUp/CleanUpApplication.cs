@@ -51,7 +51,7 @@ namespace WashAndGo.CleanUp
             var appInformation = App.CreateAppInformation();
             _log = new FileLog(Path.Combine(ApplicationPathHelper.GetApplicationLocalAppDataPath(appInformation), "CleaningProcessLogs", DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".log"));
             AbLogInstance.Instance = _log;
-            Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("pack://application:,,,/WashAndGo;component/src/Resources/Languages/English.xaml") });
+            Resources.MergedDictionaries.Add(new ResourceDictionary { Source = new Uri("pack://application:,,,/WashAndGo;component/Resources/Languages/English.xaml") });
             AbstractApplication.AppInformation = appInformation;
             AbstractApplication.Language = new AbLanguage.Language(App.ReadStringTable(Resources));
             AbstractApplication.Log = _log;
