@@ -36,7 +36,7 @@ namespace AbApi
                 // Uninstall reporting bypasses the usual analytics send throttle and shows no UI
                 // notifications.
                 api.SendAnalyticsWithoutTimeRestrictions = true;
-                api.ApiCallFinished += (param0, param1) =>
+                api.ApiCallFinished += (sender, e) =>
                                            {
                                                wh.Set();
                                            };
@@ -44,7 +44,7 @@ namespace AbApi
                 api.data.Add("uninstalling","true");
                 // The call runs on a pool thread while this thread blocks, so a call that needs
                 // this thread's dispatcher cannot run until the wait ends.
-                ThreadPool.QueueUserWorkItem(param0 => api.Call(false));
+                ThreadPool.QueueUserWorkItem(state => api.Call(false));
                 // Waits at most 15 seconds for the reply, then shuts down whether or not the call
                 // finished.
                 wh.WaitOne(15000);

@@ -60,7 +60,7 @@ namespace AbApi.Handlers
                                         {
                                             bm.IsMainButtonVisible = true;
                                             bm.ButtonText = xml.Attribute("buttontext").Value;
-                                            bm.ButtonCommand = new DelegateCommand(param0 =>
+                                            bm.ButtonCommand = new DelegateCommand(parameter =>
                                                                                        {
                                                                                            InternetTools.OpenURL(url);
                                                                                            AbGui.Controls.NotifyIcon.NotificationScheduler.Instance.CloseBalloon();
