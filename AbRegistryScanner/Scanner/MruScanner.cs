@@ -133,7 +133,7 @@ namespace AbRegistryScanner.Scanner
             short val = 0;
             // Any name that parses as a 16-bit integer counts, for example "0" or "12", but
             // "40000" does not.
-            return (bool)short.TryParse(value, out val);
+            return short.TryParse(value, out val);
         }
 
         private bool CheckIfMru(string value)
