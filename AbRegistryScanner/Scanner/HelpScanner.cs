@@ -131,9 +131,7 @@ namespace AbRegistryScanner.Scanner
 
 				// Value names within one key are unique, so ToDictionary cannot hit a duplicate
 				// key.
-				var nameValues = key.GetValueNames().ToDictionary(name => name, key.GetValue);
-
-				helpPaths = nameValues;
+				helpPaths = key.GetValueNames().ToDictionary(name => name, key.GetValue);
 			}
 
 
