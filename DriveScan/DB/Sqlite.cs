@@ -460,8 +460,7 @@ namespace DriveScan.DB
                     else
                     {
                         _log?.Error(e);
-                        SQLiteException e1 = new SQLiteException("Database operation failed", e);
-                        throw e1;
+                        throw new SQLiteException("Database operation failed", e);
                     }
                 }
             }
@@ -648,8 +647,7 @@ namespace DriveScan.DB
                 {
                     cmd.CommandType = CommandType.Text;
                     cmd.CommandText = "SELECT count(*) from indextable";
-                    var result = (long)cmd.ExecuteScalar();
-                    return result;
+                    return (long)cmd.ExecuteScalar();
                 }
             }
             catch (Exception e)
@@ -669,8 +667,7 @@ namespace DriveScan.DB
                     // LIKE ignores ASCII case, so 'F' rows count too. Rows typed 'u' fall in
                     // neither countFiles nor countDirectories, so countAll can exceed their sum.
                     cmd.CommandText = "SELECT count(*) from indextable where filetype like 'f'";
-                    var result = (long)cmd.ExecuteScalar();
-                    return result;
+                    return (long)cmd.ExecuteScalar();
                 }
             }
             catch (Exception e)
@@ -688,8 +685,7 @@ namespace DriveScan.DB
                 {
                     cmd.CommandType = CommandType.Text;
                     cmd.CommandText = "SELECT count(*) from indextable where filetype like 'd'";
-                    var result = (long)cmd.ExecuteScalar();
-                    return result;
+                    return (long)cmd.ExecuteScalar();
                 }
             }
             catch (Exception e)
@@ -722,8 +718,7 @@ namespace DriveScan.DB
             catch (Exception e)
             {
                 _log?.Error(e);
-                SQLiteException e1 = new SQLiteException("Database operation failed", e);
-                throw e1;
+                throw new SQLiteException("Database operation failed", e);
             }
         }
         /// <summary>
