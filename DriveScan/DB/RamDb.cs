@@ -66,16 +66,16 @@ namespace DriveScan.DB
         {
             lock (_synclock)
             {
-                var myContainerList = entries.Values.Select(path => new Info
+                var infos = entries.Values.Select(path => new Info
                 {
                     EntryType = EntryType.DIRECTORY,
                     Path = path.ToLowerInvariant(),
                     Filename = ""
                 });
 
-                foreach (var myContainer in myContainerList)
+                foreach (var info in infos)
                 {
-                    AddInfo(myContainer);
+                    AddInfo(info);
                 }
             }
         }
@@ -84,20 +84,20 @@ namespace DriveScan.DB
         {
             // Driven by the number of paths. Each path takes the file name at the same queue
             // position.
-            int nop = paths.Count;
+            int pathCount = paths.Count;
             string path = "";
             lock (_synclock)
             {
-                for (int i = 0; i < nop; i++)
+                for (int i = 0; i < pathCount; i++)
                 {
-                    Info myContainer = new Info
+                    Info info = new Info
                     {
                         EntryType = EntryType.FILE,
                         Path = paths.Dequeue().ToLowerInvariant(),
                         Filename = fileNames.Dequeue().ToLowerInvariant()
                     };
-                    AddInfo(myContainer);
-                    path = myContainer.Path;
+                    AddInfo(info);
+                    path = info.Path;
                 }
             }
 
