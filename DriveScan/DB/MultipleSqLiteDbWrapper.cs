@@ -357,9 +357,7 @@ namespace DriveScan.DB
             IDictionary<IDatabase, List<MyContainer>> dictionary = new Dictionary<IDatabase, List<MyContainer>>();
             foreach (var myContainer in entries)
             {
-                string paths = myContainer.Path;
-
-                var db = GetDatabaseForDirectoryPath(paths);
+                var db = GetDatabaseForDirectoryPath(myContainer.Path);
 
                 if (!dictionary.ContainsKey(db))
                 {
