@@ -147,7 +147,7 @@ namespace DriveScan.DB
         public List<string> getDrives()
         {
             // Lists the machine's logical drives, not drives seen in added entries.
-            string[] logicalDrives = global::System.Environment.GetLogicalDrives();
+            string[] logicalDrives = Environment.GetLogicalDrives();
             List<string> logicalDrivesList = new List<string>();
             logicalDrivesList.AddRange(logicalDrives);
             
