@@ -61,7 +61,7 @@ namespace WashAndGo.Api
                 // Any failure, including a wrong password or a missing file, gives the count read
                 // so far, possibly 0.
                 using (ZipInputStream zipInputStream =
-                       new ZipInputStream((Stream) File.Open(_file.LocalPath, FileMode.Open, FileAccess.Read, FileShare.Read)))
+                       new ZipInputStream(File.Open(_file.LocalPath, FileMode.Open, FileAccess.Read, FileShare.Read)))
                 {
                     zipInputStream.Password = _password;
                     while (zipInputStream.GetNextEntry() != null)
@@ -87,7 +87,7 @@ namespace WashAndGo.Api
             try
             {
                 using (ZipInputStream zipInputStream =
-                       new ZipInputStream((Stream) File.Open(_file.LocalPath, FileMode.Open, FileAccess.Read, FileShare.Read)))
+                       new ZipInputStream(File.Open(_file.LocalPath, FileMode.Open, FileAccess.Read, FileShare.Read)))
                 {
                     zipInputStream.Password = _password;
                     ZipEntry nextEntry;
@@ -126,7 +126,7 @@ namespace WashAndGo.Api
             NotRestoredFiles = new List<string>();
             string fileName = null;
             using (ZipInputStream zipInputStream =
-                   new ZipInputStream((Stream) File.Open(_file.LocalPath, FileMode.Open, FileAccess.Read, FileShare.Read)))
+                   new ZipInputStream(File.Open(_file.LocalPath, FileMode.Open, FileAccess.Read, FileShare.Read)))
             {
                 zipInputStream.Password = _password;
                 // A trailing backslash is added so the entry name can be appended by plain string
@@ -152,77 +152,77 @@ namespace WashAndGo.Api
                             // as "..", so entries cannot leave the target folder.
                             if (!IsRelativeEntryName(nextEntry.Name))
                                 throw new ArgumentException("Invalid entry name: " + nextEntry.Name);
-                            string str1 = string.Empty;
-                            string str2 = string.Empty;
-                            string withoutExtension = Path.GetFileName(nextEntry.Name);
+                            string targetFile = string.Empty;
+                            string targetFolder = string.Empty;
+                            string entryFileName = Path.GetFileName(nextEntry.Name);
                             if (!string.IsNullOrWhiteSpace(destinationPath))
                             {
-                                str2 = destinationPath + Path.GetDirectoryName(nextEntry.Name);
-                                str1 = destinationPath + nextEntry.Name;
+                                targetFolder = destinationPath + Path.GetDirectoryName(nextEntry.Name);
+                                targetFile = destinationPath + nextEntry.Name;
                             }
                             else
                             {
-                                var secondPath = nextEntry.Name;
+                                var entryPath = nextEntry.Name;
                                 // With no destination the first segment is treated as a drive
                                 // letter: "C/Temp/a.txt" becomes "C:/Temp/a.txt".
-                                int index = secondPath.IndexOf('/');
+                                int index = entryPath.IndexOf('/');
                                 if (index != -1)
                                 {
-                                    secondPath = secondPath.Insert(index, ":");
-                                    str2 = Path.GetDirectoryName(secondPath);
-                                    str1 = secondPath;
+                                    entryPath = entryPath.Insert(index, ":");
+                                    targetFolder = Path.GetDirectoryName(entryPath);
+                                    targetFile = entryPath;
                                 }
                                 else
-                                    withoutExtension = string.Empty;
+                                    entryFileName = string.Empty;
                             }
 
                             // Adds the \\?\ prefix and turns slashes into backslashes so paths
                             // over the usual length limit work.
-                            str1 = ConvertPathToLongPath(str1);
-                            str2 = ConvertPathToLongPath(str2);
+                            targetFile = ConvertPathToLongPath(targetFile);
+                            targetFolder = ConvertPathToLongPath(targetFolder);
                             // Existing files are kept unless overwrite is set; directory entries
                             // have no file name and are skipped.
-                            if (!string.IsNullOrWhiteSpace(withoutExtension) &&
-                                (overwrite || !File.Exists(str1)))
+                            if (!string.IsNullOrWhiteSpace(entryFileName) &&
+                                (overwrite || !File.Exists(targetFile)))
                                 try
                                 {
-                                    if (!string.IsNullOrWhiteSpace(str2))
-                                        Directory.CreateDirectory(str2);
-                                    using (FileStream fileStream = File.Create(str1))
+                                    if (!string.IsNullOrWhiteSpace(targetFolder))
+                                        Directory.CreateDirectory(targetFolder);
+                                    using (FileStream fileStream = File.Create(targetFile))
                                     {
-                                        int num = 1;
+                                        int bytesRead;
                                         var buffer = new byte[2048];
-                                        while ((num = zipInputStream.Read(buffer, 0, buffer.Length)) > 0)
-                                            fileStream.Write(buffer, 0, num);
+                                        while ((bytesRead = zipInputStream.Read(buffer, 0, buffer.Length)) > 0)
+                                            fileStream.Write(buffer, 0, bytesRead);
                                     }
                                 }
                                 catch (Exception ex)
                                 {
                                     // The failed target is recorded even when the copy into
                                     // CanNotRestoreFolder succeeds.
-                                    NotRestoredFiles.Add(str1);
+                                    NotRestoredFiles.Add(targetFile);
                                     if (CanNotRestoreFolder != null)
                                     {
                                         try
                                         {
-                                            str1 = ConvertPathToLongPath(Path.Combine(CanNotRestoreFolder.FullName,
+                                            targetFile = ConvertPathToLongPath(Path.Combine(CanNotRestoreFolder.FullName,
                                                 nextEntry.Name));
-                                            Directory.CreateDirectory(Path.GetDirectoryName(str1));
-                                            using (FileStream fileStream = File.Create(str1))
+                                            Directory.CreateDirectory(Path.GetDirectoryName(targetFile));
+                                            using (FileStream fileStream = File.Create(targetFile))
                                             {
-                                                int num = 1;
+                                                int bytesRead;
                                                 var buffer = new byte[2048];
                                                 // Reads from the same entry; if the first attempt
                                                 // already consumed data, this copy gets only the
                                                 // rest.
-                                                while ((num = zipInputStream.Read(buffer, 0,
+                                                while ((bytesRead = zipInputStream.Read(buffer, 0,
                                                            buffer.Length)) > 0)
-                                                    fileStream.Write(buffer, 0, num);
+                                                    fileStream.Write(buffer, 0, bytesRead);
                                             }
                                         }
-                                        catch (Exception ex2)
+                                        catch (Exception copyException)
                                         {
-                                            _log?.Error("Could not extract file (#1) " + fileName, ex2);
+                                            _log?.Error("Could not extract file (#1) " + fileName, copyException);
                                         }
                                     }
 
@@ -287,7 +287,7 @@ namespace WashAndGo.Api
 
 
             using (ZipInputStream zipInputStream =
-                   new ZipInputStream((Stream) File.Open(_file.LocalPath, FileMode.Open, FileAccess.Read, FileShare.Read)))
+                   new ZipInputStream(File.Open(_file.LocalPath, FileMode.Open, FileAccess.Read, FileShare.Read)))
             {
                 zipInputStream.Password = _password;
                 ZipEntry nextEntry;
@@ -300,7 +300,7 @@ namespace WashAndGo.Api
                     {
                         string destinationFile = string.Empty;
                         string destinationPathDir = string.Empty;
-                        string withoutExtension = Path.GetFileName(nextEntry.Name);
+                        string entryFileName = Path.GetFileName(nextEntry.Name);
 
                         destinationPathDir = Path.Combine(destinationPath, Path.GetDirectoryName(nextEntry.Name));
                         destinationFile = Path.Combine(destinationPath, nextEntry.Name);
@@ -308,16 +308,16 @@ namespace WashAndGo.Api
                         // The folder is created before the file check, so a directory entry still
                         // produces its folder.
                         Directory.CreateDirectory(destinationPathDir);
-                        if (!string.IsNullOrWhiteSpace(withoutExtension))
+                        if (!string.IsNullOrWhiteSpace(entryFileName))
                             try
                             {
                                 using (FileStream fileStream = File.Create(destinationFile))
                                 {
-                                    int num = 1;
+                                    int bytesRead;
                                     var buffer = new byte[2048];
-                                    while ((num = zipInputStream.Read(buffer, 0, buffer.Length)) > 0)
+                                    while ((bytesRead = zipInputStream.Read(buffer, 0, buffer.Length)) > 0)
                                     {
-                                        fileStream.Write(buffer, 0, num);
+                                        fileStream.Write(buffer, 0, bytesRead);
                                     }
 
                                     result = true;
@@ -343,7 +343,7 @@ namespace WashAndGo.Api
         public static void FileToZip(string path)
         {
             ZipOutputStream zipOutputStream =
-                new ZipOutputStream((Stream) File.Create(string.Format("{0}.zip", (object) path)));
+                new ZipOutputStream(File.Create(string.Format("{0}.zip", path)));
             zipOutputStream.SetLevel(9);
             byte[] buffer;
             using (FileStream fileStream = File.OpenRead(path))
@@ -351,7 +351,7 @@ namespace WashAndGo.Api
                 // Reads the whole file into memory in one call; the archive holds a single entry
                 // named after the file.
                 buffer = new byte[fileStream.Length];
-                int num = fileStream.Read(buffer, 0, buffer.Length);
+                fileStream.Read(buffer, 0, buffer.Length);
             }
 
             ZipEntry entry = new ZipEntry(Path.GetFileName(path));
