@@ -196,7 +196,7 @@ namespace WashAndGo.Api
             UnzipHelper helper = new UnzipHelper(
                 this.Log,
                 BackupFile,
-                (string.IsNullOrEmpty(this.UserDefinedPassword) ? "BACKUP_ARCHIVE_PASSWD" : this.UserDefinedPassword));
+                (string.IsNullOrEmpty(this.UserDefinedPassword) ? Backup.ArchivePassword : this.UserDefinedPassword));
 
             this.FileCount = helper.GetFilesCount();
 
@@ -325,7 +325,7 @@ namespace WashAndGo.Api
                 UnzipHelper regfileExtractor = new UnzipHelper(
                     this.Log,
                     BackupFile,
-                    (string.IsNullOrEmpty(this.UserDefinedPassword) ? "BACKUP_ARCHIVE_PASSWD" : this.UserDefinedPassword));
+                    (string.IsNullOrEmpty(this.UserDefinedPassword) ? Backup.ArchivePassword : this.UserDefinedPassword));
 
                 regfileExtractor.RestoreFile(regfileName, System.IO.Path.GetTempPath());
             }

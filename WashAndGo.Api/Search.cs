@@ -488,7 +488,7 @@ namespace WashAndGo.Api
 			if (!string.IsNullOrEmpty(directoryInfo.FullName))
 			{
 				var driveInfo = new DriveInfo(directoryInfo.Root.FullName[0].ToString());
-				return driveInfo.AvailableFreeSpace < 419430400L;
+				return driveInfo.AvailableFreeSpace < RAM_DB_SPACE * ResultFunctions.MEGABYTE_FACTOR;
 			}
 
 			return false;
@@ -672,7 +672,7 @@ namespace WashAndGo.Api
 			var radicalModeResult = _cleaningModeResults.Find(x => x.CleaningMode == CleaningMode.Radical);
 			if (radicalModeResult != null)
 			{
-				radicalModeResult.TotalSizeinMB = _fileGarbageBytes / 1048576.0;
+				radicalModeResult.TotalSizeinMB = (double)_fileGarbageBytes / ResultFunctions.MEGABYTE_FACTOR;
 			}
 
 			_fileGarbageCount = _garbageFiles.Count;
@@ -728,7 +728,7 @@ namespace WashAndGo.Api
 			var cleaningModeResult = _cleaningModeResults.Find(x => x.CleaningMode == CleaningMode.Radical);
 			if (cleaningModeResult != null)
 			{
-				cleaningModeResult.TotalSizeinMB = _fileGarbageBytes / 1048576.0;
+				cleaningModeResult.TotalSizeinMB = (double)_fileGarbageBytes / ResultFunctions.MEGABYTE_FACTOR;
 			}
 
 			_fileGarbageCount = _garbageFiles.Count;

@@ -12,9 +12,9 @@ namespace WashAndGo.Api.Results.ResultTree
         /// <summary>
         /// Express mode selects no registry scanners.
         /// </summary>
-        const RegScannerTypes _defaultExpressScanners = 0;
+        const RegScannerTypes _defaultExpressScanners = RegScannerTypes.None;
 
-        const RegScannerTypes _defaultIntensiveScanners = (RegScannerTypes)0x40000020;
+        const RegScannerTypes _defaultIntensiveScanners = RegScannerTypes.SoftwareIssue | RegScannerTypes.ActiveX;
 
         /// <summary>
         /// All bits set, so every scanner flag is included.

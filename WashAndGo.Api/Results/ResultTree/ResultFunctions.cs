@@ -124,7 +124,7 @@ namespace WashAndGo.Api.Results.ResultTree
                 // with an empty ParentDirectories list throws here, outside the try blocks.
                 long parentApplicationId = fileState.FilePattern.ParentDirectories[0].CategoryId;
                 // Delete-prevented entries are skipped, except for the Office meta category
-                if (fileState.DeletePrevented && parentApplicationId != 634263710574893307L) continue;
+                if (fileState.DeletePrevented && parentApplicationId != (long)PopularApplications.AllOfficeDocumentsMetadata) continue;
                 if (fileState.FilePattern.IsBlacklisted(blacklistedPatternIds)) continue;
 
                 string fileName;
@@ -152,21 +152,21 @@ namespace WashAndGo.Api.Results.ResultTree
                 {
                     CleaningCategory cleaningCategory;
                     // Special cases of file state matching first
-                    if (parentApplicationId == 636250937830281946L ||
-                        parentApplicationId == 636250938084311816L ||
-                        parentApplicationId == 634611216668209663L)
+                    if (parentApplicationId == (long)WindowsUpdateRelated.windowsUpdateFiles ||
+                        parentApplicationId == (long)WindowsUpdateRelated.oldWindowsInstallation ||
+                        parentApplicationId == (long)WindowsUpdateRelated.windowsUpdateLogs)
                     {
                         cleaningCategory = CleaningCategory.WinUpdate;
                     }
-                    else if (parentApplicationId == 636289894816788481L)
+                    else if (parentApplicationId == (long)PopularApplications.DownloadFolder)
                     {
                         cleaningCategory = CleaningCategory.Downloads;
                     }
-                    else if (parentApplicationId == 634254304506732354L || parentApplicationId == 638157862919357348L)
+                    else if (parentApplicationId == (long)PopularApplications.RecycleBin || parentApplicationId == (long)PopularApplications.RecycleBin2)
                     {
                         cleaningCategory = CleaningCategory.Recycle;
                     }
-                    else if (parentApplicationId == 634263710574893307L)
+                    else if (parentApplicationId == (long)PopularApplications.AllOfficeDocumentsMetadata)
                     {
                         cleaningCategory = CleaningCategory.OfficeMeta;
                     }
@@ -238,8 +238,7 @@ namespace WashAndGo.Api.Results.ResultTree
             {
                 bool inExpress = CleaningSelectionPresets.DontIgnoreExpress.Contains(registryKeyState.RegistryKeyPattern.CategoryId);
                 bool inIntensive = inExpress || CleaningSelectionPresets.DontIgnoreIntensive.Contains(registryKeyState.RegistryKeyPattern.CategoryId);
-                var cat = CleaningCategory.Registry;
-                AddRegistryKeyToCleaningModeResult(ref radicalCleaningModeResult, ref intensiveCleaningModeResult, ref expressCleaningModeResult, registryKeyState, inExpress, inIntensive, cat);
+                AddRegistryKeyToCleaningModeResult(ref radicalCleaningModeResult, ref intensiveCleaningModeResult, ref expressCleaningModeResult, registryKeyState, inExpress, inIntensive, CleaningCategory.Registry);
             }
             // now we add bad keys depending on the cleaning mode
             // this will make sure that inference with the WgoResults list
