@@ -73,8 +73,7 @@ namespace WashAndGo.Api.Helper
 
             if (CleaningModeResult.GetRegistryScannerTypesForCleaningMode(cleaningMode) != RegScannerTypes.None)
             {
-                // Same string as TelemetryCategories.RegistryCleaner.
-                RecordEvent("tool.regCleaner", "start", null, 0, isAutoCleanup, log);
+                RecordEvent(TelemetryCategories.RegistryCleaner, "start", null, 0, isAutoCleanup, log);
             }
         }
 
@@ -82,7 +81,7 @@ namespace WashAndGo.Api.Helper
         {
             if (isOptionEnabled)
             {
-                RecordEvent("cleanup", "radical:" + optionName, null, 0, isAutoCleanup, log);
+                RecordEvent(TelemetryCategories.Cleanup, "radical:" + optionName, null, 0, isAutoCleanup, log);
             }
         }
     }
