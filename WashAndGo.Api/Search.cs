@@ -306,8 +306,8 @@ namespace WashAndGo.Api
 						.ToList();
 
 					applicationPatterns.Sort();
-					var resultTreeNode = new ResultTreeNode(log, "SEARCH", applicationPatterns, false, null);
-					_allSoftwares = new ResultTreeNode(log, "ROOT", new List<ResultTreeNode> { resultTreeNode }, false, null);
+					var resultTreeNode = new ResultTreeNode(log, TreeNodeNames.SEARCH_NODE_NAME, applicationPatterns, false, null);
+					_allSoftwares = new ResultTreeNode(log, TreeNodeNames.ROOT_NODE_NAME, new List<ResultTreeNode> { resultTreeNode }, false, null);
 
 					log?.Info($"Done loading software patterns.");
 				}

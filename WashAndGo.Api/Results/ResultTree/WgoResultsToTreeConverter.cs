@@ -76,50 +76,50 @@ namespace WashAndGo.Api.Results.ResultTree {
         }
 
         private IResultTreeNode GenerateTreeAfterDelete() {
-            IEnumerable<IResultTreeNode> deletedNodes = GetCategoryNodesAndStatesForGroup("[SUCCESS]");
-            IEnumerable<IResultTreeNode> contentNodes = GetCategoryNodesAndStatesForGroup("[FILES WITH CHANGED CONTENT]");
-            IEnumerable<IResultTreeNode> backupFailNodes = GetCategoryNodesAndStatesForGroup("[BACKUP FAIL]");
-            IEnumerable<IResultTreeNode> deleteFailNode = GetCategoryNodesAndStatesForGroup("[DELETE FAIL]");
-            IEnumerable<IResultTreeNode> notChangedContentNodes = GetCategoryNodesAndStatesForGroup("[CHANGE CONTENT FAIL]");
+            IEnumerable<IResultTreeNode> deletedNodes = GetCategoryNodesAndStatesForGroup(ResultFunctions.SUCCESS_GROUP_NAME);
+            IEnumerable<IResultTreeNode> contentNodes = GetCategoryNodesAndStatesForGroup(ResultFunctions.FILES_WITH_CHANGED_CONTENT_GROUP_NAME);
+            IEnumerable<IResultTreeNode> backupFailNodes = GetCategoryNodesAndStatesForGroup(ResultFunctions.BACKUP_FAIL_GROUP_NAME);
+            IEnumerable<IResultTreeNode> deleteFailNode = GetCategoryNodesAndStatesForGroup(ResultFunctions.DELETE_FAIL_GROUP_NAME);
+            IEnumerable<IResultTreeNode> notChangedContentNodes = GetCategoryNodesAndStatesForGroup(ResultFunctions.CHANGE_CONTENT_FAIL_GROUP_NAME);
             // Registry nodes appear only when registry cleaning is on; otherwise the group is left
             // empty.
-            IEnumerable<IResultTreeNode> deletableRegKeyNodes = _cleanRegistry ? GetCategoryNodesAndStatesForGroup("[DELETABLE REG]") : new HashSet<ResultTreeNode>();
+            IEnumerable<IResultTreeNode> deletableRegKeyNodes = _cleanRegistry ? GetCategoryNodesAndStatesForGroup(ResultFunctions.DELETABLE_REG_GROUP_NAME) : new HashSet<ResultTreeNode>();
             // Only ignored entries whose Id is in the temporary list are shown under TEMP IGNORED.
-            IEnumerable<IResultTreeNode> tempBlacklistedNodes = GetCategoryNodesAndStatesForGroup("[IGNORED_GROUP]").Where(element => _temporaryBlacklistedIds.Contains(element.Id));
+            IEnumerable<IResultTreeNode> tempBlacklistedNodes = GetCategoryNodesAndStatesForGroup(ResultFunctions.IGNORED_GROUP_NAME).Where(element => _temporaryBlacklistedIds.Contains(element.Id));
 
-            IResultTreeNode deletableRegKeyRoot = new ResultTreeNode(_log, "DELETABLE REGISTRY KEYS", deletableRegKeyNodes, false, null);
-            IResultTreeNode deletedRoot = new ResultTreeNode(_log, "DELETED", deletedNodes, false, null);
-            IResultTreeNode changedContentRoot = new ResultTreeNode(_log, "CONTENT CANGED", contentNodes, false, null);
-            IResultTreeNode tempBlacklistedRoot = new ResultTreeNode(_log, "TEMP IGNORED", tempBlacklistedNodes, false, null);
-            IResultTreeNode backupFailRoot = new ResultTreeNode(_log, "BACKUP FAIL", backupFailNodes, false, null);
-            IResultTreeNode deleteFailedRoot = new ResultTreeNode(_log, "DELETING FAILED", deleteFailNode, false, null);
-            IResultTreeNode changeContentNodeRoot = new ResultTreeNode(_log, "CHANGING CONTENT FAILED", notChangedContentNodes, false, null);
+            IResultTreeNode deletableRegKeyRoot = new ResultTreeNode(_log, TreeNodeNames.DELETABLE_REGISTRY_KEYS, deletableRegKeyNodes, false, null);
+            IResultTreeNode deletedRoot = new ResultTreeNode(_log, TreeNodeNames.DELETE_SUCCESS_NODE_NAME, deletedNodes, false, null);
+            IResultTreeNode changedContentRoot = new ResultTreeNode(_log, TreeNodeNames.CHANGE_FILE_CONTENT_SUCCESS_NODE_NAME, contentNodes, false, null);
+            IResultTreeNode tempBlacklistedRoot = new ResultTreeNode(_log, TreeNodeNames.TEMP_IGNORED_NODE_NAME, tempBlacklistedNodes, false, null);
+            IResultTreeNode backupFailRoot = new ResultTreeNode(_log, TreeNodeNames.BACKUP_FAILED_NODE_NAME, backupFailNodes, false, null);
+            IResultTreeNode deleteFailedRoot = new ResultTreeNode(_log, TreeNodeNames.DELETE_FILES_FAILED_NODE_NAME, deleteFailNode, false, null);
+            IResultTreeNode changeContentNodeRoot = new ResultTreeNode(_log, TreeNodeNames.CHANGE_FILES_FAILED_NODE_NAME, notChangedContentNodes, false, null);
 
             
             
             // The order of this list is the order of the groups under the root.
-            var root = new ResultTreeNode(_log, "ROOT", new List<IResultTreeNode> {deletedRoot, changedContentRoot, backupFailRoot, deleteFailedRoot, changeContentNodeRoot, tempBlacklistedRoot, deletableRegKeyRoot}, false, null);
+            var root = new ResultTreeNode(_log, TreeNodeNames.ROOT_NODE_NAME, new List<IResultTreeNode> {deletedRoot, changedContentRoot, backupFailRoot, deleteFailedRoot, changeContentNodeRoot, tempBlacklistedRoot, deletableRegKeyRoot}, false, null);
             return root;
         }
 
 
         private IResultTreeNode GenerateTreeAfterBackup() {
-            IEnumerable<IResultTreeNode> backupNodes = GetCategoryNodesAndStatesForGroup("[CHANGE FILE CONTENT]");
-            IEnumerable<IResultTreeNode> backupFailNodes = GetCategoryNodesAndStatesForGroup("[BACKUP FAIL]");
-            IResultTreeNode backupRoot = new ResultTreeNode(_log, "BACKUP SUCCESS", backupNodes, false, null);
-            IResultTreeNode backupFailRoot = new ResultTreeNode(_log, "BACKUP FAIL", backupFailNodes, false, null);
+            IEnumerable<IResultTreeNode> backupNodes = GetCategoryNodesAndStatesForGroup(ResultFunctions.CHANGE_FILE_CONTENT_GROUP_NAME);
+            IEnumerable<IResultTreeNode> backupFailNodes = GetCategoryNodesAndStatesForGroup(ResultFunctions.BACKUP_FAIL_GROUP_NAME);
+            IResultTreeNode backupRoot = new ResultTreeNode(_log, TreeNodeNames.BACKUP_SUCCESS_NODE_NAME, backupNodes, false, null);
+            IResultTreeNode backupFailRoot = new ResultTreeNode(_log, TreeNodeNames.BACKUP_FAILED_NODE_NAME, backupFailNodes, false, null);
 
 
-            var root = new ResultTreeNode(_log, "ROOT", new List<IResultTreeNode> {backupRoot, backupFailRoot}, false, null);
+            var root = new ResultTreeNode(_log, TreeNodeNames.ROOT_NODE_NAME, new List<IResultTreeNode> {backupRoot, backupFailRoot}, false, null);
             return root;
         }
 
 
         private IResultTreeNode GenerateTreeAfterSearch() {
-            IEnumerable<IResultTreeNode> backupNodes = GetCategoryNodesAndStatesForGroup("[BACKUP]");
-            IEnumerable<IResultTreeNode> deleteNodes = GetCategoryNodesAndStatesForGroup("[DELETE]");
-            IEnumerable<IResultTreeNode> deletableRegKeyNodes = _cleanRegistry ? GetCategoryNodesAndStatesForGroup("[DELETABLE REG]") : new HashSet<ResultTreeNode>();
-            IEnumerable<IResultTreeNode> changeFileContentNodes = GetCategoryNodesAndStatesForGroup("[CHANGE FILE CONTENT]");
+            IEnumerable<IResultTreeNode> backupNodes = GetCategoryNodesAndStatesForGroup(ResultFunctions.BACKUP_GROUP_NAME);
+            IEnumerable<IResultTreeNode> deleteNodes = GetCategoryNodesAndStatesForGroup(ResultFunctions.DELETE_GROUP_NAME);
+            IEnumerable<IResultTreeNode> deletableRegKeyNodes = _cleanRegistry ? GetCategoryNodesAndStatesForGroup(ResultFunctions.DELETABLE_REG_GROUP_NAME) : new HashSet<ResultTreeNode>();
+            IEnumerable<IResultTreeNode> changeFileContentNodes = GetCategoryNodesAndStatesForGroup(ResultFunctions.CHANGE_FILE_CONTENT_GROUP_NAME);
             var allSubNodes = new List<IResultTreeNode>();
             allSubNodes.AddRange(backupNodes);
             allSubNodes.AddRange(deleteNodes);
@@ -152,10 +152,10 @@ namespace WashAndGo.Api.Results.ResultTree {
             // The sort relies on ResultTreeNode implementing IComparable, so the applications end
             // up ordered by name.
             mergedSubNodes.Sort();
-            IResultTreeNode searchRoot = new ResultTreeNode(_log, "SEARCH", mergedSubNodes, false, null);
+            IResultTreeNode searchRoot = new ResultTreeNode(_log, TreeNodeNames.SEARCH_NODE_NAME, mergedSubNodes, false, null);
 
 
-            var root = new ResultTreeNode(_log, "ROOT", new List<IResultTreeNode> {searchRoot}, false, null);
+            var root = new ResultTreeNode(_log, TreeNodeNames.ROOT_NODE_NAME, new List<IResultTreeNode> {searchRoot}, false, null);
             return root;
         }
 
