@@ -195,7 +195,7 @@ namespace WashAndGo.Api
             }
         }
 
-        public override void CreateReport(Uri pdffile, bool backupCreated, string version, bool cleaningAborted)
+        public override void CreateReport(Uri reportFile, bool backupCreated, string version, bool cleaningAborted)
         {
             // Cover page holding the logo and title, created before the content page so it comes
             // first in the file.
@@ -303,15 +303,15 @@ namespace WashAndGo.Api
                 {
                     try
                     {
-                        _file.Create(out exlist).Save(pdffile.LocalPath);
+                        _file.Create(out exlist).Save(reportFile.LocalPath);
                     }
                     catch (System.IO.DirectoryNotFoundException)
                     {
                         // A missing target folder is created once and saving is repeated
                         // immediately. If that second save also throws, it counts as a failed
                         // attempt of the outer loop.
-                        System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(pdffile.LocalPath));
-                        _file.Create(out exlist).Save(pdffile.LocalPath);
+                        System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(reportFile.LocalPath));
+                        _file.Create(out exlist).Save(reportFile.LocalPath);
                     }
 
                     if (null != exlist)
@@ -471,13 +471,13 @@ namespace WashAndGo.Api
         /// </summary>
         private void LogPossibleIOExceptionAsWarning(string message, Exception ex)
         {
-            Exception ex2 = ex;
-            if (ex2 is System.IO.IOException || ex2 is System.UnauthorizedAccessException)
+            Exception attachedException = ex;
+            if (attachedException is System.IO.IOException || attachedException is System.UnauthorizedAccessException)
             {
-                ex2 = null;
+                attachedException = null;
             }
             // HRESULT is printed in lowercase hex, for example -2147024891 appears as 0x80070005.
-            _log?.Warn(string.Format("{0} [{1}: '{2}' - HR: 0x{3:x}]", message, ex.GetType(), ex.Message, ex.HResult), ex2);
+            _log?.Warn(string.Format("{0} [{1}: '{2}' - HR: 0x{3:x}]", message, ex.GetType(), ex.Message, ex.HResult), attachedException);
         }
 
         /// <summary>

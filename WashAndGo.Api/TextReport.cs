@@ -38,10 +38,10 @@ namespace WashAndGo.Api
             _content.Add("");
             _content.Add("");
             _content.Add(TranslateLanguageRessource("WashAndGo.Pdf.DetailedReport") + ":");
-            List<string> content = new List<string>();
-            CreateDetails(content);
+            List<string> details = new List<string>();
+            CreateDetails(details);
 
-            foreach (string s in content) _content.Add(s);
+            foreach (string s in details) _content.Add(s);
             // With a null key list the registry section is omitted; with an empty list only its
             // heading is written.
             if (_cleanedKeys != null)
@@ -49,11 +49,11 @@ namespace WashAndGo.Api
                 _content.Add("");
                 _content.Add("");
                 _content.Add(TranslateLanguageRessource("WashAndGo.Pdf.DeleteRegkey") + ":");
-                List<string> regktents = new List<string>();
-                CreateRegistry(regktents);
+                List<string> registryContent = new List<string>();
+                CreateRegistry(registryContent);
                 // The registry paths go into _contentDetails, which CreateReport writes after all
                 // of _content.
-                foreach (string s in regktents) _contentDetails.Add(s);
+                foreach (string s in registryContent) _contentDetails.Add(s);
             }
         }
 
@@ -161,10 +161,9 @@ namespace WashAndGo.Api
         }
 
         /// <summary>
-        /// The parameter is named as a PDF, but the content is written as plain text to its
-        /// LocalPath.
+        /// The content is written as plain text to the report file's LocalPath.
         /// </summary>
-        public override void CreateReport(Uri pdfFile, bool backupCreated, string version, bool cleaningAborted)
+        public override void CreateReport(Uri reportFile, bool backupCreated, string version, bool cleaningAborted)
         {
             StringBuilder stringBuilder = new StringBuilder();
             stringBuilder.AppendLine(
@@ -222,7 +221,7 @@ namespace WashAndGo.Api
                 {
                     try
                     {
-                        using (StreamWriter streamWriter = new StreamWriter(pdfFile.LocalPath))
+                        using (StreamWriter streamWriter = new StreamWriter(reportFile.LocalPath))
                         {
                             streamWriter.Write(stringBuilder.ToString());
                         }
@@ -231,10 +230,10 @@ namespace WashAndGo.Api
                     {
                         // Only a missing folder is created here; any failure in this second write
                         // falls to the outer retry.
-                        var folder = Path.GetDirectoryName(pdfFile.LocalPath);
+                        var folder = Path.GetDirectoryName(reportFile.LocalPath);
                         
                         Directory.CreateDirectory(folder);
-                        using (StreamWriter streamWriter = new StreamWriter(pdfFile.LocalPath))
+                        using (StreamWriter streamWriter = new StreamWriter(reportFile.LocalPath))
                         {
                             streamWriter.Write(stringBuilder.ToString());
                         }
