@@ -158,7 +158,7 @@ namespace WashAndGo.Api
 			try
 			{
 				Status = StatusType.Started;
-				var are = new AutoResetEvent(initialState: false);
+				var workerDone = new AutoResetEvent(initialState: false);
 				ThreadPool.QueueUserWorkItem(delegate
 				{
 					try
@@ -172,14 +172,14 @@ namespace WashAndGo.Api
 						Log?.Info($"Scan cancelled");
 						Cancelled?.Invoke(this, EventArgs.Empty);
 					}
-					catch (Exception ex2)
+					catch (Exception ex)
 					{
-						Log?.Error("Error while scanning for patterns.", ex2);
+						Log?.Error("Error while scanning for patterns.", ex);
 						Status = StatusType.Error;
 					}
 					finally
 					{
-						are.Set();
+						workerDone.Set();
 					}
 				});
 				bool running = true;
@@ -192,7 +192,7 @@ namespace WashAndGo.Api
 					}
 					while (running);
 				});
-				are.WaitOne();
+				workerDone.WaitOne();
 				running = false;
 				if (Status != StatusType.Error)
 				{
@@ -470,12 +470,10 @@ namespace WashAndGo.Api
 					continue;
 				}
 
-				var problem = Problem.ValueMatch;
-				var keyName = RegistryHives.GetRegistryHiveName(keyState.Key);
+				var hiveName = RegistryHives.GetRegistryHiveName(keyState.Key);
 				var subkeyName = RegistryHives.GetRegistrySubkey(keyState.Key);
 				var valueName = keyState.IsRegistryValue ? keyState.ValueName : string.Empty;
-				var result2 = new BadRegistryKey(problem, keyName, subkeyName, valueName, RegScannerTypes.RegistryLeftovers, null);
-				result.Add(result2);
+				result.Add(new BadRegistryKey(Problem.ValueMatch, hiveName, subkeyName, valueName, RegScannerTypes.RegistryLeftovers, null));
 			}
 
 			return result;
@@ -644,11 +642,11 @@ namespace WashAndGo.Api
 			long size;
 			try
 			{
-				var name = (state).GetName().ToLowerInvariant();
+				var name = state.GetName().ToLowerInvariant();
 				if (!string.IsNullOrEmpty(name) && !_garbageFiles.ContainsKey(name))
 				{
 					_garbageFiles.TryAdd(name, 0);
-					size = (state).Size;
+					size = state.Size;
 					if (fromFileContentState)
 					{
 						size = 0;
@@ -701,10 +699,10 @@ namespace WashAndGo.Api
 			long size;
 			try
 			{
-				var name = (state).GetName().ToLowerInvariant();
+				var name = state.GetName().ToLowerInvariant();
 				if (_garbageFiles.ContainsKey(name))
 				{
-					size = (state).Size;
+					size = state.Size;
 					if (fromFileContentState)
 					{
 						size = 0;
