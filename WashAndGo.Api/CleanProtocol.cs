@@ -257,12 +257,12 @@ namespace WashAndGo.Api
                     }
                     catch (Exception e)
                     {
-                        var packetRetrySaveFile =
+                        var retrySaveFile =
                             MessageBoxHelper.MessageBoxServiceHelper.Instance?.Show("WashAndGo.Dialog.CouldNotSave.Title",
                                 "WashAndGo.Dialog.CouldNotSaveProtocol.DescTemplate", null,
                                 System.Windows.MessageBoxButton.YesNo,
                                 MessageBoxHelper.MessageBoxFlag.Question, null, null, e.Message) ?? false ;
-                        if (packetRetrySaveFile)
+                        if (retrySaveFile)
                         {
                             savedProtocolFile = false;
                         }

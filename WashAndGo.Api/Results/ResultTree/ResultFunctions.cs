@@ -489,23 +489,22 @@ namespace WashAndGo.Api.Results.ResultTree
             var fileStates = results.GetFileStates(SUCCESS_GROUP_NAME);
             fileStates.AddRange(results.GetFileStates(DELETE_FAIL_GROUP_NAME));
             // We use a dictionary here because the user could cancel the work in between and the FileStates might be duplicated
-            IDictionary<string, long> returnList = new Dictionary<string, long>();
+            IDictionary<string, long> sizeByFileName = new Dictionary<string, long>();
 
             foreach (var fileState in fileStates)
             {
                 try
                 {
                     var fileName = fileState.GetName();
-                    if (returnList.ContainsKey(fileName)) continue;
-                    var size = fileState.Size;
-                    returnList.Add(fileName, size);
+                    if (sizeByFileName.ContainsKey(fileName)) continue;
+                    sizeByFileName.Add(fileName, fileState.Size);
                 }
                 catch (Exception exception)
                 {
                     log?.Info("Suppressed error processing size of deleted or delete failed file state. Skipping to next...", exception);
                 }
             }
-            return returnList.Sum(keyValuePair => keyValuePair.Value);
+            return sizeByFileName.Sum(keyValuePair => keyValuePair.Value);
         }
 
         /// <summary>

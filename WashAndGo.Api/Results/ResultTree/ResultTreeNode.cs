@@ -187,9 +187,8 @@ namespace WashAndGo.Api.Results.ResultTree {
             var newChildNodes = ChildNodes.ToList();
             foreach (var childNode in childNodes) {
                 if (!newChildNodes.Contains(childNode)) {
-                    var node = childNode;
-                    if (!newChildNodes.Any(i => i.Name.Equals(node.Name))) {
-                        newChildNodes.Add(node);
+                    if (!newChildNodes.Any(i => i.Name.Equals(childNode.Name))) {
+                        newChildNodes.Add(childNode);
                     }
                 }
             }
@@ -234,8 +233,7 @@ namespace WashAndGo.Api.Results.ResultTree {
 
 
         private void CreateNewChildNodesSet(IEnumerable<IResultTreeNode> childNodes) {
-            var newChildNodeSet = childNodes.ToList();
-            ChildNodes = newChildNodeSet;
+            ChildNodes = childNodes.ToList();
         }
 
         internal void AddHiddenParallelNode(IResultTreeNode node) { }

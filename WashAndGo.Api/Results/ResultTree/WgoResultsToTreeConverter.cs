@@ -260,16 +260,16 @@ namespace WashAndGo.Api.Results.ResultTree {
             // Only the first state with a given display name is kept. Later ones are handed to
             // AddHiddenParallelNode and do not appear in the tree.
             IList<IResultTreeNode> noDuplicates = new List<IResultTreeNode>();
-            ISet<string> strings = new HashSet<string>();
+            ISet<string> seenNames = new HashSet<string>();
             foreach (var node in childNodes) {
-                if (strings.Contains(node.Name)) {
+                if (seenNames.Contains(node.Name)) {
                     (noDuplicates.Where(element => element.Name.Equals(node.Name)).FirstOrDefault() as ResultTreeNode)
                         ?.AddHiddenParallelNode(node);
                     continue;
                 }
 
                 noDuplicates.Add(node);
-                strings.Add(node.Name);
+                seenNames.Add(node.Name);
             }
 
 
