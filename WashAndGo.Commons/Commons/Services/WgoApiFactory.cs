@@ -44,7 +44,7 @@ namespace WashAndGo.Commons.Services
   }
 
   /// <summary>
-  /// Makes the scan-and-clean service. 017's reports translate through one static callback, which
+  /// Makes the scan-and-clean service. WashAndGo.Api's reports translate through one static callback, which
   /// is set here for all of them.
   /// </summary>
   public static class WgoApiFactory

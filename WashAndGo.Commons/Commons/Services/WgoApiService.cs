@@ -10,8 +10,8 @@ using WashAndGo.Common.Services;
 namespace WashAndGo.Commons.Services
 {
   /// <summary>
-  /// Runs one scan for junk (017's Search over the patterns in WashAndGo.snf beside the program) and
-  /// then the cleanup of one cleaning mode (017's Cleaner), reporting both through events. The
+  /// Runs one scan for junk (WashAndGo.Api's Search over the patterns in WashAndGo.snf beside the program) and
+  /// then the cleanup of one cleaning mode (WashAndGo.Api's Cleaner), reporting both through events. The
   /// events are raised on worker threads.
   /// </summary>
   public class WgoApiService
