@@ -66,7 +66,7 @@ namespace WashAndGo.Commons.Services
     /// </summary>
     public void ShowNotification(NotificationViewModel notificationViewModel, int? duration = _defaultNotificationDuration, int messageId = 0)
     {
-      _notificationManager.AddNotification((INotificationViewModel)notificationViewModel, duration, messageId);
+      _notificationManager.AddNotification(notificationViewModel, duration, messageId);
 
     }
 
@@ -165,9 +165,8 @@ namespace WashAndGo.Commons.Services
 
       if (quickLaunch != null)
       {
-        var f = quickLaunch.Stream;
         // Sized to the system small icon size so the tray shows a matching icon.
-        _iconHandles.Add("QuickLaunch", new Icon(f, System.Windows.Forms.SystemInformation.SmallIconSize));
+        _iconHandles.Add("QuickLaunch", new Icon(quickLaunch.Stream, System.Windows.Forms.SystemInformation.SmallIconSize));
       }
     }
 
