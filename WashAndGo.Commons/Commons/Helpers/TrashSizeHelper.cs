@@ -43,7 +43,7 @@ namespace WashAndGo.Commons.Helpers
             if (size != DataSize.GByte && dataSize / _factor > 1)
             {
                 // Assumes the DataSize members run in consecutive order from Byte to GByte.
-                DataSize newSize = (DataSize)(size + 1);
+                DataSize newSize = size + 1;
                 return Refactor(dataSize / _factor, newSize);
             }
             else
