@@ -70,9 +70,9 @@ namespace WashAndGo.Commons.Helpers
                     if (newStates != null && newStates.Count > 0)
                     {
                         visualGroups.Clear();
-                        foreach (object obj in newStates)
+                        foreach (object group in newStates)
                         {
-                            visualGroups.Add(obj);
+                            visualGroups.Add(group);
                         }
                     }
                 }
