@@ -197,11 +197,11 @@ namespace WashAndGo.Common.Services
                 return;
             }
 
-            var automationSettingsSettings = GetSettings();
-            automationSettingsSettings.RemoveAll(s => s.SettingId == automationSettings.SettingId);
-            automationSettingsSettings.Add(automationSettings);
+            var storedSettings = GetSettings();
+            storedSettings.RemoveAll(s => s.SettingId == automationSettings.SettingId);
+            storedSettings.Add(automationSettings);
 
-            SetSettings(automationSettingsSettings);   
+            SetSettings(storedSettings);   
         }
 
         #endregion
