@@ -3,7 +3,7 @@ using FusionComparison.AsyncWorker;
 using FusionGlobal.Models;
 using System.Collections.Generic;
 using System.IO;
-using NorlaVex.FileSystemScanner;
+using AbMft.FileSystemScanner;
 using System.Windows;
 
 namespace FusionComparison

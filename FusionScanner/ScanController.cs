@@ -1,6 +1,6 @@
 using AbCommons.Models;
 using AbLog.Commons.Interfaces;
-using NorlaVex.FileSystemScanner;
+using AbMft.FileSystemScanner;
 using FusionGlobal.Models;
 using FusionScanner.AsyncWorker;
 using System.Collections.Generic;

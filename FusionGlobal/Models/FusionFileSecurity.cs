@@ -1,4 +1,4 @@
-using NorlaVex.FileSystemScanner;
+using AbMft.FileSystemScanner;
 using System.IO;
 using System.Security.AccessControl;
 using System.Security.Principal;

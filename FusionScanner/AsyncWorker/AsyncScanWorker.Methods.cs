@@ -5,7 +5,7 @@ using System.IO;
 using System.Security.Permissions;
 using System.Security;
 using AbLog.Commons.Interfaces;
-using NorlaVex.FileSystemScanner;
+using AbMft.FileSystemScanner;
 using FusionGlobal.Models;
 using FusionGlobal.Filter;
 using FusionGlobal.Helper;

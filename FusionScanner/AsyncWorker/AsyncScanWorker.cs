@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using AbLog.Commons.Interfaces;
-using NorlaVex.FileSystemScanner;
+using AbMft.FileSystemScanner;
 using FusionGlobal.Models;
 using FusionGlobal.Helper;
 using System.ComponentModel;

@@ -1,4 +1,4 @@
-using NorlaVex.FileSystemScanner;
+using AbMft.FileSystemScanner;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,7 +14,7 @@ namespace FusionScanner.Helper
         public MftHelper()
         {
             // Reduce Initialisation overhead
-            NorlaVex.NtfsScanner.MinCapacity = 100_000;
+            AbMft.NtfsScanner.MinCapacity = 100_000;
         }
 
         /// <summary>
@@ -24,7 +24,7 @@ namespace FusionScanner.Helper
         {
             // Repeated file ids, such as hard links, are ignored so each file is listed once; the
             // scanner is disposed after every call.
-            using (var scanner = new NorlaVex.DriveScanner
+            using (var scanner = new AbMft.DriveScanner
             {
                 IgnoreDuplicatedFileIds = true
             })
@@ -46,7 +46,7 @@ namespace FusionScanner.Helper
         /// </summary>
         public List<FileEntry> ScanDriveEntries(string drive)
         {
-            using (var scanner = new NorlaVex.DriveScanner
+            using (var scanner = new AbMft.DriveScanner
             {
                 IgnoreDuplicatedFileIds = true
             })
@@ -73,7 +73,7 @@ namespace FusionScanner.Helper
             // path rooted on the drive, e.g. "\Photos".
             var driveLetter = di.Root.FullName.Substring(0, 1);
 
-            using (var scanner = new NorlaVex.NtfsScanner
+            using (var scanner = new AbMft.NtfsScanner
             {
                 IgnoreDuplicatedFileIds = true
             })
@@ -94,7 +94,7 @@ namespace FusionScanner.Helper
 
             try
             {
-                using (var scanner = new NorlaVex.NtfsScanner
+                using (var scanner = new AbMft.NtfsScanner
                 {
                     IgnoreDuplicatedFileIds = true
                 })

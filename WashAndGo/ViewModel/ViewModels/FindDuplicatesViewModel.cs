@@ -16,7 +16,7 @@ using FusionGlobal.Filter;
 using FusionGlobal.Helper;
 using FusionGlobal.Models;
 using FusionScanner;
-using NorlaVex.FileSystemScanner;
+using AbMft.FileSystemScanner;
 using WashAndGo.Model.Enums;
 using WashFusion.Model;
 

@@ -1,5 +1,5 @@
-// Stand-in for the MFT scanner's entry (NorlaVex, formerly AbMft): one file or directory found by the walk.
-namespace NorlaVex.FileSystemScanner
+// Stand-in for the maker's MFT scanner AbMft: one file or directory found by walking the directories.
+namespace AbMft.FileSystemScanner
 {
     public class FileEntry
     {

@@ -1,11 +1,11 @@
-// Stand-in for the MFT scanner NorlaVex: the master file table is not here, so entries come from walking the directories
+// Stand-in for the maker's MFT scanner AbMft: the master file table is not here, so entries come from walking the directories
 // with System.IO. Symbolic links and junctions are listed but not followed; folders that cannot be read are skipped. File
 // ids are not visible to System.IO, so IgnoreDuplicatedFileIds changes nothing.
 using System.Collections.Generic;
 using System.IO;
-using NorlaVex.FileSystemScanner;
+using AbMft.FileSystemScanner;
 
-namespace NorlaVex
+namespace AbMft
 {
     internal static class DirectoryWalker
     {

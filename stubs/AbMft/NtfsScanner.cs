@@ -1,11 +1,11 @@
-// Stand-in for the MFT scanner NorlaVex: scans one folder of a drive by walking its directories (see DirectoryWalker).
+// Stand-in for the maker's MFT scanner AbMft: scans one folder of a drive by walking its directories (see DirectoryWalker).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using NorlaVex.FileSystemScanner;
+using AbMft.FileSystemScanner;
 
-namespace NorlaVex
+namespace AbMft
 {
     public class NtfsScanner : IDisposable
     {
