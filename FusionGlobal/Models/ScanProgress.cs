@@ -61,7 +61,7 @@ namespace FusionGlobal.Models
             }
             // Decimal math avoids integer division; dividing 100 by MAX_Value first keeps the
             // product in range.
-            return (int)Math.Floor((100 / 1m) / MAX_Value * _currentValue);
+            return (int)Math.Floor(100m / MAX_Value * _currentValue);
         }
     }
 }
