@@ -141,7 +141,7 @@ namespace FusionScanner.AsyncWorker
                 fileEntries = result;
 
                 currentIterationCount += 1;
-                percentageDone = (currentIterationCount / (double)completeIterationCount) * 100;
+                percentageDone = (currentIterationCount / completeIterationCount) * 100;
                 _worker.ReportProgress((int)percentageDone);
 
                 _log.Info("Total MFT Items after  > " + config.UserConfig.MinSizeThreshold + " filter: " + fileEntries.Count);
@@ -155,7 +155,7 @@ namespace FusionScanner.AsyncWorker
                 fileEntries = ApplyBlacklist(fileEntries);
 
                 currentIterationCount += 1;
-                percentageDone = (currentIterationCount / (double)completeIterationCount) * 100;
+                percentageDone = (currentIterationCount / completeIterationCount) * 100;
                 _worker.ReportProgress((int)percentageDone);
 
                 _log.Info("Total MFT Items after Blacklist Filter: " + fileEntries.Count);
@@ -205,7 +205,7 @@ namespace FusionScanner.AsyncWorker
                 }
 
                 currentIterationCount += 1;
-                percentageDone = (currentIterationCount / (double)completeIterationCount) * 100;
+                percentageDone = (currentIterationCount / completeIterationCount) * 100;
 
                 _worker.ReportProgress((int)percentageDone);
 
@@ -257,7 +257,7 @@ namespace FusionScanner.AsyncWorker
                     }
 
                     currentIterationCount += 1;
-                    percentageDone = (currentIterationCount / (double)completeIterationCount) * 100;
+                    percentageDone = (currentIterationCount / completeIterationCount) * 100;
 
                     _worker.ReportProgress((int)percentageDone);
                 }
@@ -279,7 +279,7 @@ namespace FusionScanner.AsyncWorker
                         _log.Info("Total MFT Items after Filetype filter: " + fileEntries.Count);
                     }
                     currentIterationCount += 1;
-                    percentageDone = (currentIterationCount / (double)completeIterationCount) * 100;
+                    percentageDone = (currentIterationCount / completeIterationCount) * 100;
                     _worker.ReportProgress((int)percentageDone);
                 }
 
@@ -349,7 +349,7 @@ namespace FusionScanner.AsyncWorker
                 fileEntries = fileEntries.Where(x => !GetFileAttributes(x.FullPath).HasFlag(System.IO.FileAttributes.ReparsePoint)).Where(x => !GetFileAttributes(x.FullPath).HasFlag(System.IO.FileAttributes.System)).ToList();
 
                 currentIterationCount += 1;
-                percentageDone = (currentIterationCount / (double)completeIterationCount) * 100;
+                percentageDone = (currentIterationCount / completeIterationCount) * 100;
                 _worker.ReportProgress((int)percentageDone);
 
                 _log.Info("Total MFT Items after ReparsePoint and system Filter: " + fileEntries.Count);
@@ -384,7 +384,7 @@ namespace FusionScanner.AsyncWorker
                 fileEntries = result;
                 
                 currentIterationCount += 1;
-                percentageDone = (currentIterationCount / (double)completeIterationCount) * 100;
+                percentageDone = (currentIterationCount / completeIterationCount) * 100;
                 _worker.ReportProgress((int)percentageDone);
 
                 _log.Info("Total MFT Items after > " + config.UserConfig.MinSizeThreshold + " filter: " + fileEntries.Count);
@@ -398,7 +398,7 @@ namespace FusionScanner.AsyncWorker
                 fileEntries = ApplyBlacklist(fileEntries);
 
                 currentIterationCount += 1;
-                percentageDone = (currentIterationCount / (double)completeIterationCount) * 100;
+                percentageDone = (currentIterationCount / completeIterationCount) * 100;
                 _worker.ReportProgress((int)percentageDone);
 
                 _log.Info("Total MFT Items after Blacklist Filter: " + fileEntries.Count);
@@ -413,7 +413,7 @@ namespace FusionScanner.AsyncWorker
                 {
                     fileEntries = fileEntries.Where(x => !GetFileAttributes(x.FullPath).HasFlag(System.IO.FileAttributes.Hidden)).ToList();
                     currentIterationCount += 1;
-                    percentageDone = (currentIterationCount / (double)completeIterationCount) * 100;
+                    percentageDone = (currentIterationCount / completeIterationCount) * 100;
 
                     _worker.ReportProgress((int)percentageDone);
 
@@ -439,7 +439,7 @@ namespace FusionScanner.AsyncWorker
                         _log.Info("Total MFT Items after Filetype filter: " + fileEntries.Count);
                     }
                     currentIterationCount += 1;
-                    percentageDone = (currentIterationCount / (double)completeIterationCount) * 100;
+                    percentageDone = (currentIterationCount / completeIterationCount) * 100;
                     _worker.ReportProgress((int)percentageDone);
                 }
 
