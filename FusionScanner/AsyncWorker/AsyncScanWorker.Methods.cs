@@ -341,9 +341,8 @@ namespace FusionScanner.AsyncWorker
                     networkFiles = _ntHelper.LoadNetworkFiles(Path.GetPathRoot(config.Sources[i]));
                 }
 
-                int correctOrders = i + 1;
                 List<FileEntry> fileEntries = _mftScanner.ScanFolderFileEntries(config.Sources[i]);
-                _log.Info("Scanning Folder: " + correctOrders + "/" + config.Sources.Count());
+                _log.Info("Scanning Folder: " + (i + 1) + "/" + config.Sources.Count());
                 _log.Info("Current Folder: " + config.Sources[i]);
                 _log.Info("Total MFT Items: " + fileEntries.Count);
                 fileEntries = fileEntries.Where(x => !GetFileAttributes(x.FullPath).HasFlag(System.IO.FileAttributes.ReparsePoint)).Where(x => !GetFileAttributes(x.FullPath).HasFlag(System.IO.FileAttributes.System)).ToList();
