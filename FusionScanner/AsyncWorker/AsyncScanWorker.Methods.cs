@@ -84,7 +84,7 @@ namespace FusionScanner.AsyncWorker
                 {
                     // Network files are loaded before the scan so that they can be removed from
                     // the entries later, after the attribute filters.
-                    networkFiles = _ntHelper.LoadNetworkFiles(config.Sources[i]);
+                    networkFiles = _networkDriveHelper.LoadNetworkFiles(config.Sources[i]);
                 }
                 if ((_worker.CancellationPending == true))
                 {
@@ -338,7 +338,7 @@ namespace FusionScanner.AsyncWorker
                 if (currentDrive.DriveType == DriveType.Network)
                 {
                     // Network files are loaded for the whole root, not just the folder.
-                    networkFiles = _ntHelper.LoadNetworkFiles(Path.GetPathRoot(config.Sources[i]));
+                    networkFiles = _networkDriveHelper.LoadNetworkFiles(Path.GetPathRoot(config.Sources[i]));
                 }
 
                 List<FileEntry> fileEntries = _mftScanner.ScanFolderFileEntries(config.Sources[i]);

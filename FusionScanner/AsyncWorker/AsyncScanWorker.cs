@@ -32,7 +32,7 @@ namespace FusionScanner.AsyncWorker
         private readonly FusionConfiguration _config;
         private readonly IAbLog _log;
         private readonly MftHelper _mftScanner;
-        private readonly NetworkDriveHelper _ntHelper;
+        private readonly NetworkDriveHelper _networkDriveHelper;
         private readonly List<string> _onlyMediaFilesblacklist = new List<string>();
 
         public ScanAnalytics Analytics { get; }
@@ -53,7 +53,7 @@ namespace FusionScanner.AsyncWorker
             Analytics = analytics;
             _config = configuration;
             _mftScanner = new MftHelper();
-            _ntHelper = new NetworkDriveHelper(appInfo, log, "");
+            _networkDriveHelper = new NetworkDriveHelper(appInfo, log, "");
             _worker = new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
             _worker.DoWork += ScanSource;
             _worker.ProgressChanged += ReportProgress;
