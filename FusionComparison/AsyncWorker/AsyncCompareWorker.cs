@@ -284,7 +284,7 @@ namespace FusionComparison.AsyncWorker
                 // length of chunk i]. The first chunk takes everything up to its last length. A
                 // group therefore goes to the chunk whose upper bound first reaches its size. If
                 // reading a Length fails, that group is left out of this chunk.
-                var size = grouping.Where(x =>
+                var sizeCandidates = grouping.Where(x =>
                 {
                     try
                     {
@@ -306,7 +306,7 @@ namespace FusionComparison.AsyncWorker
                 }).ToList();
                 var windowsFileCount = 0;
                 var ignoredFilesCount = 0;
-                foreach (System.Collections.Generic.KeyValuePair<ZlpFileInfo, List<ZlpFileInfo>> items in CompareFiles(fragmentedList[i], size, e)) // item.Key => OriginalFile // item.Value => List of duplicates
+                foreach (System.Collections.Generic.KeyValuePair<ZlpFileInfo, List<ZlpFileInfo>> items in CompareFiles(fragmentedList[i], sizeCandidates, e)) // item.Key => OriginalFile // item.Value => List of duplicates
                 {
                     // if cancel clicked stop process
                     if (worker.CancellationPending)
