@@ -5,7 +5,7 @@ using System.IO;
 using System.Security.Permissions;
 using System.Security;
 using AbLog.Commons.Interfaces;
-using NorlaVex.FileSystemScanner;
+using AbMft.FileSystemScanner;
 using FusionGlobal.Models;
 using FusionGlobal.Filter;
 using FusionGlobal.Helper;
@@ -84,7 +84,7 @@ namespace FusionScanner.AsyncWorker
                 {
                     // Network files are loaded before the scan so that they can be removed from
                     // the entries later, after the attribute filters.
-                    networkFiles = _ntHelper.LoadNetworkFiles(config.Sources[i]);
+                    networkFiles = _networkDriveHelper.LoadNetworkFiles(config.Sources[i]);
                 }
                 if ((_worker.CancellationPending == true))
                 {
@@ -141,7 +141,7 @@ namespace FusionScanner.AsyncWorker
                 fileEntries = result;
 
                 currentIterationCount += 1;
-                percentageDone = (currentIterationCount / (double)completeIterationCount) * 100;
+                percentageDone = (currentIterationCount / completeIterationCount) * 100;
                 _worker.ReportProgress((int)percentageDone);
 
                 _log.Info("Total MFT Items after  > " + config.UserConfig.MinSizeThreshold + " filter: " + fileEntries.Count);
@@ -155,7 +155,7 @@ namespace FusionScanner.AsyncWorker
                 fileEntries = ApplyBlacklist(fileEntries);
 
                 currentIterationCount += 1;
-                percentageDone = (currentIterationCount / (double)completeIterationCount) * 100;
+                percentageDone = (currentIterationCount / completeIterationCount) * 100;
                 _worker.ReportProgress((int)percentageDone);
 
                 _log.Info("Total MFT Items after Blacklist Filter: " + fileEntries.Count);
@@ -205,7 +205,7 @@ namespace FusionScanner.AsyncWorker
                 }
 
                 currentIterationCount += 1;
-                percentageDone = (currentIterationCount / (double)completeIterationCount) * 100;
+                percentageDone = (currentIterationCount / completeIterationCount) * 100;
 
                 _worker.ReportProgress((int)percentageDone);
 
@@ -257,7 +257,7 @@ namespace FusionScanner.AsyncWorker
                     }
 
                     currentIterationCount += 1;
-                    percentageDone = (currentIterationCount / (double)completeIterationCount) * 100;
+                    percentageDone = (currentIterationCount / completeIterationCount) * 100;
 
                     _worker.ReportProgress((int)percentageDone);
                 }
@@ -279,7 +279,7 @@ namespace FusionScanner.AsyncWorker
                         _log.Info("Total MFT Items after Filetype filter: " + fileEntries.Count);
                     }
                     currentIterationCount += 1;
-                    percentageDone = (currentIterationCount / (double)completeIterationCount) * 100;
+                    percentageDone = (currentIterationCount / completeIterationCount) * 100;
                     _worker.ReportProgress((int)percentageDone);
                 }
 
@@ -338,18 +338,17 @@ namespace FusionScanner.AsyncWorker
                 if (currentDrive.DriveType == DriveType.Network)
                 {
                     // Network files are loaded for the whole root, not just the folder.
-                    networkFiles = _ntHelper.LoadNetworkFiles(Path.GetPathRoot(config.Sources[i]));
+                    networkFiles = _networkDriveHelper.LoadNetworkFiles(Path.GetPathRoot(config.Sources[i]));
                 }
 
-                int correctOrders = i + 1;
                 List<FileEntry> fileEntries = _mftScanner.ScanFolderFileEntries(config.Sources[i]);
-                _log.Info("Scanning Folder: " + correctOrders + "/" + config.Sources.Count());
+                _log.Info("Scanning Folder: " + (i + 1) + "/" + config.Sources.Count());
                 _log.Info("Current Folder: " + config.Sources[i]);
                 _log.Info("Total MFT Items: " + fileEntries.Count);
                 fileEntries = fileEntries.Where(x => !GetFileAttributes(x.FullPath).HasFlag(System.IO.FileAttributes.ReparsePoint)).Where(x => !GetFileAttributes(x.FullPath).HasFlag(System.IO.FileAttributes.System)).ToList();
 
                 currentIterationCount += 1;
-                percentageDone = (currentIterationCount / (double)completeIterationCount) * 100;
+                percentageDone = (currentIterationCount / completeIterationCount) * 100;
                 _worker.ReportProgress((int)percentageDone);
 
                 _log.Info("Total MFT Items after ReparsePoint and system Filter: " + fileEntries.Count);
@@ -384,7 +383,7 @@ namespace FusionScanner.AsyncWorker
                 fileEntries = result;
                 
                 currentIterationCount += 1;
-                percentageDone = (currentIterationCount / (double)completeIterationCount) * 100;
+                percentageDone = (currentIterationCount / completeIterationCount) * 100;
                 _worker.ReportProgress((int)percentageDone);
 
                 _log.Info("Total MFT Items after > " + config.UserConfig.MinSizeThreshold + " filter: " + fileEntries.Count);
@@ -398,7 +397,7 @@ namespace FusionScanner.AsyncWorker
                 fileEntries = ApplyBlacklist(fileEntries);
 
                 currentIterationCount += 1;
-                percentageDone = (currentIterationCount / (double)completeIterationCount) * 100;
+                percentageDone = (currentIterationCount / completeIterationCount) * 100;
                 _worker.ReportProgress((int)percentageDone);
 
                 _log.Info("Total MFT Items after Blacklist Filter: " + fileEntries.Count);
@@ -413,7 +412,7 @@ namespace FusionScanner.AsyncWorker
                 {
                     fileEntries = fileEntries.Where(x => !GetFileAttributes(x.FullPath).HasFlag(System.IO.FileAttributes.Hidden)).ToList();
                     currentIterationCount += 1;
-                    percentageDone = (currentIterationCount / (double)completeIterationCount) * 100;
+                    percentageDone = (currentIterationCount / completeIterationCount) * 100;
 
                     _worker.ReportProgress((int)percentageDone);
 
@@ -439,7 +438,7 @@ namespace FusionScanner.AsyncWorker
                         _log.Info("Total MFT Items after Filetype filter: " + fileEntries.Count);
                     }
                     currentIterationCount += 1;
-                    percentageDone = (currentIterationCount / (double)completeIterationCount) * 100;
+                    percentageDone = (currentIterationCount / completeIterationCount) * 100;
                     _worker.ReportProgress((int)percentageDone);
                 }
 
