@@ -1,4 +1,4 @@
-// Stand-in for the maker's RegCleaner library: the program's registry scan, run by this project's AbScanner (008), and the restore of a registry backup.
+// Stand-in for the maker's RegCleaner library: the program's registry scan, run by this project's AbScanner (AbRegistryScanner), and the restore of a registry backup.
 using System;
 using System.Collections.Generic;
 using System.IO;
