@@ -29,45 +29,45 @@ namespace WashAndGo.ViewModel.Converters
             if (param.Equals("CleaningMode"))
             {
                 var v = (CleaningMode)value;
-                return AbstractApplication.Language.GetTranslation($"{"WashAndGo.Settings.Automation.CleaningMode."}{v}");
+                return AbstractApplication.Language.GetTranslation($"WashAndGo.Settings.Automation.CleaningMode.{v}");
             }
             if (param.Equals("ReportFileType"))
             {
                 var v = (ReportFileType)value;
-                return AbstractApplication.Language.GetTranslation($"{"WashAndGo.Settings.Backup.ReportFileType."}{v}");
+                return AbstractApplication.Language.GetTranslation($"WashAndGo.Settings.Backup.ReportFileType.{v}");
             }
             if (param.Equals("MaxBackupSize"))
             {
                 var v = (MaxBackupSize)value;
-                return AbstractApplication.Language.GetTranslation($"{"WashAndGo.Settings.Backup.MaxBackupSize."}{v}");
+                return AbstractApplication.Language.GetTranslation($"WashAndGo.Settings.Backup.MaxBackupSize.{v}");
             }
             if (param.Equals("KeepFileTime"))
             {
                 var v = (KeepFileTime)value;
-                return AbstractApplication.Language.GetTranslation($"{"WashAndGo.Settings.Backup.KeepFileTime."}{v}");
+                return AbstractApplication.Language.GetTranslation($"WashAndGo.Settings.Backup.KeepFileTime.{v}");
             }
             if (param.Equals("ExternalApplicationPolicy"))
             {
                 var v = (ExternalApplicationPolicy)value;
-                return AbstractApplication.Language.GetTranslation($"{"WashAndGo.Settings.General.ExternalApps."}{v}");
+                return AbstractApplication.Language.GetTranslation($"WashAndGo.Settings.General.ExternalApps.{v}");
             }
             if (param.Equals("DeleteMethods"))
             {
                 var v = (Shredder.Shredder.DeleteMethods)value;
-                return AbstractApplication.Language.GetTranslation($"{"WashAndGo.DeleteMethods."}{v}");
+                return AbstractApplication.Language.GetTranslation($"WashAndGo.DeleteMethods.{v}");
             }
             // Same enum as DeleteMethods, but looks up the description key by appending ".Desc".
             if (param.Equals("DeleteMethodsDesc"))
             {
                 var v = (Shredder.Shredder.DeleteMethods)value;
-                return AbstractApplication.Language.GetTranslation($"{"WashAndGo.DeleteMethods."}{v}.Desc");
+                return AbstractApplication.Language.GetTranslation($"WashAndGo.DeleteMethods.{v}.Desc");
             }
             // Uses the long day-name key; WeekDaySummaryConverter uses the ".Short" variant of the
             // same key.
             if (param.Equals("DayOfWeek"))
             {
                 var v = (DayOfWeek)value;
-                return AbstractApplication.Language.GetTranslation($"{"WashAndGo.Automation.WeeklyClean."}{v}");
+                return AbstractApplication.Language.GetTranslation($"WashAndGo.Automation.WeeklyClean.{v}");
             }
             return "";
         }
