@@ -90,7 +90,7 @@ public class OptionsStepViewModel : BaseViewModel
 			if (ShowBadge && !_downloadCategorySelected)
 			{
 				_downloadCategorySelected = true;
-				CleaningCategoryResultViewModel cleaningCategoryResultViewModel = _selectedCleaningModeResult.CleaningCategoryResultViewModels.FirstOrDefault((CleaningCategoryResultViewModel x) => x.CleaningCategory == CleaningCategory.Download);
+				CleaningCategoryResultViewModel cleaningCategoryResultViewModel = _selectedCleaningModeResult.CleaningCategoryResultViewModels.FirstOrDefault(x => x.CleaningCategory == CleaningCategory.Download);
 				if (cleaningCategoryResultViewModel != null)
 				{
 					cleaningCategoryResultViewModel.IsSelected = true;
@@ -109,9 +109,8 @@ public class OptionsStepViewModel : BaseViewModel
 	{
 		get
 		{
-			CleaningModeResultViewModel selectedCleaningModeResult = _selectedCleaningModeResult;
-			if (selectedCleaningModeResult != null
-				&& selectedCleaningModeResult.CleaningMode == CleaningMode.Radical)
+			if (_selectedCleaningModeResult != null
+				&& _selectedCleaningModeResult.CleaningMode == CleaningMode.Radical)
 			{
 				// Radical is flagged only for the free version. StartCleanup then opens the
 				// upgrade screen instead of cleaning.
@@ -185,17 +184,13 @@ public class OptionsStepViewModel : BaseViewModel
 	{
 		_dispatcher.Invoke(delegate
 		{
-			using (List<CleaningModeResult>.Enumerator enumerator = cleaningModeResults.GetEnumerator())
+			foreach (CleaningModeResult cleaningModeResult in cleaningModeResults)
 			{
-				while (enumerator.MoveNext())
-				{
-					CleaningModeResult current = enumerator.Current;
-					var cleaningModelResultViewModel = new CleaningModeResultViewModel(current);
-					cleaningModelResultViewModel.CategorySelected += OnCleaningCategoryCheckedChanged;
-					CleaningModeResultViewModels.Add(cleaningModelResultViewModel);
-				}
+				var cleaningModeResultViewModel = new CleaningModeResultViewModel(cleaningModeResult);
+				cleaningModeResultViewModel.CategorySelected += OnCleaningCategoryCheckedChanged;
+				CleaningModeResultViewModels.Add(cleaningModeResultViewModel);
 			}
-			SelectedCleaningModeResult = CleaningModeResultViewModels.FirstOrDefault((CleaningModeResultViewModel x) => x.CleaningMode == CleaningMode.Express);
+			SelectedCleaningModeResult = CleaningModeResultViewModels.FirstOrDefault(x => x.CleaningMode == CleaningMode.Express);
 		});
 	}
 
@@ -206,13 +201,12 @@ public class OptionsStepViewModel : BaseViewModel
 
 	private bool CanResetCategories(object obj)
 	{
-		CleaningModeResultViewModel selectedCleaningModeResult = SelectedCleaningModeResult;
-		if (selectedCleaningModeResult == null)
+		if (SelectedCleaningModeResult == null)
 		{
 			return false;
 		}
 		// True as soon as any category differs from its initial state.
-		return selectedCleaningModeResult.CleaningCategoryResultViewModels.Any((CleaningCategoryResultViewModel x) => !x.IsInitialState);
+		return SelectedCleaningModeResult.CleaningCategoryResultViewModels.Any(x => !x.IsInitialState);
 	}
 
 	private void ResetCategories(object obj)
@@ -251,7 +245,7 @@ public class OptionsStepViewModel : BaseViewModel
 	{
 		if (SelectedCleaningModeResult != null)
 		{
-			return SelectedCleaningModeResult.CleaningCategoryResultViewModels.Any((CleaningCategoryResultViewModel x) => x.IsSelected);
+			return SelectedCleaningModeResult.CleaningCategoryResultViewModels.Any(x => x.IsSelected);
 		}
 		return false;
 	}
@@ -259,14 +253,14 @@ public class OptionsStepViewModel : BaseViewModel
 	private void OnCleaningCategoryCheckedChanged(object sender, EventArgs e)
 	{
 		// Sum of the selected categories' values in MB. For example, 120.5 and 30 give 150.5.
-		SelectedTrashSize = SelectedCleaningModeResult.CleaningCategoryResultViewModels.Where((CleaningCategoryResultViewModel x) => x.IsSelected).Sum((CleaningCategoryResultViewModel x) => x.Value);
+		SelectedTrashSize = SelectedCleaningModeResult.CleaningCategoryResultViewModels.Where(x => x.IsSelected).Sum(x => x.Value);
 	}
 
 	private void UpdateTrashSize()
 	{
 		if (SelectedCleaningModeResult != null)
 		{
-			SelectedTrashSize = SelectedCleaningModeResult.CleaningCategoryResultViewModels.Where((CleaningCategoryResultViewModel x) => x.IsSelected).Sum((CleaningCategoryResultViewModel x) => x.Value);
+			SelectedTrashSize = SelectedCleaningModeResult.CleaningCategoryResultViewModels.Where(x => x.IsSelected).Sum(x => x.Value);
 		}
 	}
 }
