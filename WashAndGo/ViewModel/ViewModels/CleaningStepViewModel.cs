@@ -121,7 +121,7 @@ public class CleaningStepViewModel : BaseViewModel
 		_cleaningViewModel = cleaningViewModel;
 		if (!DebugHelper.IsDesignTime())
 		{
-			CancelCleaningCommand = new RelayCommand(CancelCleaning, CanCancelScan);
+			CancelCleaningCommand = new RelayCommand(CancelCleaning, CanCancelCleaning);
 			ShowResultScreenCommand = new RelayCommand(ShowResultScreen);
 		}
 	}
@@ -144,7 +144,7 @@ public class CleaningStepViewModel : BaseViewModel
 		ShowFinishedAnimation = true;
 	}
 
-	private bool CanCancelScan(object obj)
+	private bool CanCancelCleaning(object obj)
 	{
 		// Returns false once cleaning is cancelled, which keeps cancel from being issued twice.
 		return _cleaningViewModel.Status != CleaningProgressStep.CleaningCancelled;
