@@ -15,6 +15,7 @@ using WashAndGo.Api.Helper;
 using WashAndGo.Api.Model;
 using WashAndGo.Api.Results.ResultTree;
 using WashAndGo.Helper;
+using WashAndGo.Model.Settings;
 using WashAndGo.Services;
 using WashAndGo.View.Dialogs;
 using WashAndGo.ViewModel.Dtos;
@@ -152,7 +153,7 @@ namespace WashAndGo.ViewModel.ViewModels
 			DateTime lastCleaning = App.Settings.LastCleaning;
 			// Dates on or before this one count as "never cleaned", which covers an unset DateTime
 			// (MinValue). LastCleaningKnown then stays false.
-			DateTime dateTimeBackoff = new DateTime(2000, 1, 1);  // 01.01.2000
+			DateTime dateTimeBackoff = WashAndGoSettings.NeverCleaned;
 			if (  DateTime.Compare(lastCleaning, dateTimeBackoff) > 0)
 			{
 				LastCleaningKnown = true;
