@@ -173,7 +173,7 @@ namespace WashAndGo
         {
             get
             {
-                return (Shredder.Shredder.DeleteMethods)s_settings.GetValue("DeleteMethode", 8);
+                return (Shredder.Shredder.DeleteMethods)s_settings.GetValue("DeleteMethode", (int)Shredder.Shredder.DeleteMethods.SHREDDER_GUTMANN);
             }
             set
             {
@@ -380,7 +380,7 @@ namespace WashAndGo
                     // From here on the new mode is stored; choosing None clears all four job
                     // names, whatever the stored mode was.
                     s_settings.SetEntry("AutoClean", (int)value);
-                    if ((int)value == (int)AutoClean.None)
+                    if (value == AutoClean.None)
                     {
                         AbScheduler.ScheduleTask.RemoveJobFromScheduler("WashAndGoNGStart");
                         AbScheduler.ScheduleTask.RemoveJobFromScheduler("WashAndGoNGIdle");
