@@ -77,9 +77,9 @@ namespace WashAndGo.Services
         public void ShowException(object ex)
         {
             // Exceptions are logged with their stack; any other object is logged through ToString.
-            if (ex is Exception)
+            if (ex is Exception exception)
             {
-                _log?.Error("An unexpexted error occurred.", ex as Exception);
+                _log?.Error("An unexpexted error occurred.", exception);
                 return;
             }
 

@@ -73,7 +73,7 @@ namespace WashAndGo.Services
                 {
                     // "80000000" parsed as base 16 does not fit a positive Int32 and becomes
                     // -2147483648. SetValue stores it as a DWORD with the same bits.
-                    var value = Convert.ToInt32((newWindows ? "80000000" : "0").ToString(), 16);
+                    var value = Convert.ToInt32(newWindows ? "80000000" : "0", 16);
                     hklm.SetValue("NtfsDisableLastAccessUpdate", value);
                 }
                 return true;

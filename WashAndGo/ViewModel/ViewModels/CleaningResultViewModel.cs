@@ -180,11 +180,10 @@ namespace WashAndGo.ViewModel.ViewModels
             {
                 
                 CleaningResult = cleaningResult;
-                var main = System.Windows.Application.Current.Dispatcher;
                 // Command availability is only requeried on the UI dispatcher, so after a new
                 // result the report button re-evaluates CanShowReport. Invoke blocks the caller
                 // until the dispatcher has run the requery.
-                main.Invoke(() => System.Windows.Input.CommandManager.InvalidateRequerySuggested());
+                System.Windows.Application.Current.Dispatcher.Invoke(() => System.Windows.Input.CommandManager.InvalidateRequerySuggested());
             }
 
             public void Reset()

@@ -94,8 +94,7 @@ namespace WashAndGo.ViewModel.ViewModels
         #region commands private functions
         private bool CanOpenFolder(object obj)
         {
-            var folderExists = Directory.Exists(InstallPath);
-            return folderExists;
+            return Directory.Exists(InstallPath);
         }
 
         private void OpenFolder(object obj)
