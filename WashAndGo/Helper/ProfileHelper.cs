@@ -133,7 +133,7 @@ namespace WashAndGo.Helper
         private static string GetUserPicturePath(StringBuilder sb, string name, out string srcPath)
         {
             // Without a linked account name, the shell call gets the plain user name.
-            var name2 = GetMicrosoftAccount(sb, name) ?? name;
+            var accountName = GetMicrosoftAccount(sb, name) ?? name;
 
             //256 is the max path length according to msdn
             const int max = 1024;
@@ -141,8 +141,8 @@ namespace WashAndGo.Helper
             var pathBuilder = new StringBuilder(max);
             var srcPathBuilder = new StringBuilder(max);
 
-            sb.AppendLine("GetUserPicturePath: Calling SHGetUserPicturePathEx with username '" + name2 + "'");
-            SHGetUserPicturePathEx(name2, GetUserPictureFlags.CreatePicturesDir, null, pathBuilder, pathBuilder.Capacity, srcPathBuilder, srcPathBuilder.Capacity);
+            sb.AppendLine("GetUserPicturePath: Calling SHGetUserPicturePathEx with username '" + accountName + "'");
+            SHGetUserPicturePathEx(accountName, GetUserPictureFlags.CreatePicturesDir, null, pathBuilder, pathBuilder.Capacity, srcPathBuilder, srcPathBuilder.Capacity);
             srcPath = srcPathBuilder.ToString();
 
             // A source path starting with two backslashes is moved onto the system drive. Example:
@@ -235,15 +235,15 @@ namespace WashAndGo.Helper
                 switch (pathSource)
                 {
                     case PathSource.GetUserPicture:
-                        var filepath1 = GetUserPicturePath(sb, userName, out var filepath2);
+                        var picturePath = GetUserPicturePath(sb, userName, out var sourcePicturePath);
                         // The source picture is preferred over the path the shell returned.
-                        if (File.Exists(filepath2))
+                        if (File.Exists(sourcePicturePath))
                         {
-                            filepath = filepath2;
+                            filepath = sourcePicturePath;
                         }
-                        else if (File.Exists(filepath1))
+                        else if (File.Exists(picturePath))
                         {
-                            filepath = filepath1;
+                            filepath = picturePath;
                         }
 
                         break;
