@@ -199,10 +199,10 @@ namespace WashAndGo.ViewModel.ViewModels
         {
             // The autostart entry is keyed by this prefix plus the setting id. Toggle builds the
             // same key, so the two must stay identical.
-            var value = "WashAndGo_BackgroundCleanup_" + _cleaningPlan.AutomationSettings.SettingId;
+            var entryName = "WashAndGo_BackgroundCleanup_" + _cleaningPlan.AutomationSettings.SettingId;
             // The stored settings are changed only after the autostart entry was removed. If
             // removal fails, the plan stays as it was.
-            if (AutostartHelper.DeleteAutostartEntry(_log, _appInformation, value, _executablePath))
+            if (AutostartHelper.DeleteAutostartEntry(_log, _appInformation, entryName, _executablePath))
             {
                 var allSettings = _automationViewModel.AutomationService.GetSettings();
                 allSettings.RemoveAll(e => e.SettingId == _cleaningPlan.AutomationSettings.SettingId);
@@ -236,10 +236,10 @@ namespace WashAndGo.ViewModel.ViewModels
             var isEnabled = _cleaningPlan.IsActive;
 
             bool success;
-            var value = "WashAndGo_BackgroundCleanup_" + _cleaningPlan.AutomationSettings.SettingId;
+            var entryName = "WashAndGo_BackgroundCleanup_" + _cleaningPlan.AutomationSettings.SettingId;
             if (isEnabled)
             {
-                success = AutostartHelper.DeleteAutostartEntry(_log, _appInformation, value, _executablePath);
+                success = AutostartHelper.DeleteAutostartEntry(_log, _appInformation, entryName, _executablePath);
             }
             else
             {
