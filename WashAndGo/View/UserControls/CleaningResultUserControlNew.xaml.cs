@@ -46,22 +46,21 @@ namespace WashAndGo.View.UserControls {
             label_garbadge.Text = vo.Traces + "";
             // The total width the category segments share. Each segment gets its share of the sum,
             // e.g. 100 MB of 200 MB gives 235 pixels.
-            var PIXEL = 470.0;
+            var barWidth = 470.0;
 
-            var smallestBar = vo.fileCats.Keys.Count;
-            double Sum = 0.0;
+            double totalMegabytes = 0.0;
             foreach (var fc in vo.fileCats.Keys)
             {
                 double mb = 0.0;
                 if (vo.fileCats.TryGetValue(fc, out mb))
                 {
-                    Sum += mb;
+                    totalMegabytes += mb;
                 }
             }
 
-            // If every category is 0 MB, Sum is 0 and Single is infinity; a 0 MB entry then gives
-            // NaN as its width.
-            var Single = PIXEL / Sum;
+            // If every category is 0 MB, totalMegabytes is 0 and pixelsPerMegabyte is infinity; a 0 MB
+            // entry then gives NaN as its width.
+            var pixelsPerMegabyte = barWidth / totalMegabytes;
             int index = 0;
             // Segments and labels of categories the new result lacks do not keep the last result's
             // widths and texts.
@@ -84,87 +83,87 @@ namespace WashAndGo.View.UserControls {
                 if (vo.fileCats.TryGetValue(fc, out mb))
                 {
                     // Red stays as the colour for a category not matched below.
-                    Brush SetBrush = Brushes.Red;
+                    Brush brush = Brushes.Red;
                     if (fc == ResultTree.GetNuberOfSizeOfAllGarbageFilesResult.Filecategories.temp)
                     {
-                        SetBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#F13C3F"));
+                        brush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#F13C3F"));
 
                         Label_tmp.Text = mb + " MB";
                     }
 
                     if (fc == ResultTree.GetNuberOfSizeOfAllGarbageFilesResult.Filecategories.downloads)
                     {
-                        SetBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#8A0000"));
+                        brush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#8A0000"));
 
                         Label_downloads.Text = mb + " MB";
                     }
 
                     if (fc == ResultTree.GetNuberOfSizeOfAllGarbageFilesResult.Filecategories.logs)
                     {
-                        SetBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FFA679"));
+                        brush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FFA679"));
                         Label_logs.Text = mb + " MB";
                     }
 
                     if (fc == ResultTree.GetNuberOfSizeOfAllGarbageFilesResult.Filecategories.registry)
                     {
-                        SetBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#00FFAB"));
+                        brush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#00FFAB"));
                         Label_registry.Text = mb + " MB";
                     }
 
                     if (fc == ResultTree.GetNuberOfSizeOfAllGarbageFilesResult.Filecategories.cache)
                     {
-                        SetBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#9FD245"));
+                        brush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#9FD245"));
                         Label_cache.Text = mb + " MB";
                     }
 
                     if (fc == ResultTree.GetNuberOfSizeOfAllGarbageFilesResult.Filecategories.other)
                     {
-                        SetBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#0082FF"));
+                        brush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#0082FF"));
                         Label_other.Text = mb + " MB";
                     }
                     // The segment width in pixels for this category.
-                    var ff = Single * mb;
+                    var segmentWidth = pixelsPerMegabyte * mb;
 
                     // The first category also colours the left cap p0, so the bar's start matches
                     // its first segment.
                     if (index == 0)
                     {
-                        p0.Background = SetBrush;
-                        p1.Background = SetBrush;
-                        p1.Width = ff;
+                        p0.Background = brush;
+                        p1.Background = brush;
+                        p1.Width = segmentWidth;
                     }
                     // Only six segments, p1 to p6, exist; categories past the sixth still set
                     // their labels but get no segment.
                     if (index == 1)
                     {
-                        p2.Background = SetBrush;
-                        p2.Width = ff;
+                        p2.Background = brush;
+                        p2.Width = segmentWidth;
                     }
                     if (index == 2)
                     {
-                        p3.Background = SetBrush;
-                        p3.Width = ff;
+                        p3.Background = brush;
+                        p3.Width = segmentWidth;
                     }
                     if (index == 3)
                     {
-                        p4.Background = SetBrush;
-                        p4.Width = ff;
+                        p4.Background = brush;
+                        p4.Width = segmentWidth;
                     }
                     if (index == 4)
                     {
-                        p5.Background = SetBrush;
-                        p5.Width = ff;
+                        p5.Background = brush;
+                        p5.Width = segmentWidth;
                     }
                     if (index == 5)
                     {
-                        p6.Background = SetBrush;
-                        p6.Width = ff;
+                        p6.Background = brush;
+                        p6.Width = segmentWidth;
                     }
                     // The last category colours the right cap p7; with a single category, p0, p1
                     // and p7 all share one brush.
                     if (index == vo.fileCats.Keys.Count - 1)
                     {
-                        p7.Background = SetBrush;
+                        p7.Background = brush;
                     }
                 }
                 // The index advances even when TryGetValue fails, so positions stay tied to key
