@@ -95,7 +95,7 @@ namespace WashAndGo.View.UserControls
         /// <param name="e"></param>
         private void CancelSearch_Click(object sender, RoutedEventArgs e)
         {
-            ((WashAndGo.Api.ProgressItemCancelable)(App.MainViewModel.CurrentSearch)).Cancel();
+            App.MainViewModel.CurrentSearch.Cancel();
             Application.Current.Dispatcher.Invoke(() => { this.lbl_state.Text = this.FindResource("WashAndGo.Analyze.Header.analysiscanceled") as string; });
         }
 
@@ -132,14 +132,14 @@ namespace WashAndGo.View.UserControls
                 return;
             }
 
-            var protocol = "";
-            var zippedProtocol = "";
+            var pdfProtocol = "";
+            var textProtocol = "";
             // Both candidate files share the backup file's path as a prefix, with .pdf.zip or
             // .txt.zip appended.
             if (Main.Cleaner.Backup.BackupFile != null && !String.IsNullOrWhiteSpace(Main.Cleaner.Backup.BackupFile.LocalPath))
             {
-                protocol = $"{Main.Cleaner.Backup.BackupFile.LocalPath}.pdf.zip";
-                zippedProtocol = $"{Main.Cleaner.Backup.BackupFile.LocalPath}.txt.zip";
+                pdfProtocol = $"{Main.Cleaner.Backup.BackupFile.LocalPath}.pdf.zip";
+                textProtocol = $"{Main.Cleaner.Backup.BackupFile.LocalPath}.txt.zip";
             }
             else
             {
@@ -149,15 +149,15 @@ namespace WashAndGo.View.UserControls
 
             // The PDF protocol is preferred; the text protocol is opened only if no PDF exists. If
             // the path is empty, neither file exists and nothing opens.
-            if (File.Exists(protocol))
+            if (File.Exists(pdfProtocol))
             {
-                WashAndGo.Api.CleanProtocol.OpenZippedReport(protocol);
+                WashAndGo.Api.CleanProtocol.OpenZippedReport(pdfProtocol);
             }
             else
             {
-                if (File.Exists(zippedProtocol))
+                if (File.Exists(textProtocol))
                 {
-                    WashAndGo.Api.CleanProtocol.OpenZippedReport(zippedProtocol);
+                    WashAndGo.Api.CleanProtocol.OpenZippedReport(textProtocol);
                 }
             }
         }
