@@ -25,10 +25,10 @@ namespace WashAndGo.View.Views
         /// </summary>
         private void ResetText(object sender, RoutedEventArgs eventArgs)
         {
-            var _this = (TextBox)sender;
-            if (_this != null && _this.Text.Equals(Application.Current.FindResource("PCFresh.ServiceView.Sorting.SearchStringInTextBox") as String))
+            var textBox = (TextBox)sender;
+            if (textBox != null && textBox.Text.Equals(Application.Current.FindResource("PCFresh.ServiceView.Sorting.SearchStringInTextBox") as String))
             {
-                _this.Text = String.Empty;
+                textBox.Text = String.Empty;
             }
         }
 
@@ -38,12 +38,12 @@ namespace WashAndGo.View.Views
         /// </summary>
         private void SetText(object sender, RoutedEventArgs eventArgs)
         {
-            var _this = (TextBox)sender;
-            if (_this != null)
+            var textBox = (TextBox)sender;
+            if (textBox != null)
             {
                 if (OWView.DataContext is OpenWithViewModel vm && string.IsNullOrWhiteSpace(vm.SearchString))
                 {
-                    _this.Text = Application.Current.FindResource("PCFresh.ServiceView.Sorting.SearchStringInTextBox") as String;
+                    textBox.Text = Application.Current.FindResource("PCFresh.ServiceView.Sorting.SearchStringInTextBox") as String;
                 }
             }
         }
