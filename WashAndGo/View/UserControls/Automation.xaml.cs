@@ -67,10 +67,10 @@ namespace WashAndGo.View.UserControls {
 
         private void buy_Click(object sender, RoutedEventArgs e) {
             try {
-                var l = App.Settings.GetTranslatedString("dlg.buy.link");
+                var buyLink = App.Settings.GetTranslatedString("dlg.buy.link");
                 // The coupon is added with "&", so the translated link must already carry a query
                 // string.
-                System.Diagnostics.Process.Start(l + "&coupon=upgradeoffer");
+                System.Diagnostics.Process.Start(buyLink + "&coupon=upgradeoffer");
             } catch(Exception ex) {
                 MessageBox.Show(ex.Message);
             }

@@ -13,9 +13,9 @@ namespace WashAndGo.View.UserControls {
 
         private void buy_Click(object sender, RoutedEventArgs e) {
             try {
-                var l = App.Settings.GetTranslatedString("dlg.buy.link");
+                var buyLink = App.Settings.GetTranslatedString("dlg.buy.link");
                 // The link must already hold a query string, since the coupon is joined with "&".
-                System.Diagnostics.Process.Start(l + "&coupon=upgradeoffer");
+                System.Diagnostics.Process.Start(buyLink + "&coupon=upgradeoffer");
             } catch(Exception ex) {
                 // A failing translation lookup or browser start is shown to the user instead of
                 // crashing.
