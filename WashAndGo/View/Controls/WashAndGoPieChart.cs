@@ -11,7 +11,7 @@ namespace WashAndGo.View.Controls
         protected override Point GetTooltipPosition(ChartPoint senderPoint)
         {
             // The tooltip defaults to the chart centre when the point is not a pie slice.
-            var res = new Point(ActualWidth / 2, ActualHeight / 2);
+            var position = new Point(ActualWidth / 2, ActualHeight / 2);
 
             if (senderPoint.View is LiveCharts.Definitions.Points.IPieSlicePointView slice)
             {
@@ -21,18 +21,18 @@ namespace WashAndGo.View.Controls
                 // midway out on the slice.
                 var radius = Math.Min(ActualWidth, ActualHeight) / 4;
                 //move half to the radius and offset the angle
-                res.Offset(Math.Cos(angle) * radius, Math.Sin(angle) * radius);
+                position.Offset(Math.Cos(angle) * radius, Math.Sin(angle) * radius);
             }
 
             // The tooltip's layout is updated first so the custom offsets below are based on its
             // current size.
             DataTooltip.UpdateLayout();
 
-            if (DataTooltip is ICustomTooltip cs)
+            if (DataTooltip is ICustomTooltip customTooltip)
             {
-                res.Offset(cs.GetXOffset(), cs.GetYOffset());
+                position.Offset(customTooltip.GetXOffset(), customTooltip.GetYOffset());
             }
-            return res;
+            return position;
         }
     }
 }
