@@ -79,9 +79,9 @@ namespace WashAndGo.View.Controls
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        private void OnPropertyChanged(string value)
+        private void OnPropertyChanged(string propertyName)
         {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(value));
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
         #endregion
