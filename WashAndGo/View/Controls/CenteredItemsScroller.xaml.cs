@@ -383,7 +383,7 @@ namespace WashAndGo.View.Controls
 
         private void Control_MouseEnter(object sender, MouseEventArgs e)
         {
-            if(((CenteredItemsScroller)sender) != null)
+            if(sender != null)
             {
                 MoveUp.Visibility = Visibility.Visible;
                 MoveDown.Visibility = Visibility.Visible;
@@ -392,7 +392,7 @@ namespace WashAndGo.View.Controls
 
         private void Control_MouseLeave(object sender, MouseEventArgs e)
         {
-            if (((CenteredItemsScroller)sender) != null)
+            if (sender != null)
             {
                 MoveUp.Visibility = Visibility.Hidden;
                 MoveDown.Visibility = Visibility.Hidden;
