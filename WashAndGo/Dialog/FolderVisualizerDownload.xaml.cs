@@ -111,15 +111,15 @@ namespace WashAndGo.Dialog
             ThreadPool.QueueUserWorkItem(delegate
             {
                 WashAndGo.Api.UnzipHelper ziphelper = new WashAndGo.Api.UnzipHelper(AbLogHelper.AbLogInstance.Instance, new Uri(m_zipFile), "");
-                String result = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
-                if (!result.EndsWith("/"))
-                    result = result.Insert(result.Length, @"\");
-                result = result.Insert(result.Length, @"Obrotia\WashAndGo\FolderVisualizer\");
+                String targetFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData);
+                if (!targetFolder.EndsWith("/"))
+                    targetFolder = targetFolder.Insert(targetFolder.Length, @"\");
+                targetFolder = targetFolder.Insert(targetFolder.Length, @"Obrotia\WashAndGo\FolderVisualizer\");
                 bool bSilentMode = true;
                 Exception error = null;
                 try
                 {
-                    ziphelper.Restore(result, ref bSilentMode, true, null);
+                    ziphelper.Restore(targetFolder, ref bSilentMode, true, null);
                 }
                 catch (System.IO.IOException)
                 {
@@ -127,7 +127,7 @@ namespace WashAndGo.Dialog
                     System.Threading.Thread.Sleep(5000);
                     try
                     {
-                        ziphelper.Restore(result, ref bSilentMode, true, null);
+                        ziphelper.Restore(targetFolder, ref bSilentMode, true, null);
                     }
                     catch (Exception ex)
                     {
