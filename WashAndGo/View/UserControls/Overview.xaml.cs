@@ -7,6 +7,7 @@ namespace WashAndGo.View.UserControls
     using System.Windows.Controls;
     using WashAndGo.ViewModel.ViewModels;
     using WashAndGo.Model.ValueObject;
+    using WashAndGo.Model.Settings;
 
     public partial class Overview : UserControl
     {
@@ -29,7 +30,7 @@ namespace WashAndGo.View.UserControls
             // range.
             int days = 9;
             // The date 2000-01-01 marks that no cleaning has happened yet.
-            if (App.Settings.LastClean != new DateTime(2000, 1, 1))
+            if (App.Settings.LastClean != WashAndGoSettings.NeverCleaned)
                 days = (DateTime.Now - App.Settings.LastClean).Days;
             // Every day count from 0 upward falls into one of the ranges below; only a negative
             // count, from a last clean in the future, keeps step -1, and then no text is set.
